@@ -1,0 +1,25 @@
+using UnityEngine;
+using Newtonsoft.Json.Linq;
+
+public class LevelBuffModifier : IModifier {
+	public override int Modify(ModType modifier, int amount) {
+		if (modifier == ModType.Level) {
+			amount += (int)_config[ "level" ];
+		}
+		return amount;
+	}
+
+	public override string GetText() {
+		// Always prefixes "+", even for negative levels.
+		return "+" + (int)_config[ "level" ] + " Level";
+	}
+
+	public override BuffType Type {
+		get {
+			if ((int)_config[ "level" ] < 0) {
+				return BuffType.StatDebuff;
+			}
+			return BuffType.StatBuff;
+		}
+	}
+}

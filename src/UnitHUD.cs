@@ -1,0 +1,68 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Compact damage and health display above a unit.
+/// </summary>
+public class UnitHUD : MonoBehaviour
+{
+    public TextMeshProUGUI _damageText;
+    public TextMeshProUGUI _healthText;
+    public Image _damageIcon;
+    public Image _healthIcon;
+    public Image _skillIcon;
+    private string _skill;
+    private int _minDamage = -1;
+    private int _maxDamage = -1;
+    private int _health = -1;
+    private int _maxHealth = -1;
+
+    private void Start()
+    {
+    }
+
+    public void SetUnitInfo(int minDamage, int maxDamage, int health, int maxHealth, string skillIcon, int cooldown)
+    {
+        _minDamage = minDamage;
+        _maxDamage = maxDamage;
+        _health = health;
+        _maxHealth = maxHealth;
+        // The skill icon shows only when the cooldown is exactly 0 and the unit deals damage.
+        bool flag = cooldown == 0;
+        if (minDamage == maxDamage)
+        {
+            // A fixed damage of 0 hides the damage text and icon. Nothing here reactivates them,
+            // so a later nonzero call relies on them being active already.
+            if (minDamage == 0)
+            {
+                ((Component)_damageText).gameObject.SetActive(false);
+                ((Component)_damageIcon).gameObject.SetActive(false);
+                flag = false;
+            }
+            else
+            {
+                _damageText.SetText(minDamage.ToString());
+            }
+        }
+        else
+        {
+            _damageText.SetText(minDamage.ToString() + "-" + maxDamage);
+        }
+        if (flag && skillIcon != "")
+        {
+            ((Component)_skillIcon).gameObject.SetActive(true);
+            // The sprite is reloaded only when the icon path changes.
+            if (skillIcon != _skill)
+            {
+                _skill = skillIcon;
+                _skillIcon.sprite = Resources.Load<Sprite>(skillIcon);
+            }
+        }
+        else
+        {
+            ((Component)_skillIcon).gameObject.SetActive(false);
+        }
+        _healthText.SetText(health.ToString());
+    }
+}

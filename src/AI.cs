@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Plans one side's turn against a snapshot of the board. InitUnits copies units into pooled

@@ -143,7 +143,7 @@ public class Analytics
     {
         // Each level-up logs one skill point gained, alongside the current skill point total.
         TheHelios?.userLevelUp(level, -1)
-            .addTransaction("curency", "skillpoint", 1, Inventory.Get("skillpoint"))
+            .addTransaction("currency", "skillpoint", 1, Inventory.Get("skillpoint"))
             .record();
     }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using JetBrains.Annotations;
+using Tile = UnityEngine.Vector2Int;
 
 public struct MoveTile
 {

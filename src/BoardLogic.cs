@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using Tile = UnityEngine.Vector2Int;
 
 public class BoardLogic
 {
@@ -176,6 +177,18 @@ public class BoardLogic
     public const uint FLAG_AIR_UNIT        = 0x02;
     public const uint FLAG_ATTACK_DIAGONAL = 0x04;
     public const uint FLAG_JUMP_BLOCKING   = 0x08;
+    public enum MoveFlags : uint
+    {
+        DIAGONAL      = FLAG_MOVE_DIAGONAL,
+        FLY           = FLAG_AIR_UNIT,
+        JUMP_BLOCKING = FLAG_JUMP_BLOCKING
+    }
+
+    // Player numbers as GetSpawnPoints takes them
+    public static class TeamColor
+    {
+        public const int PLAYER1 = 1;
+    }
 
     struct FloodFillNode
     {
@@ -925,7 +938,7 @@ public class BoardLogic
     /// The unit takes its board cell at once, even when its prefab is delayed, so pathing and
     /// targeting already see it during the delay.
     /// </summary>
-    public Unit SpawnUnitInternalAsync(string unitType, int x, int y, int player, int level, JArray aiRoles, string posAffinity, float delayed)
+    public Unit SpawnUnitInternalAsync(string unitType, int x, int y, int player, int level, JArray aiRoles, string posAffinity = null, float delayed = 0.0f)
     {
         Unit unit = new Unit(GetUnitTuning(unitType), unitType, x, y, level, player, aiRoles, posAffinity);
         _unitsPositions[GetOffset(x, y)] = unit;

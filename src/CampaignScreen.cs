@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GamestateMachine;
 using TMPro;
 using Newtonsoft.Json.Linq;
 using System.Collections;
-using GamestateMachine.Bones;
 
 /// <summary>
 /// Campaign map screen: fills mission nodes from campaign data, places the player marker on the

@@ -20,7 +20,7 @@ public class CrateButton : MonoBehaviour
     public void SetCrate(string crate, Callback callback)
     {
         _crate = crate;
-        var crateData = BoardLogic.CratesTuning.Crates[crate];
+        var crateData = BoardLogic.CratesTuning["Crates"][crate];
 
         // _pip serves as the "already looked up" flag, so child lookups run only on the first
         // SetCrate.

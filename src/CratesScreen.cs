@@ -1,5 +1,4 @@
 using UnityEngine;
-using GamestateMachine;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GamestateMachine;
 using Newtonsoft.Json.Linq;
 
 /// <summary>

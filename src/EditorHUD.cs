@@ -12,8 +12,6 @@ using UnityEngine.EventSystems;
 
 using Tile = UnityEngine.Vector2Int;
 
-using UnityInterface = UnityUtils.UnityInterface;
-using Utils = UnityUtils.Utils;
 
 public class EditorHUD : UIScreen
 {

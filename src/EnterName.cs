@@ -11,7 +11,7 @@ public class EnterName : MonoBehaviour
     private TMP_InputField _input;
     private Callback _callback;
 
-    public void Show(Callback callback)
+    public void Show(Callback callback = null)
     {
         _callback = callback;
         gameObject.SetActive(true);

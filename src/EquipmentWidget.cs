@@ -29,7 +29,7 @@ public class EquipmentWidget : MonoBehaviour
         }
 
         // The item must exist in EquipmentTuning, or the indexer lookup fails.
-        var tuning = BoardLogic.EquipmentTuning.Equipment[item] as JObject;
+        var tuning = BoardLogic.EquipmentTuning["Equipment"][item] as JObject;
         if ((string)tuning["rarity"] == "rare")
         {
             _bg.sprite = RareSlot;

@@ -10,7 +10,7 @@ public class EquipmentWidgetNotFound : MonoBehaviour
     public void SetEquipment(string item)
     {
         var icon = UnityInterface.FindChild<Image>(gameObject, "Image");
-        var tuning = BoardLogic.EquipmentTuning.Equipment[item] as JObject;
+        var tuning = BoardLogic.EquipmentTuning["Equipment"][item] as JObject;
         var iconImage = Resources.Load<Sprite>((string)tuning["icon"]);
         if (iconImage != null)
         {           

@@ -1,5 +1,6 @@
-using Tutorial;
+using static Tutorial;
 using Newtonsoft.Json.Linq;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that draws a drag arrow between two fixed tiles and waits until the selected player unit

@@ -1,5 +1,6 @@
-using Tutorial;
+using static Tutorial;
 using Newtonsoft.Json.Linq;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that points at the player unit and waits until it is selected.

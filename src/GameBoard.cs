@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Board on the XZ plane: tile x runs along world +Z, tile y along world -X; the collider bounds
@@ -299,7 +300,7 @@ public class GameBoard : MonoBehaviour
     /// The callback is stored in a field, so a second call before the load finishes replaces the
     /// first callback.
     /// </summary>
-    public void LoadEnvironment(string sceneName, UnityInterface.OnEnvironmentLoaded callback) {
+    public void LoadEnvironment(string sceneName, UnityInterface.OnEnvironmentLoaded callback = null) {
         System.GC.Collect();
         _callback = callback;
         if(_environmentScene.name != null) {

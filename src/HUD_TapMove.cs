@@ -1,5 +1,6 @@
-using Tutorial;
+using static Tutorial;
 using Newtonsoft.Json.Linq;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that points at one board tile and waits until the player unit has used all its moves.

@@ -1,5 +1,6 @@
-using Tutorial;
+using static Tutorial;
 using Newtonsoft.Json.Linq;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that draws drag arrows from the selected player 1 unit to every enemy in its attack range.

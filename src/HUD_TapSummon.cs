@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Tutorial;
+using static Tutorial;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 

@@ -49,7 +49,7 @@ public class ItemUnlock : MonoBehaviour
         else
         {
             amountTxt.gameObject.SetActive(false);
-            var itemData = BoardLogic.EquipmentTuning.Equipment[item] as JObject;
+            var itemData = BoardLogic.EquipmentTuning["Equipment"][item] as JObject;
 
             if ((string)itemData["rarity"] == "rare")
             {

@@ -1,4 +1,4 @@
-using Tutorial;
+using static Tutorial;
 
 /// <summary>
 /// Message box warning that zero Adventurer health loses; advances once it is dismissed.

@@ -1,4 +1,4 @@
-using Tutorial;
+using static Tutorial;
 
 /// <summary>
 /// Info step naming the goal; waits for a tap on the overlay.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that points at every unfinished Fairy of player 1 on a start spawn tile and waits until

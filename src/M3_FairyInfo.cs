@@ -1,4 +1,4 @@
-using Tutorial;
+using static Tutorial;
 
 /// <summary>
 /// Message box explaining fairy ranges; advances once it is dismissed.

@@ -1,4 +1,4 @@
-using Tutorial;
+using static Tutorial;
 
 /// <summary>
 /// Message box explaining flyers; advances once it is dismissed.

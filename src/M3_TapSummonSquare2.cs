@@ -1,6 +1,7 @@
 using System.Collections.Generic;
-using Tutorial;
+using static Tutorial;
 using Newtonsoft.Json.Linq;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage for a second summon that marks empty start spawn tiles.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that shows a drag arrow from the selected Fairy to one tile and waits for her to reach row

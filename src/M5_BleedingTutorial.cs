@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that waits until a unit of player 1 has a bleed modifier, then clears the selection on

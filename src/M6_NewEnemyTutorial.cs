@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that marks every non-player-1 Myconi and waits until any enemy unit is selected.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Stage that points at the skill button and waits until the player's own unit enters skill mode on

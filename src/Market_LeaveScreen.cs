@@ -1,4 +1,4 @@
-using Tutorial;
+using static Tutorial;
 using UnityEngine;
 
 /// <summary>

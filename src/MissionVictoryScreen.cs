@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using GameLogic;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using GameLogic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;

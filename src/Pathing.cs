@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Converts tile routes into straight and circular-arc segments and moves a position along them.

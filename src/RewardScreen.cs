@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameLogic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;

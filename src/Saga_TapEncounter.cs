@@ -1,4 +1,4 @@
-using Tutorial;
+using static Tutorial;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -282,7 +282,7 @@ public class ScreenManager : MonoBehaviour
 		}
 	}
 
-	public void PlayDialogue(string dialogue, DialogueScreen.OnCompleted onCompleted)
+	public void PlayDialogue(string dialogue, DialogueScreen.OnCompleted onCompleted = null)
 	{
 		DialogueScreen.gameObject.SetActive(true);
 		DialogueScreen.StartDialogue(dialogue, onCompleted);

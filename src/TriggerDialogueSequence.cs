@@ -1,5 +1,5 @@
 using System;
-using Tutorial;
+using static Tutorial;
 using Newtonsoft.Json.Linq;
 
 /// <summary>

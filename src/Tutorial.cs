@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
+using Tile = UnityEngine.Vector2Int;
 
 public class Tutorial
 {

@@ -24,21 +24,21 @@ public class TutorialOverlays : MonoBehaviour
 
     // ---- Public API (each queues an action) ----
 
-    public void ShowTutorialMessage(float x, float y, string message, OverlayAnchor anchor = OverlayAnchor.Middle)
+    public void ShowTutorialMessage(float x = 0f, float y = 0f, string text = null, OverlayAnchor anchor = OverlayAnchor.Middle)
     {
         // Every Show call only queues an action; nothing appears until Apply runs. An arrow index
         // of -1 means the message is not placed relative to an arrow.
-        _actions.Add(new ActionData(Action.Message, message, x, y, null, anchor, -1));
+        _actions.Add(new ActionData(Action.Message, text, x, y, null, anchor, -1));
     }
 
-    public void ShowTutorialMessageAtGO(GameObject go, float x, float y, string message, OverlayAnchor anchor = OverlayAnchor.Middle)
+    public void ShowTutorialMessageAtGO(GameObject go, float x = 0f, float y = 0f, string text = null, OverlayAnchor anchor = OverlayAnchor.Middle)
     {
-        _actions.Add(new ActionData(Action.Message, message, x, y, go, anchor, -1));
+        _actions.Add(new ActionData(Action.Message, text, x, y, go, anchor, -1));
     }
 
-    public void ShowTutorialMessageAtArrow(float x, float y, string message, int arrowIndex = 0, OverlayAnchor anchor = OverlayAnchor.Middle)
+    public void ShowTutorialMessageAtArrow(float x = 0f, float y = 0f, string text = null, int arrowIndex = 0, OverlayAnchor anchor = OverlayAnchor.Middle)
     {
-        _actions.Add(new ActionData(Action.Message, message, x, y, null, anchor, arrowIndex));
+        _actions.Add(new ActionData(Action.Message, text, x, y, null, anchor, arrowIndex));
     }
 
     public void ShowTutorialMessageAtTile(int x, int y, string message)
@@ -71,9 +71,9 @@ public class TutorialOverlays : MonoBehaviour
         _actions.Add(new ActionData(Action.DragArrow, from.x, from.y - 10f, to.x, to.y - 10f, arrowIndex));
     }
 
-    public void ShowArrowAtGO(GameObject go, float x, float y, OverlayAnchor anchor = OverlayAnchor.Middle, int arrowIndex = 0)
+    public void ShowArrowAtGO(GameObject go, float x = 0f, float y = 0f, OverlayAnchor anchor = OverlayAnchor.Middle, int count = 0)
     {
-        _actions.Add(new ActionData(Action.Arrow, null, x, y, go, anchor, arrowIndex));
+        _actions.Add(new ActionData(Action.Arrow, null, x, y, go, anchor, count));
     }
 
     public void InvertArrow(int arrowIndex)

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using FMODUnity;
 using UnityEngine;
-using UnityInterface;
+using Tile = UnityEngine.Vector2Int;
 
 public class UnitAvatar : MonoBehaviour
 {

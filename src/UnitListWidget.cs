@@ -24,7 +24,7 @@ public class UnitListWidget : MonoBehaviour
 
 	private TextMeshProUGUI _spawnCostText;
 
-	public void SetUnit(string unitType, Callback callback)
+	public void SetUnit(string unitType, Callback callback = null)
 	{
 		_unitType = unitType;
 		if ((UnityEngine.Object)_icon == (UnityEngine.Object)null)

@@ -1,10 +1,10 @@
-using CrossScript.Runtime;
 using TMPro;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions.Must;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
+using Tile = UnityEngine.Vector2Int;
 
 /// <summary>
 /// Static bridge the rule logic calls; scene objects cross it as plain object and are cast back to

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Tile = UnityEngine.Vector2Int;
 
 public static class Utils
 {

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Does Unity's part of the start: what the editor-made scenes hold (their roots, in the order the
+/// game needs), the settings of the placeholder rules, and the clip events the game's code names.
+/// Everything else is filled by the placeholder rules of the engine stand-in.
+/// </summary>
+public static class Scenes
+{
+	public const string Boot = "boot";
+	public const string Frontend = "Frontend";
+	public const string Editor = "Editor";
+
+	static readonly Type[] Inactive = {
+		typeof(UIScreen), typeof(PopupScreen), typeof(DialogueScreen), typeof(TutorialOverlays), typeof(TutorialLocked),
+		typeof(LevelUp), typeof(UnitUnlock), typeof(ItemUnlock), typeof(EnterName), typeof(Header), typeof(UnitsSpawner),
+	};
+
+	public static void Register()
+	{
+		Engine.StartsInactive = t => Array.Exists(Inactive, i => i.IsAssignableFrom(t));
+		Placeholders.SetPlainSubtype(typeof(Collider), typeof(BoxCollider));
+		Placeholders.SetPlainSubtype(typeof(Renderer), typeof(MeshRenderer));
+		Placeholders.SetPlainSubtype(typeof(Graphic), typeof(Image));
+		Placeholders.SetPlainSubtype(typeof(TMP_Text), typeof(TextMeshProUGUI));
+		Animator.ClipEvents["mission_victory"] = new[] { "OnProgressBar" };
+		Animator.ClipEvents["level_up"] = new[] { "OnSkillPoint", "OnAnimDone" };
+		Animator.ClipEvents["stone_break"] = new[] { "PlayAudio1", "PlayAudio2", "OnAnimDone" };
+		Animator.ClipEvents["skill_node_unlock"] = new[] { "OnAnimDone" };
+
+		SceneManager.RegisterScene(Boot, BuildBoot);
+		SceneManager.RegisterScene(Frontend, BuildFrontend);
+		SceneManager.RegisterScene(Editor, BuildEditor);
+	}
+
+	static GameObject Root(string name, bool active, params Type[] components)
+	{
+		var go = new GameObject(name, components);
+		go.SetActive(active);
+		return go;
+	}
+
+	static void BuildBoot()
+	{
+		var gdpr = Root("GDPR", true, typeof(GDPR));
+		var loading = new GameObject("Loading", typeof(LoadingAnimation));
+		loading.transform.SetParent(gdpr.transform);
+		loading.GetComponent<LoadingAnimation>().enabled = false;
+		new GameObject("Panel").transform.SetParent(gdpr.transform);
+		MainCamera();
+	}
+
+	static void BuildFrontend()
+	{
+		Root("ScreenManager", true, typeof(ScreenManager));
+		Board();
+		Root("EventSystem", true, typeof(EventSystem));
+		foreach (var t in new[] { typeof(HomeScreen), typeof(CampaignScreen), typeof(DebugMissionScreen), typeof(HUDScreen),
+			typeof(MissionVictoryScreen), typeof(MissionDefeatScreen), typeof(SkillTreeScreen), typeof(UnitScreen),
+			typeof(UnitListScreen), typeof(PlayerScreen), typeof(EquipmentScreen), typeof(CratesScreen), typeof(RewardScreen),
+			typeof(PassiveIncomeScreen), typeof(StoneBreakScreen), typeof(PopupScreen), typeof(DialogueScreen),
+			typeof(TutorialOverlays), typeof(LevelUp), typeof(UnitUnlock), typeof(ItemUnlock), typeof(EnterName) })
+		{
+			var screen = Root(t.Name, false, t, typeof(CanvasScaler));
+			if (t == typeof(CampaignScreen)) MissionNodes(screen);
+			// The stone's open clip is the controller's default state.
+			if (t == typeof(StoneBreakScreen)) screen.AddComponent<Animator>().DefaultState = "stone_break";
+		}
+		Root("PlayerAvatar", true, typeof(PlayerAvatar));
+		Root("Header", false, typeof(Header));
+		Root("DebugMenu", false, typeof(DebugMenu));
+		Root("CrashHandler", true, typeof(CrashHandler));
+		Root("QualitySettingsManager", true, typeof(QualitySettingsManager));
+		MainCamera();
+	}
+
+	static void BuildEditor()
+	{
+		Root("ScreenManager", true, typeof(ScreenManager));
+		Board();
+		Root("EventSystem", true, typeof(EventSystem));
+		Root("HUDScreen", false, typeof(HUDScreen), typeof(CanvasScaler));
+		Root("EditorHUD", true, typeof(EditorHUD), typeof(CanvasScaler));
+		Root("EditorHUDClick", true, typeof(EditorHUDClick));
+		Root("DebugMenu", false, typeof(DebugMenu));
+		MainCamera();
+	}
+
+	/// <summary>The board: a box collider the size of the 5x7 grid, one unit a tile (x along +Z, y along -X).</summary>
+	static void Board()
+	{
+		var board = Root("GameBoard", true, typeof(GameBoard), typeof(BoxCollider));
+		board.GetComponent<BoxCollider>().size = new Vector3(7, 0.1f, 5);
+	}
+
+	/// <summary>Looks straight down on the board.</summary>
+	static void MainCamera()
+	{
+		var cam = Root("Main Camera", true, typeof(Camera));
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0, 20, 0);
+		cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+		cam.GetComponent<Camera>().orthographicSize = 7;
+	}
+
+	/// <summary>One MissionSelectionNode child of the map per scheduled mission of the normal campaign.</summary>
+	static void MissionNodes(GameObject campaignScreen)
+	{
+		var campaign = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "JSON", "campaign.json")));
+		int count = ((JArray)campaign["Campaign"]["normal"]["schedule"]).Count;
+		var missions = campaignScreen.transform.Find("Scroll/Viewport/map/missions");
+		for (int i = 0; i < count; i++)
+			new GameObject("Node" + i, typeof(MissionSelectionNode)).transform.SetParent(missions, false);
+	}
+}

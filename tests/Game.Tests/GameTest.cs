@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts the game the way the host does, from a clean engine and its own save folder,
+/// and drives it with the host's commands.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	protected readonly StringWriter Log = new StringWriter();
+
+	protected GameTest()
+	{
+		Engine.Reset();
+		Directory.CreateDirectory(DataPath);
+		Application.persistentDataPath = DataPath;
+		Debug.Output = Log;
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		Debug.Output = Console.Out;
+		try { Directory.Delete(DataPath, true); } catch (IOException) { }
+	}
+
+	protected string TeamPath => Path.Combine(DataPath, "sky", "team.json");
+	protected JObject Team => JObject.Parse(File.ReadAllText(TeamPath));
+
+	/// <summary>Starts from the boot scene; with consent given, runs until Frontend is up.</summary>
+	protected void Boot(bool consent = true)
+	{
+		Program.Start(false);
+		if (consent && !File.Exists(TeamPath)) Run("call GDPR.OnButtonSoundsGood", "wait 5");
+	}
+
+	/// <summary>Runs host commands (a frame after each); returns what they printed, log lines included.</summary>
+	protected string Run(params string[] commands)
+	{
+		var output = new StringWriter();
+		var before = Log.ToString().Length;
+		Program.Run(new StringReader(string.Join("\n", commands)), output);
+		return output + Log.ToString().Substring(before);
+	}
+
+	protected static void Frames(int n) => Program.Frames(n);
+}

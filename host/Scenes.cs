@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
@@ -75,10 +76,45 @@ public static class Scenes
 		}
 		Root("PlayerAvatar", true, typeof(PlayerAvatar));
 		Root("Header", false, typeof(Header));
-		Root("DebugMenu", false, typeof(DebugMenu));
+		var debugMenu = Root("DebugMenu", false, typeof(DebugMenu));
+		var graphics = new GameObject("GraphicsSettings", typeof(QualitySettingsButtonListCreator), typeof(GraphicsQualityDebugUIComponent));
+		graphics.transform.SetParent(debugMenu.transform);
+		debugMenu.GetComponent<DebugMenu>().GraphicsSettings = graphics;
 		Root("CrashHandler", true, typeof(CrashHandler));
-		Root("QualitySettingsManager", true, typeof(QualitySettingsManager));
-		MainCamera();
+		Root("QualitySettingsManager", true, typeof(QualitySettingsManager)).GetComponent<QualitySettingsManager>().DefaultRules = QualityRules();
+		var cam = MainCamera(typeof(DortelorPostProcess), typeof(OutlineWidthSetter), typeof(RTT));
+		// ScreenshotCapture hides the 3D camera it is given, so it gets one of its own.
+		var camera3D = new GameObject("Camera3D", typeof(Camera));
+		camera3D.transform.SetParent(cam.transform, false);
+		var capture = cam.AddComponent<ScreenshotCapture>();
+		typeof(ScreenshotCapture).GetField("Camera3D", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(capture, camera3D.GetComponent<Camera>());
+	}
+
+	/// <summary>
+	/// The editor-made quality assets: a default rule set whose catch-all rule (no match entries)
+	/// lists two profiles, the first a child of the second.
+	/// </summary>
+	static QualitySettingsMatchRuleSet QualityRules()
+	{
+		var standard = ScriptableObject.CreateInstance<QualitySettingsProfile>();
+		standard.name = "Standard";
+		standard.BaseQualityTier = QualitySettingsProfile.QualityTier.High;
+		standard.QualitySettings.Add(new QualitySettingsProfile.QualitySetting { Setting = QualitySettingsProfile.SettingType.ShadowsEnabled, Value = "true" });
+		standard.QualitySettings.Add(new QualitySettingsProfile.QualitySetting { Setting = QualitySettingsProfile.SettingType.ShadowNumCascades, Value = "2" });
+		var saver = ScriptableObject.CreateInstance<QualitySettingsProfile>();
+		saver.name = "Battery Saver";
+		saver.ParentProfile = standard;
+		saver.BaseQualityTier = QualitySettingsProfile.QualityTier.Low;
+		saver.QualitySettings.Add(new QualitySettingsProfile.QualitySetting { Setting = QualitySettingsProfile.SettingType.ScreenResolution, Value = "720" });
+		saver.QualitySettings.Add(new QualitySettingsProfile.QualitySetting { Setting = QualitySettingsProfile.SettingType.ShadowsEnabled, Value = "false" });
+		var rule = new QualitySettingsMatchRule { Name = "Any device" };
+		rule.QualityProfiles.Add(saver);
+		rule.QualityProfiles.Add(standard);
+		var rules = ScriptableObject.CreateInstance<QualitySettingsMatchRuleSet>();
+		rules.name = "DefaultRules";
+		rules.RulesInOrder.Add(rule);
+		return rules;
 	}
 
 	static void BuildEditor()
@@ -101,13 +137,14 @@ public static class Scenes
 	}
 
 	/// <summary>Looks straight down on the board.</summary>
-	static void MainCamera()
+	static GameObject MainCamera(params Type[] scripts)
 	{
-		var cam = Root("Main Camera", true, typeof(Camera));
+		var cam = Root("Main Camera", true, new[] { typeof(Camera) }.Concat(scripts).ToArray());
 		cam.tag = "MainCamera";
 		cam.transform.position = new Vector3(0, 20, 0);
 		cam.transform.rotation = Quaternion.Euler(90, 0, 0);
 		cam.GetComponent<Camera>().orthographicSize = 7;
+		return cam;
 	}
 
 	/// <summary>One MissionSelectionNode child of the map per scheduled mission of the normal campaign.</summary>

@@ -36,6 +36,10 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Resources.Reset();
+			Screen.SetResolution(1080, 1920, true);
+			Shader.GlobalValues.Clear();
+			Shader.GlobalKeywords.Clear();
+			Graphics.BlitCount = 0;
 		}
 
 		// ---- the frame ----
@@ -213,7 +217,10 @@ namespace UnityEngine
 
 		internal static Component AddComponent(GameObject go, Type t, bool blank)
 		{
-			if (typeof(Transform).IsAssignableFrom(t)) return go._transform;
+			if (typeof(Transform).IsAssignableFrom(t)) {
+				if (t == typeof(RectTransform) && !(go._transform is RectTransform)) ReplaceTransform(go);
+				return go._transform;
+			}
 			var c = (Component)Activator.CreateInstance(t, true);
 			c._gameObject = go;
 			go._components.Add(c);
@@ -232,10 +239,8 @@ namespace UnityEngine
 
 		internal static GameObject MakeChild(GameObject parent, string name)
 		{
-			var go = new GameObject(name, parent._scene == null ? null : parent._scene, new Type[0]);
+			var go = new GameObject(name, parent._scene, true, new Type[0]);
 			go._scene?.roots.Remove(go);
-			go.IsPlaceholder = true;
-			if (!(go._transform is RectTransform)) ReplaceTransform(go);
 			go._transform._parent = parent._transform;
 			parent._transform._children.Add(go._transform);
 			go.layer = parent.layer;
@@ -244,7 +249,11 @@ namespace UnityEngine
 
 		static void ReplaceTransform(GameObject go)
 		{
-			var rt = new RectTransform { _gameObject = go };
+			var rt = new RectTransform { _gameObject = go, localPosition = go._transform.localPosition, localRotation = go._transform.localRotation,
+				localScale = go._transform.localScale, _parent = go._transform._parent };
+			rt._children.AddRange(go._transform._children);
+			foreach (var child in rt._children) child._parent = rt;
+			if (rt._parent != null) rt._parent._children[rt._parent._children.IndexOf(go._transform)] = rt;
 			go._components[0] = rt;
 			go._transform = rt;
 		}
@@ -392,7 +401,7 @@ namespace UnityEngine
 
 		static GameObject CopyHierarchy(GameObject src, Dictionary<Object, Object> map)
 		{
-			var go = new GameObject(src.name, null, new Type[0]) { IsPlaceholder = src.IsPlaceholder, layer = src.layer, tag = src.tag };
+			var go = new GameObject(src.name, null, src.IsPlaceholder, new Type[0]) { layer = src.layer, tag = src.tag };
 			go._activeSelf = src._activeSelf;
 			if (src._transform is RectTransform srt) {
 				if (!(go._transform is RectTransform)) ReplaceTransform(go);

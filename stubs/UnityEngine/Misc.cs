@@ -45,7 +45,8 @@ namespace UnityEngine
 		static void Emit(LogType type, string message, string stack = "")
 		{
 			string prefix = type == LogType.Log ? "" : "[" + type + "] ";
-			Output?.WriteLine(prefix + message);
+			string at = type == LogType.Exception ? stack.Split('\n').FirstOrDefault(l => l.Contains(" in "))?.Trim() : null;
+			Output?.WriteLine(prefix + message + (at != null ? " (" + at + ")" : ""));
 			Application.RaiseLog(message, stack, type);
 		}
 		public static void Log(object message) => Emit(LogType.Log, message?.ToString() ?? "Null");

@@ -92,12 +92,13 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
-		public GameObject(string name, params Type[] components) : this(name, SceneManager.Building ?? SceneManager.ActiveData, components) { }
+		public GameObject(string name, params Type[] components)
+			: this(name, SceneManager.Building ?? SceneManager.ActiveData, SceneManager.Building != null, components) { }
 
-		internal GameObject(string name, SceneData scene, params Type[] components)
+		internal GameObject(string name, SceneData scene, bool placeholder, params Type[] components)
 		{
 			this.name = name;
-			IsPlaceholder = scene != null && scene == SceneManager.Building;
+			IsPlaceholder = placeholder;
 			bool rect = IsPlaceholder || components.Contains(typeof(RectTransform));
 			_transform = rect ? new RectTransform() : new Transform();
 			_transform._gameObject = this;

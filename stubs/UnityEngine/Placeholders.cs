@@ -80,10 +80,7 @@ namespace UnityEngine
 				var go = IsPrefabField(f) ? Template(f.Name) : Child(owner, f.Name, t);
 				return go.GetComponent(t);
 			}
-			if (t.IsAbstract) return null;
-			var asset = (Object)Activator.CreateInstance(t, true);
-			asset.name = f.Name;
-			return asset;
+			return null;
 		}
 
 		static Object InBuilding(Type t)
@@ -94,7 +91,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>An active placeholder outside every scene: no Awake or Update until it is cloned.</summary>
-		public static GameObject Template(string name) => new GameObject(name, null, new Type[0]) { IsPlaceholder = true };
+		public static GameObject Template(string name) => new GameObject(name, null, true, new Type[0]);
 
 		static GameObject Child(GameObject owner, string name, Type component)
 		{

@@ -103,7 +103,7 @@ namespace UnityEngine
 
 	public static class Graphics
 	{
-		public static int BlitCount { get; private set; }
+		public static int BlitCount { get; internal set; }
 		public static void Blit(Texture source, RenderTexture dest) => BlitCount++;
 		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) => BlitCount++;
 	}

@@ -131,11 +131,13 @@ namespace UnityEngine.SceneManagement
 			_loaded.Add(data);
 			if (!additive || _active == null) _active = data;
 			Building = data;
-			try { if (_builders.TryGetValue(name, out var build)) build(); }
+			try {
+				if (_builders.TryGetValue(name, out var build)) build();
+				foreach (var root in data.roots.ToList())
+					foreach (var go in Engine.Subtree(root).ToList())
+						foreach (var c in go._components.ToList()) Placeholders.Fill(c);
+			}
 			finally { Building = null; }
-			foreach (var root in data.roots.ToList())
-				foreach (var go in Engine.Subtree(root))
-					foreach (var c in go._components.ToList()) Placeholders.Fill(c);
 			data.isLoaded = true;
 			foreach (var root in data.roots.ToList()) Engine.Activate(root);
 		}

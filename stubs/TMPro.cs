@@ -31,37 +31,12 @@ namespace TMPro
 		}
 	}
 
-	public class TMP_Dropdown : Selectable
+	public class TMP_Dropdown : DropdownBase<TMP_Dropdown.OptionData>
 	{
-		public class OptionData
+		public class OptionData : Option
 		{
-			public string text { get; set; }
 			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
 		}
-
-		public class DropdownEvent : UnityEvent<int> { }
-
-		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-
-		List<OptionData> m_Options = new List<OptionData>();
-		public List<OptionData> options { get => m_Options; set => m_Options = value; }
-
-		// As Dropdown: unchanged or option-less sets do nothing; otherwise clamp and notify.
-		int m_Value;
-		public int value
-		{
-			get => m_Value;
-			set
-			{
-				if (value == m_Value || options.Count == 0) return;
-				m_Value = System.Math.Clamp(value, 0, options.Count - 1);
-				onValueChanged.Invoke(m_Value);
-			}
-		}
-
-		public void ClearOptions() { options.Clear(); m_Value = 0; }
-		public void AddOptions(List<OptionData> list) => options.AddRange(list);
-		public void AddOptions(List<string> list) { foreach (string s in list) options.Add(new OptionData(s)); }
 	}
 }

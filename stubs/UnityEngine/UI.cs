@@ -132,21 +132,20 @@ namespace UnityEngine.UI
 		public string text { get => m_Text; set => m_Text = value ?? ""; }
 	}
 
-	public class Dropdown : Selectable
+	/// <summary>What UI's and TextMesh Pro's dropdowns share: options, a clamped value and its event.</summary>
+	public abstract class DropdownBase<TOption> : Selectable where TOption : DropdownBase<TOption>.Option, new()
 	{
-		public class OptionData
+		public abstract class Option
 		{
 			public string text { get; set; }
-			public OptionData() { }
-			public OptionData(string text) { this.text = text; }
 		}
 
 		public class DropdownEvent : UnityEvent<int> { }
 
 		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
-		List<OptionData> m_Options = new List<OptionData>();
-		public List<OptionData> options { get => m_Options; set => m_Options = value; }
+		List<TOption> m_Options = new List<TOption>();
+		public List<TOption> options { get => m_Options; set => m_Options = value; }
 
 		// Like Unity: setting an unchanged value, or any value with no options, does nothing;
 		// otherwise it is clamped to the options and onValueChanged is invoked.
@@ -163,8 +162,17 @@ namespace UnityEngine.UI
 		}
 
 		public void ClearOptions() { options.Clear(); m_Value = 0; }
-		public void AddOptions(List<OptionData> list) => options.AddRange(list);
-		public void AddOptions(List<string> list) { foreach (string s in list) options.Add(new OptionData(s)); }
+		public void AddOptions(List<TOption> list) => options.AddRange(list);
+		public void AddOptions(List<string> list) { foreach (string s in list) options.Add(new TOption { text = s }); }
+	}
+
+	public class Dropdown : DropdownBase<Dropdown.OptionData>
+	{
+		public class OptionData : Option
+		{
+			public OptionData() { }
+			public OptionData(string text) { this.text = text; }
+		}
 	}
 
 	public class ScrollRect : UIBehaviour

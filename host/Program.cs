@@ -121,11 +121,17 @@ public static class Program
 
 	static HUD World() => HUD.Instance ?? throw new ArgumentException("no board HUD");
 
-	/// <summary>Pointer down on the tile, through HUD "World" as the input module delivers it (a tap acts on press).</summary>
+	/// <summary>
+	/// Pointer down on the tile, through HUD "World" as the input module delivers it (a tap acts on press);
+	/// with no active HUD, a click on the editor's EditorHUDClick.
+	/// </summary>
 	public static void Tap(int x, int y)
 	{
 		var p = TileToScreen(x, y);
-		World().OnPointerDown(new PointerEventData(EventSystem.current) { position = p, pressPosition = p });
+		var e = new PointerEventData(EventSystem.current) { position = p, pressPosition = p };
+		var editor = HUD.Instance != null && HUD.Instance.isActiveAndEnabled ? null : UnityEngine.Object.FindObjectOfType<EditorHUDClick>();
+		if (editor != null) editor.OnPointerClick(e);
+		else World().OnPointerDown(e);
 	}
 
 	public static void Drag(int x1, int y1, int x2, int y2)

@@ -71,6 +71,10 @@ public static class Scenes
 		{
 			var screen = Root(t.Name, false, t, typeof(CanvasScaler));
 			if (t == typeof(CampaignScreen)) MissionNodes(screen);
+			// The item grids' "none" cells are plain cells, not item widgets (EquipmentScreen.Clear keeps them).
+			if (t == typeof(EquipmentScreen))
+				foreach (var grid in new[] { "noscroll", "scroll/Viewport/Content" })
+					new GameObject("EquipNone") { IsPlaceholder = false }.transform.SetParent(screen.transform.Find(grid), false);
 			// The stone's open clip is the controller's default state.
 			if (t == typeof(StoneBreakScreen)) screen.AddComponent<Animator>().DefaultState = "stone_break";
 		}

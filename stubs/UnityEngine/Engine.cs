@@ -46,6 +46,9 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			// Destroy asked between frames (a host command: input handled after the last frame's updates)
+			// is done before this frame's updates, as Unity ends it with the frame it was asked in.
+			DestroyPending();
 			Input.BeginFrame();
 			var live = LiveComponents().ToList();
 			foreach (var c in live)
@@ -71,12 +74,17 @@ namespace UnityEngine
 
 		static void EndOfFrame()
 		{
+			DestroyPending();
+			SceneManager.RunPending();
+		}
+
+		static void DestroyPending()
+		{
 			while (_toDestroy.Count > 0) {
 				var list = _toDestroy.ToList();
 				_toDestroy.Clear();
 				foreach (var o in list) DestroyNow(o);
 			}
-			SceneManager.RunPending();
 		}
 
 		static void Guard(Action a)

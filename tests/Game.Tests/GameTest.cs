@@ -18,6 +18,8 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Engine.Reset();
+		// A new process: the tutorial singleton lives for the app's lifetime.
+		Tutorial.Instance = new Tutorial();
 		Directory.CreateDirectory(DataPath);
 		Application.persistentDataPath = DataPath;
 		Debug.Output = Log;

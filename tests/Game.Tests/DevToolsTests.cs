@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The developer tools of a dev build: debug menu, mission list, replay, editor, crash screen.</summary>
+public class DevToolsTests : GameTest
+{
+	// The tutorial state is static: each test starts from a fresh one.
+
+	/// <summary>Clicks the debug menu button that carries this label.</summary>
+	static void Press(string label) => Program.Find("DebugMenu").GetComponentsInChildren<TextMeshProUGUI>(true)
+		.First(t => t.text == label).transform.parent.GetComponent<Button>().onClick.Invoke();
+
+	static UIScreen Top => ScreenManager.Instance.GetTopScreen();
+	int Inventory(string currency) => (int)Team["inventory"][currency];
+	static int PlayerAt(int x, int y) => BoardLogic.Instance.GetUnitAtTile(x, y)?.GetPlayer() ?? 0;
+
+	/// <summary>Opens the debug mission list and starts the mission of its first node (FTUE01).</summary>
+	void StartFirstDebugMission()
+	{
+		Run("key F1", "wait 1");
+		Press("Skip All Tutorial");
+		Press("Missions");
+		Run("press DebugMissionScreen/MissionList/Viewport/Content/MissionSelectionNodePrefab(Clone)", "wait 30");
+	}
+
+	[Fact]
+	public void DebugMenuOpensByKeyOrFourTouchesAndItsButtonsWriteTheTeam()
+	{
+		Boot();
+		var menu = Program.Find("DebugMenu");
+		Run("key F1", "wait 1");
+		Assert.True(menu.activeSelf);
+		Run("key F1", "wait 1");
+		Assert.False(menu.activeSelf);
+		Input.SetTouches(new Touch[4]);
+		Frames(1);
+		Input.SetTouches();
+		Frames(1);
+		Assert.True(menu.activeSelf);
+
+		Press("Skip All Tutorial");
+		Assert.True((bool)Team["tutorial"]["completed"]["FTUE"]);
+		Assert.Null(Tutorial.Instance.GetActiveTutorial());
+		Press("Get 10,000 Gold");
+		Assert.Equal(10000, Inventory("regular"));
+		Press("Get 100 Unit XP");
+		Assert.Equal(100, Inventory("unitxp"));
+		int points = Inventory("skillpoint"), energy = (int)Team["energy"]["campaign"]["amount"];
+		Press("Get 100 Skill Points");
+		Press("Get 1000 Energy");
+		Press("Get 100 Player XP");
+		Assert.Equal(points + 100 + 1, Inventory("skillpoint"));
+		Assert.Equal(energy + 1000, (int)Team["energy"]["campaign"]["amount"]);
+		Assert.Equal(2, (int)Team["level"]);
+		Press("Get All Units");
+		Press("Get All Items");
+		Press("Complete Normal Campaign");
+		Press("Unlock Tree");
+		Press("Time Travel 1h");
+		Press("Win Next");
+		Press("Meet Golem");
+		var team = Team;
+		Assert.Equal(((JObject)BoardLogic.UnitsTuning["Units"]).Properties().Count(u => u.Value["unlocked"] != null), ((JObject)team["units"]).Count);
+		Assert.Equal(((JObject)BoardLogic.EquipmentTuning["Equipment"]).Count, ((JObject)team["equipment"]).Count);
+		Assert.True((bool)team["campaign"]["hard"]["unlocked"]);
+		Assert.Equal(1, (int)team["campaign"]["hard"]["next"]);
+		Assert.NotEmpty((JObject)team["tree"]);
+		Assert.Equal(3600, (int)team["debug_time_offset"]);
+		Assert.True((long)team["golem"] >= DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600 + 86400);
+
+		Press("Drag Thr");
+		Press("Drag Thr. px");
+		Assert.Equal(5, EventSystem.current.pixelDragThreshold);
+		Press("Test Coins");
+		Press("Test Skill Points");
+		Assert.Equal(11, Program.Find("Header").GetComponentsInChildren<CoinCollect>().Length);
+		Press("Share TeamDoc");
+		Assert.Equal(new[] { TeamPath }, NativeShare.Shared.Last().Files);
+		Press("Notifications");
+		Assert.NotEmpty(LocalNotification.Scheduled);
+		Press("Enter Name");
+		Run("call EnterName.OnNameUpdated Tester");
+		Assert.Equal("Tester", (string)Team["name"]);
+		Run("call HomeScreen.OnButtonCampaign", "wait 2");
+		Press("Debug Names");
+		Assert.True(ScreenManager.Instance.CampaignScreen.IsDebugNames());
+
+		Press("Reset TeamDoc");
+		Assert.Empty((JObject)Team["units"]);
+		Assert.Empty((JObject)Team["tutorial"]["completed"]);
+	}
+
+	[Fact]
+	public void DebugMissionListStartsMissionsWithoutCostOrRewardAndInMissionCheatsWork()
+	{
+		Boot();
+		StartFirstDebugMission();
+		var nodes = Program.Find("DebugMissionScreen/MissionList/Viewport/Content").transform;
+		Assert.Equal(((JObject)BoardLogic.MissionsTuning["Missions"]).Properties().Select(p => p.Name),
+			Enumerable.Range(0, nodes.childCount).Select(i => nodes.GetChild(i).Find("Text").GetComponent<Text>().text));
+		Assert.IsType<HUDScreen>(Top);
+		var before = File.ReadAllText(TeamPath);
+
+		// The player moves one tile; Test Movement lets it go four. No AI leaves side 2 to the player.
+		Run("key F1", "wait 1");
+		Press("Test Movement");
+		Press("No AI");
+		Press("God Mode");
+		Run("tap 2 0", "wait 2", "tap 2 4", "wait 60");
+		Assert.Equal(1, PlayerAt(2, 4));
+		var wolf = BoardLogic.Instance.GetUnitAtTile(2, 5);
+		int health = wolf.GetHealth();
+		Run("tap 2 5", "wait 60");
+		Assert.Contains("\"attack\"", File.ReadAllText(Path.Combine(DataPath, "sky", "replay.json")));
+		Assert.Equal(health, wolf.GetHealth());
+		Run("call HUDScreen.OnEndTurnButton", "wait 30", "tap 2 5", "wait 2", "tap 3 5", "wait 60");
+		Assert.Equal(2, PlayerAt(3, 5));
+
+		Press("Debug Win");
+		Run("wait 30");
+		Assert.IsType<DebugMissionScreen>(Top);
+		Assert.Equal(before, File.ReadAllText(TeamPath));
+	}
+
+	[Fact]
+	public void ReplayPlaysThePlayedMissionBackAndIsLeftThroughThePauseMenu()
+	{
+		Boot();
+		StartFirstDebugMission();
+		Run("tap 2 0", "wait 2", "tap 2 1", "wait 60", "call HUDScreen.OnEndTurnButton", "wait 150",
+			"tap 2 1", "wait 2", "tap 2 2", "wait 60", "call HUDScreen.OnButtonPauseMenu", "call HUDScreen.OnButtonQuitMission", "wait 5");
+		var replayPath = Path.Combine(DataPath, "sky", "replay.json");
+		var recorded = File.ReadAllText(replayPath);
+		Assert.Equal(5, ((JArray)JObject.Parse(recorded)["moves"]).Count);
+
+		Press("Play Replay");
+		Run("wait 300");
+		Assert.IsType<HUDScreen>(Top);
+		Assert.Equal(1, PlayerAt(2, 2));
+		Assert.Equal(2, PlayerAt(2, 3));
+		Run("call HUDScreen.OnButtonPauseMenu", "call HUDScreen.OnButtonQuitMission", "wait 5");
+		Assert.IsType<DebugMissionScreen>(Top);
+		Assert.Equal(recorded, File.ReadAllText(replayPath));
+	}
+
+	[Fact]
+	public void EditorPaintsSavesPlaysAndReloadsAMission()
+	{
+		var assets = Application.streamingAssetsPath;
+		Application.streamingAssetsPath = Path.Combine(DataPath, "assets");
+		try {
+			Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "JSON"));
+			foreach (var f in Directory.GetFiles(Path.Combine(assets, "JSON")))
+				File.Copy(f, Path.Combine(Application.streamingAssetsPath, "JSON", Path.GetFileName(f)));
+			File.Copy(Path.Combine(assets, "buildconfig.json"), Path.Combine(Application.streamingAssetsPath, "buildconfig.json"));
+			Program.Start(true);
+			var editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
+			void Dialog(string open, string text) {
+				Run("call EditorHUD." + open, "wait 1");
+				Program.Find("DialogPrefab(Clone)/InputField").GetComponent<InputField>().text = text;
+				Run("key Return", "wait 2");
+			}
+			// What the scene's dropdowns hold and the mode dropdown's listener.
+			editor.ModeSelect.AddOptions(new List<string> { "Terrain", "Units", "Player", "Unit spawns", "Start spawns", "AI spawns" });
+			editor.ModeSelect.onValueChanged.AddListener(_ => editor.OnTerrainButtonClick());
+			editor.UnitPlayerSelect.AddOptions(new List<string> { "AI", "Player", "Neutral" });
+
+			Dialog("OnLoadMissionButton", "Forest02");
+			var original = editor.GetMapString();
+			editor.TerrainDropdown.value = 1;
+			Run("tap 0 0");
+			var painted = editor.GetMapString();
+			Assert.Equal("01a" + original.Substring(3), painted);
+			editor.ModeSelect.value = 1;
+			editor.UnitDropdown.value = editor.UnitDropdown.options.FindIndex(o => o.text == "Wolf");
+			Run("tap 4 6", "call EditorHUD.Undo", "call EditorHUD.Undo");
+			Assert.Equal(original, editor.GetMapString());
+			Run("call EditorHUD.Redo", "call EditorHUD.Redo");
+			Assert.Equal(painted, editor.GetMapString());
+			for (int mode = 2; mode <= 5; mode++) {
+				editor.ModeSelect.value = mode;
+				Run("tap 4 " + mode);
+			}
+			Dialog("OnSaveMapButton", "edited");
+			Dialog("OnSaveMissionButton", "Edited");
+			var json = Path.Combine(Application.streamingAssetsPath, "JSON");
+			Assert.Equal(painted, (string)JObject.Parse(File.ReadAllText(Path.Combine(json, "maps.json")))["Maps"]["edited"]);
+			var mission = JObject.Parse(File.ReadAllText(Path.Combine(json, "missions.json")))["Missions"]["Edited"];
+			Assert.Equal("edited", (string)mission["map"]);
+			Assert.Contains(mission["units"], u => (string)u["id"] == "Wolf" && (int)u["x"] == 4 && (int)u["y"] == 6);
+			Assert.Equal("0402", (string)mission["playerSpawn"]);
+			Assert.Contains("0403", mission["unitSpawn"].Values<string>());
+			Assert.Contains("0404", mission["startSpawn"].Values<string>());
+			Assert.Equal(new[] { "0405" }, mission["aiSpawn"].Values<string>());
+
+			Run("key P", "wait 40");
+			Assert.IsType<HUDScreen>(Top);
+			Assert.Equal(2, PlayerAt(4, 6));
+			Assert.Equal(1, PlayerAt(4, 2));
+			Run("call HUDScreen.OnButtonPauseMenu", "call HUDScreen.OnButtonQuitMission", "wait 5");
+			Assert.IsType<EditorHUD>(Top);
+			Assert.Equal(painted, editor.GetMapString());
+
+			Engine.Reset();
+			Program.Start(true);
+			editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
+			Dialog("OnLoadMapButton", "edited");
+			Assert.Equal(painted, editor.GetMapString());
+		}
+		finally {
+			Application.streamingAssetsPath = assets;
+		}
+	}
+
+	[Fact]
+	public void ErrorLogShowsTheCrashScreenWhoseButtonsShareAndClose()
+	{
+		Boot();
+		Debug.LogError("boom at home");
+		Assert.Contains("boom at home", Program.Find("BSOD(Clone)/Text").GetComponent<TextMeshProUGUI>().text);
+		Program.Press("BSOD(Clone)/ShareButton");
+		Assert.Equal(new[] { TeamPath }, NativeShare.Shared.Last().Files);
+		Program.Press("BSOD(Clone)/Button");
+		Frames(1);
+		Assert.Throws<ArgumentException>(() => Program.Find("BSOD(Clone)"));
+
+		// In a mission the replay is shared too.
+		StartFirstDebugMission();
+		Debug.LogError("boom in a mission");
+		Program.Press("BSOD(Clone)/ShareButton");
+		Assert.Equal(new[] { Path.Combine(DataPath, "sky", "replay.json"), TeamPath }, NativeShare.Shared.Last().Files);
+		Assert.Contains("boom in a mission", NativeShare.Shared.Last().Text);
+	}
+}

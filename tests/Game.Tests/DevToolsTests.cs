@@ -34,7 +34,7 @@ public class DevToolsTests : GameTest
 	[Fact]
 	public void DebugMenuOpensByKeyOrFourTouchesAndItsButtonsWriteTheTeam()
 	{
-		Boot();
+		BootAtHome();
 		var menu = Program.Find("DebugMenu");
 		Run("key F1", "wait 1");
 		Assert.True(menu.activeSelf);
@@ -93,7 +93,9 @@ public class DevToolsTests : GameTest
 		Press("Debug Names");
 		Assert.True(ScreenManager.Instance.CampaignScreen.IsDebugNames());
 
+		// The new save resumes the FTUE's first mission.
 		Press("Reset TeamDoc");
+		Assert.IsType<HUDScreen>(Top);
 		Assert.Empty((JObject)Team["units"]);
 		Assert.Empty((JObject)Team["tutorial"]["completed"]);
 	}
@@ -101,7 +103,7 @@ public class DevToolsTests : GameTest
 	[Fact]
 	public void DebugMissionListStartsMissionsWithoutCostOrRewardAndInMissionCheatsWork()
 	{
-		Boot();
+		BootAtHome();
 		StartFirstDebugMission();
 		var nodes = Program.Find("DebugMissionScreen/MissionList/Viewport/Content").transform;
 		Assert.Equal(((JObject)BoardLogic.MissionsTuning["Missions"]).Properties().Select(p => p.Name),
@@ -133,7 +135,7 @@ public class DevToolsTests : GameTest
 	[Fact]
 	public void ReplayPlaysThePlayedMissionBackAndIsLeftThroughThePauseMenu()
 	{
-		Boot();
+		BootAtHome();
 		StartFirstDebugMission();
 		Run("tap 2 0", "wait 2", "tap 2 1", "wait 60", "call HUDScreen.OnEndTurnButton", "wait 150",
 			"tap 2 1", "wait 2", "tap 2 2", "wait 60", "call HUDScreen.OnButtonPauseMenu", "call HUDScreen.OnButtonQuitMission", "wait 5");
@@ -223,7 +225,7 @@ public class DevToolsTests : GameTest
 	[Fact]
 	public void ErrorLogShowsTheCrashScreenWhoseButtonsShareAndClose()
 	{
-		Boot();
+		BootAtHome();
 		Debug.LogError("boom at home");
 		Assert.Contains("boom at home", Program.Find("BSOD(Clone)/Text").GetComponent<TextMeshProUGUI>().text);
 		Program.Press("BSOD(Clone)/ShareButton");

@@ -42,6 +42,17 @@ public abstract class GameTest : IDisposable
 		if (consent && !File.Exists(TeamPath)) Run("call GDPR.OnButtonSoundsGood", "wait 5");
 	}
 
+	/// <summary>Starts a saved player who has no tutorial in progress: on Home.</summary>
+	protected void BootAtHome()
+	{
+		var team = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "JSON", "defaultteamdoc.json")));
+		team["tutorial"]["active"] = null;
+		Directory.CreateDirectory(Path.GetDirectoryName(TeamPath));
+		File.WriteAllText(TeamPath, team.ToString());
+		Boot();
+		Frames(3);
+	}
+
 	/// <summary>Runs host commands (a frame after each); returns what they printed, log lines included.</summary>
 	protected string Run(params string[] commands)
 	{

@@ -15,7 +15,7 @@ public class MetaTests : GameTest
 	/// <summary>Starts a player with every tutorial done and the normal campaign complete, on Home.</summary>
 	void StartPastFtue(params string[] more)
 	{
-		Boot();
+		BootAtHome();
 		Run(new[] { "call DebugMenu.SkipAllTutorial", "call DebugMenu.CompleteNormalCampaign" }.Concat(more).Concat(new[] { "call HomeScreen.OnRefresh", "wait 20" }).ToArray());
 		Assert.Same(SM.HomeScreen, SM.GetTopScreen());
 	}

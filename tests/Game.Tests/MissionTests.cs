@@ -24,7 +24,7 @@ public class MissionTests : GameTest
 	/// <summary>A player past every tutorial with <paramref name="next"/> missions won (the save edited by <paramref name="prep"/>), on the map.</summary>
 	void OnMap(int next = 0, Action<JObject> prep = null)
 	{
-		Boot();
+		BootAtHome();
 		Run("call DebugMenu.SkipAllTutorial");
 		BoardLogic.TeamDoc["campaign"]["normal"]["next"] = next;
 		prep?.Invoke(BoardLogic.TeamDoc);

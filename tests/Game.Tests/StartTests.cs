@@ -15,11 +15,12 @@ public class StartTests : GameTest
 		Assert.False(File.Exists(TeamPath));
 
 		Run("call GDPR.OnButtonSoundsGood", "wait 5");
-		Assert.Equal("Frontend", SceneManager.GetActiveScene().name);
 		Assert.Equal(7, (int)Team["version"]);
-		Assert.NotNull(ScreenManager.Instance.GetTopScreen());
+		// The new player's save resumes the FTUE on its first mission.
+		Assert.True(SceneManager.GetSceneByName("Frontend").isLoaded);
+		Assert.IsType<HUDScreen>(ScreenManager.Instance.GetTopScreen());
 
-		// A second start finds team.json, skips the consent panel and resumes the FTUE on its first mission.
+		// A second start finds team.json and skips the consent panel.
 		Engine.Reset();
 		Boot(consent: false);
 		Frames(3);

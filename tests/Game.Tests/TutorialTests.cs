@@ -73,10 +73,9 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void FtueIsPlayedFromAFirstLaunchToItsEndAndResumesAfterARestart()
 	{
+		// A new player's save resumes the intro stage: Home, the map, then FTUE01 on the board.
 		Boot(consent: false);
-		Step("FTUE_Intro", "call GDPR.OnButtonSoundsGood", "wait 5");
-		Assert.Contains("Welcome Back", Run("show"));
-		Step("FTUE_Tap_Player1", "call HomeScreen.OnButtonCampaign", Node + "15", Play);
+		Step("FTUE_Tap_Player1", "call GDPR.OnButtonSoundsGood", "wait 5");
 		Assert.Contains("Tap on the Adventurer", Run("wait 2", "show"));
 		Assert.True(Program.Find("TutorialOverlays/TutorialArrowPrefab(Clone)").activeInHierarchy);
 		// Only the avatar's tile is unlocked: a tap elsewhere selects nothing.

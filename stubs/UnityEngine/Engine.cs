@@ -450,24 +450,19 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress => isDone ? 1 : 0;
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public static class Time
 	{
 		public static float timeScale = 1;
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup => unscaledTime;
-		public static float fixedDeltaTime = 0.02f;
 		public static int frameCount => Engine.FrameCount;
-		internal static void Reset() { timeScale = 1; time = unscaledTime = 0; deltaTime = unscaledDeltaTime = Engine.FrameStep; }
+		internal static void Reset() { timeScale = 1; time = unscaledTime = 0; deltaTime = Engine.FrameStep; }
 		internal static void Advance(float step)
 		{
-			unscaledDeltaTime = step;
 			deltaTime = step * timeScale;
 			time += deltaTime;
 			unscaledTime += step;

@@ -83,8 +83,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static int targetFrameRate = -1;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-		public static string version => "0.1.0";
 		public static readonly List<string> OpenedURLs = new List<string>();
 		public static readonly Dictionary<LogType, StackTraceLogType> StackTraceTypes = new Dictionary<LogType, StackTraceLogType>();
 
@@ -96,7 +94,6 @@ namespace UnityEngine
 		public static void SetStackTraceLogType(LogType type, StackTraceLogType st) => StackTraceTypes[type] = st;
 		/// <summary>No advertising service here: not supported, and the callback is never called.</summary>
 		public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback callback) => false;
-		public static void Quit() => Debug.Log("Application.Quit");
 	}
 
 	public static class Screen
@@ -118,8 +115,6 @@ namespace UnityEngine
 	{
 		public static string deviceUniqueIdentifier { get; } = new Guid(System.Security.Cryptography.MD5.HashData(
 			System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + Environment.UserName))).ToString("N");
-		public static string deviceModel => "headless stand-in";
-		public static string operatingSystem => Environment.OSVersion.ToString();
 		public static string graphicsDeviceName => "Headless stand-in";
 		public static string graphicsDeviceVendor => "none";
 		public static string graphicsDeviceVersion => "none";
@@ -129,8 +124,6 @@ namespace UnityEngine
 		public static bool graphicsMultiThreaded => false;
 		public static int graphicsShaderLevel => 0;
 		public static int graphicsMemorySize => 0;
-		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20);
-		public static int processorCount => Environment.ProcessorCount;
 		/// <summary>Nothing is rendered here, so every format is accepted.</summary>
 		public static bool SupportsRenderTextureFormat(RenderTextureFormat format) => true;
 	}
@@ -153,32 +146,24 @@ namespace UnityEngine
 	/// <summary>Keys, touches and the mouse are what the host set for the current frame.</summary>
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>(), _held = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> _nextUp = new HashSet<KeyCode>();
 		static Touch[] _touches = new Touch[0];
-		public static Vector3 mousePosition;
 
 		/// <summary>Host: a key pressed and released in the next frame.</summary>
 		public static void PressKey(KeyCode k) => _nextUp.Add(k);
 		/// <summary>Host: the touches on screen from now on.</summary>
 		public static void SetTouches(params Touch[] touches) => _touches = touches;
-		internal static void Reset() { _down.Clear(); _up.Clear(); _held.Clear(); _nextUp.Clear(); _touches = new Touch[0]; }
+		internal static void Reset() { _up.Clear(); _nextUp.Clear(); _touches = new Touch[0]; }
 		internal static void BeginFrame()
 		{
-			foreach (var k in _nextUp) { _down.Add(k); _up.Add(k); }
+			_up.UnionWith(_nextUp);
 			_nextUp.Clear();
 		}
-		internal static void EndFrame() { _down.Clear(); _up.Clear(); }
+		internal static void EndFrame() => _up.Clear();
 
 		public static bool GetKeyUp(KeyCode k) => _up.Contains(k);
-		public static bool GetKeyDown(KeyCode k) => _down.Contains(k);
-		public static bool GetKey(KeyCode k) => _held.Contains(k) || _down.Contains(k);
 		public static Touch[] touches => _touches.ToArray();
-		public static int touchCount => _touches.Length;
-		public static Touch GetTouch(int i) => _touches[i];
-		public static bool GetMouseButtonDown(int b) => false;
-		public static bool GetMouseButtonUp(int b) => false;
-		public static bool GetMouseButton(int b) => false;
 	}
 
 	/// <summary>Reads file:// URLs; there is no network, so any other URL fails.</summary>
@@ -212,17 +197,12 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class ColorUsageAttribute : Attribute { public ColorUsageAttribute(bool showAlpha, bool hdr) { } public ColorUsageAttribute(bool showAlpha) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ImageEffectAllowedInSceneView : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute
 	{

@@ -64,7 +64,6 @@ namespace UnityEngine
 		}
 
 		public static T FindObjectOfType<T>() where T : Object => Engine.FindObjectsOfType(typeof(T), false).FirstOrDefault() as T;
-		public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjectsOfType(typeof(T), false).Cast<T>().ToArray();
 	}
 
 	public class ScriptableObject : Object
@@ -114,7 +113,6 @@ namespace UnityEngine
 		public bool activeSelf => _activeSelf;
 		public bool activeInHierarchy => _activeSelf && (_transform._parent == null || _transform._parent.gameObject.activeInHierarchy);
 		public Scene scene => new Scene(_scene);
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -153,16 +151,7 @@ namespace UnityEngine
 			=> Engine.Subtree(this).Where(go => includeInactive || go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).ToArray();
 		public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public T GetComponentInParent<T>()
-		{
-			for (var t = _transform; t != null; t = t._parent) {
-				var c = t.gameObject.FindComponent(typeof(T));
-				if (c != null) return (T)(object)c;
-			}
-			return default;
-		}
 
-		public void SendMessage(string method, object value = null) => Engine.SendMessage(this, method, value == null ? new object[0] : new[] { value });
 	}
 
 	public class Component : Object
@@ -172,7 +161,6 @@ namespace UnityEngine
 		public Transform transform => _gameObject?._transform;
 		public override string name { get => _gameObject?.name; set { if (_gameObject != null) _gameObject.name = value; } }
 		public string tag { get => _gameObject.tag; set => _gameObject.tag = value; }
-		public bool CompareTag(string t) => _gameObject.tag == t;
 		public T GetComponent<T>() => _gameObject.GetComponent<T>();
 		public Component GetComponent(Type t) => _gameObject.GetComponent(t);
 		public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
@@ -182,8 +170,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 		public void GetComponentsInChildren<T>(List<T> results) => _gameObject.GetComponentsInChildren(results);
-		public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-		public void SendMessage(string method, object value = null) => _gameObject.SendMessage(method, value);
 
 		internal bool _awoken, _enabledState, _started;
 		/// <summary>Engine-side behaviour of built-in components (Animator, ParticleSystem, Camera...).</summary>
@@ -259,11 +245,6 @@ namespace UnityEngine
 			var q = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(s.x == 0 ? 0 : q.x / s.x, s.y == 0 ? 0 : q.y / s.y, s.z == 0 ? 0 : q.z / s.z);
 		}
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public void LookAt(Vector3 target) { var d = target - position; if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d); }
-		public void LookAt(Transform target) => LookAt(target.position);
-		public void Rotate(float x, float y, float z) => localRotation = localRotation * Quaternion.Euler(x, y, z);
-		public void Translate(Vector3 d) => position += d;
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays) => Engine.SetParent(this, p, worldPositionStays);
@@ -289,8 +270,7 @@ namespace UnityEngine
 			if (index >= _children.Count) throw new UnityException("Transform child out of bounds");
 			return _children[index];
 		}
-		public int GetSiblingIndex() => _parent == null ? gameObject._scene?.roots.IndexOf(gameObject) ?? 0 : _parent._children.IndexOf(this);
-		public void SetSiblingIndex(int i)
+		void SetSiblingIndex(int i)
 		{
 			var list = _parent?._children;
 			if (list == null) return;
@@ -299,8 +279,6 @@ namespace UnityEngine
 		}
 		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (var c in _children.ToArray()) c.SetParent(null); }
 		public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 	}
 
@@ -314,8 +292,6 @@ namespace UnityEngine
 			get => new Vector2(localPosition.x, localPosition.y);
 			set => localPosition = new Vector3(value.x, value.y, localPosition.z);
 		}
-		public Vector2 offsetMin { get => anchoredPosition - Vector2.Scale(sizeDelta, pivot); set { } }
-		public Vector2 offsetMax { get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); set { } }
 		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 		public void GetLocalCorners(Vector3[] corners)
 		{
@@ -330,11 +306,6 @@ namespace UnityEngine
 			GetLocalCorners(corners);
 			for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
 		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y); else sizeDelta = new Vector2(sizeDelta.x, size);
-		}
-		public enum Axis { Horizontal, Vertical }
 	}
 
 	public class UnityException : Exception

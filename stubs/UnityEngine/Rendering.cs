@@ -23,8 +23,7 @@ namespace UnityEngine
 	{
 		public Texture2D() { }
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public int ReadCount { get; private set; }
-		public void ReadPixels(Rect source, int destX, int destY) => ReadCount++;
+		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
 	}
 
@@ -56,7 +55,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
 		public static readonly HashSet<string> GlobalKeywords = new HashSet<string>();
 		public static readonly Dictionary<string, object> GlobalValues = new Dictionary<string, object>();
-		public bool isSupported => true;
 		/// <summary>Shaders are art: a blank one per name.</summary>
 		public static Shader Find(string name)
 		{
@@ -67,8 +65,6 @@ namespace UnityEngine
 		public static void DisableKeyword(string k) => GlobalKeywords.Remove(k);
 		public static void SetGlobalFloat(string n, float v) => GlobalValues[n] = v;
 		public static void SetGlobalVector(string n, Vector4 v) => GlobalValues[n] = v;
-		public static void SetGlobalColor(string n, Color v) => GlobalValues[n] = v;
-		public static int PropertyToID(string n) => Animator.StringToHash(n);
 	}
 
 	public class Material : Object
@@ -85,14 +81,11 @@ namespace UnityEngine
 			Keywords.UnionWith(source.Keywords);
 		}
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 		/// <summary>A property exists once it has been set (blank materials have none).</summary>
 		public bool HasProperty(string n) => _values.ContainsKey(n);
 		public void SetColor(string n, Color c) => _values[n] = c;
 		public Color GetColor(string n) => _values.TryGetValue(n, out var v) && v is Color c ? c : Color.white;
 		public void SetFloat(string n, float f) => _values[n] = f;
-		public float GetFloat(string n) => _values.TryGetValue(n, out var v) && v is float f ? f : 0;
-		public void SetInt(string n, int i) => _values[n] = (float)i;
 		public void SetVector(string n, Vector4 v) => _values[n] = v;
 		public void SetTexture(string n, Texture t) => _values[n] = t;
 		public Texture GetTexture(string n) => _values.TryGetValue(n, out var v) ? v as Texture : null;
@@ -119,7 +112,6 @@ namespace UnityEngine
 			get { if (_material == null) _material = sharedMaterial != null ? new Material(sharedMaterial) : new Material { name = "Default-Material" }; return _material; }
 			set => _material = value;
 		}
-		public Material[] materials { get => new[] { material }; set => material = value.FirstOrDefault(); }
 		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 
@@ -128,19 +120,13 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Transform[] bones = new Transform[0];
-		public Mesh sharedMesh;
-		public Transform rootBone;
 	}
 
 	public class LineRenderer : Renderer
 	{
 		Vector3[] _positions = new Vector3[0];
-		public Color startColor = Color.white, endColor = Color.white;
-		public float startWidth = 1, endWidth = 1;
-		public bool useWorldSpace = true;
 		public int positionCount { get => _positions.Length; set => Array.Resize(ref _positions, value); }
 		public void SetPosition(int i, Vector3 p) => _positions[i] = p;
-		public Vector3 GetPosition(int i) => _positions[i];
 		public void SetPositions(Vector3[] p) { positionCount = p.Length; Array.Copy(p, _positions, p.Length); }
 	}
 
@@ -213,17 +199,12 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = Color.black;
 		public RenderTexture targetTexture;
 		public bool orthographic = true;
 		public float orthographicSize = 5;
-		public float fieldOfView = 60;
-		public float depth;
-		public int cullingMask = -1;
-		public int RenderCount { get; private set; }
 
 		public static Camera current { get; private set; }
-		public static Camera main => Engine.FindObjectsOfType(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+		public static Camera main => Engine.FindObjectsOfType(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
 
 		public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
 		public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
@@ -241,17 +222,11 @@ namespace UnityEngine
 			var d = w - t.position;
 			return new Vector3(Vector3.Dot(d, t.right) * PixelsPerUnit + pixelWidth / 2f, Vector3.Dot(d, t.up) * PixelsPerUnit + pixelHeight / 2f, Vector3.Dot(d, t.forward));
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 p)
-		{
-			var r = ScreenPointToRay(p);
-			return r.origin + r.direction * p.z;
-		}
 
 		/// <summary>Nothing is drawn; OnPreRender and OnRenderImage reach the camera's scripts.</summary>
 		public void Render()
 		{
 			current = this;
-			RenderCount++;
 			foreach (var c in gameObject._components.ToList())
 				if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Engine.Send(mb, "OnPreRender");
 			var src = RenderTexture.GetTemporary(pixelWidth, pixelHeight, 24);
@@ -322,12 +297,8 @@ namespace UnityEngine
 				for (int i = 0; i < evs.Length; i++) _events.Enqueue((Time.unscaledTime + EventInterval * (i + 1), evs[i]));
 		}
 		public void SetTrigger(string n) => Triggers.Add(n);
-		public void ResetTrigger(string n) => Triggers.Remove(n);
 		public void SetBool(string n, bool v) => _values[n] = v;
 		public void SetFloat(string n, float v) => _values[n] = v;
-		public void SetInteger(string n, int v) => _values[n] = v;
-		public bool GetBool(string n) => _values.TryGetValue(n, out var v) && v is bool b && b;
-		public float GetFloat(string n) => _values.TryGetValue(n, out var v) && v is float f ? f : 0;
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
 			=> new AnimatorStateInfo { shortNameHash = _state == null ? 0 : StringToHash(_state), normalizedTime = Time.unscaledTime - _stateStart };
 
@@ -351,7 +322,6 @@ namespace UnityEngine
 			readonly ParticleSystem _ps;
 			internal MainModule(ParticleSystem ps) { _ps = ps; }
 			public bool loop { get => _ps._loop; set => _ps._loop = value; }
-			public float duration { get => _ps._duration; set => _ps._duration = value; }
 			public ParticleSystemStopAction stopAction { get => _ps._stopAction; set => _ps._stopAction = value; }
 		}
 		public MainModule main => new MainModule(this);

@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
 		public string name;
 		public readonly List<GameObject> roots = new List<GameObject>();
 		public bool isLoaded;
-		public int buildIndex = -1;
 	}
 
 	public struct Scene
@@ -21,8 +20,6 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData d) { data = d; }
 		public string name => data?.name;
 		public bool isLoaded => data != null && data.isLoaded;
-		public int buildIndex => data?.buildIndex ?? -1;
-		public int rootCount => data?.roots.Count ?? 0;
 		public bool IsValid() => data != null;
 		public GameObject[] GetRootGameObjects() => data == null ? new GameObject[0] : data.roots.Where(g => !g._destroyed).ToArray();
 		public static bool operator ==(Scene a, Scene b) => a.data == b.data;
@@ -32,13 +29,10 @@ namespace UnityEngine.SceneManagement
 	}
 
 	public enum LoadSceneMode { Single, Additive }
-	public enum LocalPhysicsMode { None }
 
 	public struct LoadSceneParameters
 	{
 		public LoadSceneMode loadSceneMode;
-		public LocalPhysicsMode localPhysicsMode;
-		public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; localPhysicsMode = LocalPhysicsMode.None; }
 	}
 
 	public static class SceneManager
@@ -47,19 +41,14 @@ namespace UnityEngine.SceneManagement
 		static SceneData _dontDestroy;
 		static SceneData _active;
 		static readonly Dictionary<string, Action> _builders = new Dictionary<string, Action>();
-		static readonly List<string> _buildOrder = new List<string>();
 		static readonly List<(string name, bool additive, AsyncOperation op)> _pending = new List<(string, bool, AsyncOperation)>();
 
 		/// <summary>The scene whose content the host is building right now.</summary>
 		internal static SceneData Building { get; private set; }
 		internal static SceneData ActiveData => _active;
 
-		/// <summary>Host: what the editor-made scene of this name holds. Its build index is the registration order.</summary>
-		public static void RegisterScene(string name, Action build)
-		{
-			if (!_buildOrder.Contains(name)) _buildOrder.Add(name);
-			_builders[name] = build;
-		}
+		/// <summary>Host: what the editor-made scene of this name holds.</summary>
+		public static void RegisterScene(string name, Action build) => _builders[name] = build;
 
 		internal static IEnumerable<SceneData> AllData()
 		{
@@ -93,8 +82,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static void LoadScene(string name) => _pending.Add((name, false, null));
-		public static void LoadScene(int buildIndex) => LoadScene(_buildOrder[buildIndex]);
-		public static void LoadScene(string name, LoadSceneMode mode) => _pending.Add((name, mode == LoadSceneMode.Additive, null));
 		public static AsyncOperation LoadSceneAsync(string name, LoadSceneParameters p) => LoadSceneAsync(name, p.loadSceneMode);
 		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single)
 		{
@@ -103,7 +90,6 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 
-		[Obsolete("Use SceneManager.UnloadSceneAsync.")]
 		public static bool UnloadScene(Scene scene)
 		{
 			if (scene.data == null || !_loaded.Contains(scene.data)) return false;
@@ -111,13 +97,6 @@ namespace UnityEngine.SceneManagement
 			_loaded.Remove(scene.data);
 			if (_active == scene.data) _active = _loaded.FirstOrDefault();
 			return true;
-		}
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
-#pragma warning disable CS0618
-			UnloadScene(scene);
-#pragma warning restore CS0618
-			return new AsyncOperation { isDone = true };
 		}
 
 		/// <summary>Loads now (the host's first scene, and the loads requested during a frame, at its end).</summary>
@@ -127,7 +106,7 @@ namespace UnityEngine.SceneManagement
 				foreach (var s in _loaded.ToList()) Engine.UnloadNow(s);
 				_loaded.Clear();
 			}
-			var data = new SceneData { name = name, buildIndex = _buildOrder.IndexOf(name) };
+			var data = new SceneData { name = name };
 			_loaded.Add(data);
 			if (!additive || _active == null) _active = data;
 			Building = data;

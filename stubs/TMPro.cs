@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-	public abstract class TMP_Text : MaskableGraphic
+	public abstract class TMP_Text : Graphic
 	{
 		protected string m_text = "";
 		public virtual string text { get => m_text; set => m_text = value; }

@@ -59,10 +59,7 @@ namespace UnityEngine.EventSystems
 
 		public Vector2 position { get; set; }
 		public Vector2 pressPosition { get; set; }
-		public Vector2 delta { get; set; }
 		public InputButton button { get; set; }
-		public int pointerId { get; set; } = -1;
-		public int clickCount { get; set; }
 	}
 
 	public interface IEventSystemHandler { }

@@ -12,7 +12,6 @@ namespace UnityEngine.UI
 		public static Material defaultGraphicMaterial => s_DefaultGraphicMaterial ??= new Material((Shader)null) { name = "Default UI Material" };
 
 		public virtual Color color { get; set; } = Color.white;
-		public bool raycastTarget { get; set; } = true;
 
 		// Like Unity: with no material set, the shared default UI material.
 		protected Material m_Material;
@@ -23,24 +22,20 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public abstract class MaskableGraphic : Graphic { }
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
 
 		public Sprite sprite { get; set; }
 		public Type type { get; set; } = Type.Simple;
-		float m_FillAmount = 1f;
-		public float fillAmount { get => m_FillAmount; set => m_FillAmount = System.Math.Clamp(value, 0f, 1f); }
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
 		public Texture texture { get; set; }
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		string m_Text = "";
 		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
@@ -50,21 +45,11 @@ namespace UnityEngine.UI
 	{
 		public Color normalColor { get; set; }
 		public Color highlightedColor { get; set; }
-		public Color pressedColor { get; set; }
-		public Color selectedColor { get; set; }
-		public Color disabledColor { get; set; }
-		public float colorMultiplier { get; set; }
-		public float fadeDuration { get; set; }
 
 		public static ColorBlock defaultColorBlock => new ColorBlock
 		{
 			normalColor = new Color32(255, 255, 255, 255),
 			highlightedColor = new Color32(245, 245, 245, 255),
-			pressedColor = new Color32(200, 200, 200, 255),
-			selectedColor = new Color32(245, 245, 245, 255),
-			disabledColor = new Color32(200, 200, 200, 128),
-			colorMultiplier = 1f,
-			fadeDuration = 0.1f,
 		};
 	}
 
@@ -97,34 +82,14 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		public class ButtonClickedEvent : UnityEvent { }
 
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-		// As Unity's: a left click on an active, interactable button invokes onClick.
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left) return;
-			if (!IsActive() || !IsInteractable()) return;
-			onClick.Invoke();
-		}
 	}
 
-	public class Toggle : Selectable
-	{
-		public class ToggleEvent : UnityEvent<bool> { }
-
-		public ToggleEvent onValueChanged = new ToggleEvent();
-
-		bool m_IsOn;
-		public bool isOn
-		{
-			get => m_IsOn;
-			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
-		}
-	}
+	public class Toggle : Selectable { }
 
 	public class InputField : Selectable
 	{

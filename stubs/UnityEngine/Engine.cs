@@ -65,7 +65,7 @@ namespace UnityEngine
 			RunCoroutines();
 			foreach (var c in live)
 				if (c is MonoBehaviour mb && mb._started && IsLive(mb) && mb.isActiveAndEnabled) Send(mb, "LateUpdate");
-			Camera.RenderAll();
+			Camera.RenderAll(live);
 			EndOfFrame();
 			Input.EndFrame();
 			FrameCount++;

@@ -126,12 +126,7 @@ namespace UnityEngine
 		public Component AddComponent(Type t) => Engine.AddComponent(this, t, false);
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(Type t)
-		{
-			foreach (var c in _components)
-				if (!c._destroyed && t.IsInstanceOfType(c)) return c;
-			return IsPlaceholder ? Engine.AddBlank(this, t) : null;
-		}
+		public Component GetComponent(Type t) => FindComponent(t) ?? (IsPlaceholder ? Engine.AddBlank(this, t) : null);
 		internal Component FindComponent(Type t) => _components.FirstOrDefault(c => !c._destroyed && t.IsInstanceOfType(c));
 		public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }

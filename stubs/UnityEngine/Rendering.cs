@@ -236,10 +236,11 @@ namespace UnityEngine
 			current = null;
 		}
 
-		internal static void RenderAll()
+		/// <summary>Renders the enabled, active cameras among this frame's live components.</summary>
+		internal static void RenderAll(IEnumerable<Component> live)
 		{
-			foreach (var c in Engine.FindObjectsOfType(typeof(Camera), false).Cast<Camera>().ToList())
-				if (c.enabled && c.targetTexture == null) c.Render();
+			foreach (var c in live)
+				if (c is Camera cam && Engine.IsLive(cam) && cam.isActiveAndEnabled && cam.targetTexture == null) cam.Render();
 		}
 	}
 

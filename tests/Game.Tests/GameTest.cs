@@ -42,14 +42,20 @@ public abstract class GameTest : IDisposable
 		if (consent && !File.Exists(TeamPath)) Run("call GDPR.OnButtonSoundsGood", "wait 5");
 	}
 
-	/// <summary>Starts a saved player who has no tutorial in progress: on Home.</summary>
-	protected void BootAtHome()
+	/// <summary>Starts a saved player: the default save, edited.</summary>
+	protected void BootWith(Action<JObject> edit)
 	{
 		var team = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "JSON", "defaultteamdoc.json")));
-		team["tutorial"]["active"] = null;
+		edit(team);
 		Directory.CreateDirectory(Path.GetDirectoryName(TeamPath));
 		File.WriteAllText(TeamPath, team.ToString());
 		Boot();
+	}
+
+	/// <summary>Starts a saved player who has no tutorial in progress: on Home.</summary>
+	protected void BootAtHome()
+	{
+		BootWith(team => team["tutorial"]["active"] = null);
 		Frames(3);
 	}
 

@@ -58,15 +58,13 @@ public class TutorialTests : GameTest
 	/// <summary>Starts on a saved team: the FTUE and the given tutorials done, the normal campaign at next.</summary>
 	void StartWith(int next, string[] done, Action<JObject> edit = null)
 	{
-		var team = JObject.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "JSON", "defaultteamdoc.json")));
-		team["name"] = "Hero";
-		team["campaign"]["normal"]["next"] = next;
-		team["units"] = JObject.Parse("{Fairy: {level: 1, xp: 0}, Wolf: {level: 1, xp: 0}}");
-		foreach (var t in done.Append("FTUE")) team["tutorial"]["completed"][t] = true;
-		edit?.Invoke(team);
-		Directory.CreateDirectory(Path.GetDirectoryName(TeamPath));
-		File.WriteAllText(TeamPath, team.ToString());
-		Boot();
+		BootWith(team => {
+			team["name"] = "Hero";
+			team["campaign"]["normal"]["next"] = next;
+			team["units"] = JObject.Parse("{Fairy: {level: 1, xp: 0}, Wolf: {level: 1, xp: 0}}");
+			foreach (var t in done.Append("FTUE")) team["tutorial"]["completed"][t] = true;
+			edit?.Invoke(team);
+		});
 		Run("wait 5", "call HomeScreen.OnButtonCampaign");
 	}
 

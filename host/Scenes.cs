@@ -54,7 +54,16 @@ public static class Scenes
 		var loading = new GameObject("Loading", typeof(LoadingAnimation));
 		loading.transform.SetParent(gdpr.transform);
 		loading.GetComponent<LoadingAnimation>().enabled = false;
-		new GameObject("Panel").transform.SetParent(gdpr.transform);
+		// The consent panel: its button, with its label and OnButtonSoundsGood as its listener.
+		var panel = new GameObject("Panel");
+		panel.transform.SetParent(gdpr.transform);
+		gdpr.GetComponent<GDPR>().Panel = panel;
+		var button = new GameObject("Button", typeof(Button));
+		button.transform.SetParent(panel.transform);
+		button.GetComponent<Button>().onClick.AddListener(gdpr.GetComponent<GDPR>().OnButtonSoundsGood);
+		var label = new GameObject("Text", typeof(TextMeshProUGUI));
+		label.transform.SetParent(button.transform);
+		label.GetComponent<TextMeshProUGUI>().text = "Sounds good";
 		MainCamera();
 	}
 
@@ -127,10 +136,23 @@ public static class Scenes
 		Board();
 		Root("EventSystem", true, typeof(EventSystem));
 		Root("HUDScreen", false, typeof(HUDScreen), typeof(CanvasScaler));
-		Root("EditorHUD", true, typeof(EditorHUD), typeof(CanvasScaler));
+		var editor = Root("EditorHUD", true, typeof(EditorHUD), typeof(CanvasScaler)).GetComponent<EditorHUD>();
+		// The mode options in the order OnTerrainButtonClick switches on, which is their listener;
+		// the unit's player in the order OnClick maps to player ids.
+		editor.ModeSelect = Dropdown(editor, "ModeSelect", "Terrain", "Units", "Player spawn", "Unit spawns", "Start spawns", "AI spawns");
+		editor.ModeSelect.onValueChanged.AddListener(_ => editor.OnTerrainButtonClick());
+		editor.UnitPlayerSelect = Dropdown(editor, "UnitPlayerSelect", "AI", "Player", "Neutral");
 		Root("EditorHUDClick", true, typeof(EditorHUDClick));
 		Root("DebugMenu", false, typeof(DebugMenu));
 		MainCamera();
+	}
+
+	static TMP_Dropdown Dropdown(Component parent, string name, params string[] options)
+	{
+		var dropdown = new GameObject(name, typeof(TMP_Dropdown)).GetComponent<TMP_Dropdown>();
+		dropdown.transform.SetParent(parent.transform);
+		dropdown.AddOptions(options.ToList());
+		return dropdown;
 	}
 
 	/// <summary>The board: a box collider the size of the 5x7 grid, one unit a tile (x along +Z, y along -X).</summary>

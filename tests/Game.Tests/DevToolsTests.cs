@@ -14,9 +14,12 @@ public class DevToolsTests : GameTest
 {
 	// The tutorial state is static: each test starts from a fresh one.
 
-	/// <summary>Clicks the debug menu button that carries this label.</summary>
-	static void Press(string label) => Program.Find("DebugMenu").GetComponentsInChildren<TextMeshProUGUI>(true)
-		.First(t => t.text == label).transform.parent.GetComponent<Button>().onClick.Invoke();
+	/// <summary>Presses the debug menu button whose label `show` lists at "<path>/Text".</summary>
+	void Press(string label)
+	{
+		var line = Run("show").Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("DebugMenu/") && l.EndsWith("/Text: " + label));
+		Run("press " + line.Substring(0, line.Length - ("/Text: " + label).Length));
+	}
 
 	static UIScreen Top => ScreenManager.Instance.GetTopScreen();
 	int Inventory(string currency) => (int)Team["inventory"][currency];
@@ -40,10 +43,7 @@ public class DevToolsTests : GameTest
 		Assert.True(menu.activeSelf);
 		Run("key F1", "wait 1");
 		Assert.False(menu.activeSelf);
-		Input.SetTouches(new Touch[4]);
-		Frames(1);
-		Input.SetTouches();
-		Frames(1);
+		Run("touch 4", "touch 0");
 		Assert.True(menu.activeSelf);
 
 		Press("Skip All Tutorial");
@@ -87,7 +87,7 @@ public class DevToolsTests : GameTest
 		Press("Notifications");
 		Assert.NotEmpty(LocalNotification.Scheduled);
 		Press("Enter Name");
-		Run("call EnterName.OnNameUpdated Tester");
+		Run("type EnterName/InputField Tester", "call EnterName.OnOk");
 		Assert.Equal("Tester", (string)Team["name"]);
 		Run("call HomeScreen.OnButtonCampaign", "wait 2");
 		Press("Debug Names");
@@ -130,6 +130,9 @@ public class DevToolsTests : GameTest
 		Run("wait 30");
 		Assert.IsType<DebugMissionScreen>(Top);
 		Assert.Equal(before, File.ReadAllText(TeamPath));
+		Run("press DebugMissionScreen/MissionList/Viewport/Content/MissionSelectionNodePrefab(Clone)#2", "wait 30");
+		var second = BoardLogic.MissionsTuning["Missions"][nodes.GetChild(1).Find("Text").GetComponent<Text>().text];
+		Assert.Equal(second.ToString(), JObject.Parse(File.ReadAllText(Path.Combine(DataPath, "sky", "replay.json")))["mission"].ToString());
 	}
 
 	[Fact]
@@ -143,6 +146,7 @@ public class DevToolsTests : GameTest
 		var recorded = File.ReadAllText(replayPath);
 		Assert.Equal(5, ((JArray)JObject.Parse(recorded)["moves"]).Count);
 
+		Run("key F1");
 		Press("Play Replay");
 		Run("wait 300");
 		Assert.IsType<HUDScreen>(Top);
@@ -165,39 +169,29 @@ public class DevToolsTests : GameTest
 			File.Copy(Path.Combine(assets, "buildconfig.json"), Path.Combine(Application.streamingAssetsPath, "buildconfig.json"));
 			Program.Start(true);
 			var editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
-			void Dialog(string open, string text) {
-				Run("call EditorHUD." + open, "wait 1");
-				Program.Find("DialogPrefab(Clone)/InputField").GetComponent<InputField>().text = text;
-				Run("key Return", "wait 2");
-			}
-			// What the scene's dropdowns hold and the mode dropdown's listener.
-			editor.ModeSelect.AddOptions(new List<string> { "Terrain", "Units", "Player", "Unit spawns", "Start spawns", "AI spawns" });
-			editor.ModeSelect.onValueChanged.AddListener(_ => editor.OnTerrainButtonClick());
-			editor.UnitPlayerSelect.AddOptions(new List<string> { "AI", "Player", "Neutral" });
+			string[] Dialog(string open, string text) => new[] { "call EditorHUD." + open, "type DialogPrefab(Clone)/InputField " + text, "key Return", "wait 2" };
+			int Option(Dropdown dropdown, string text) => dropdown.options.FindIndex(o => o.text == text);
 
-			Dialog("OnLoadMissionButton", "Forest02");
+			Run(Dialog("OnLoadMissionButton", "Forest02"));
 			var original = editor.GetMapString();
-			editor.TerrainDropdown.value = 1;
-			Run("tap 0 0");
+			Run("select EditorHUD/TerrainDropdown " + Option(editor.TerrainDropdown, "Rock"), "tap 0 0");
 			var painted = editor.GetMapString();
 			Assert.Equal("01a" + original.Substring(3), painted);
-			editor.ModeSelect.value = 1;
-			editor.UnitDropdown.value = editor.UnitDropdown.options.FindIndex(o => o.text == "Wolf");
-			Run("tap 4 6", "call EditorHUD.Undo", "call EditorHUD.Undo");
+			Run("select EditorHUD/ModeSelect 1", "select EditorHUD/UnitDropdown " + Option(editor.UnitDropdown, "Wolf"), "select EditorHUD/AIRoleDropdown 1 2",
+				"tap 4 6", "call EditorHUD.Undo", "call EditorHUD.Undo");
 			Assert.Equal(original, editor.GetMapString());
 			Run("call EditorHUD.Redo", "call EditorHUD.Redo");
 			Assert.Equal(painted, editor.GetMapString());
-			for (int mode = 2; mode <= 5; mode++) {
-				editor.ModeSelect.value = mode;
-				Run("tap 4 " + mode);
-			}
-			Dialog("OnSaveMapButton", "edited");
-			Dialog("OnSaveMissionButton", "Edited");
+			for (int mode = 2; mode <= 5; mode++)
+				Run("select EditorHUD/ModeSelect " + mode, "tap 4 " + mode);
+			Run(Dialog("OnSaveMapButton", "edited"));
+			Run(Dialog("OnSaveMissionButton", "Edited"));
 			var json = Path.Combine(Application.streamingAssetsPath, "JSON");
 			Assert.Equal(painted, (string)JObject.Parse(File.ReadAllText(Path.Combine(json, "maps.json")))["Maps"]["edited"]);
 			var mission = JObject.Parse(File.ReadAllText(Path.Combine(json, "missions.json")))["Missions"]["Edited"];
 			Assert.Equal("edited", (string)mission["map"]);
-			Assert.Contains(mission["units"], u => (string)u["id"] == "Wolf" && (int)u["x"] == 4 && (int)u["y"] == 6);
+			Assert.Contains(mission["units"], u => (string)u["id"] == "Wolf" && (int)u["x"] == 4 && (int)u["y"] == 6
+				&& u["ai"].Values<string>().SequenceEqual(new[] { "hunter", "spawn_seeker" }));
 			Assert.Equal("0402", (string)mission["playerSpawn"]);
 			Assert.Contains("0403", mission["unitSpawn"].Values<string>());
 			Assert.Contains("0404", mission["startSpawn"].Values<string>());
@@ -214,7 +208,7 @@ public class DevToolsTests : GameTest
 			Engine.Reset();
 			Program.Start(true);
 			editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
-			Dialog("OnLoadMapButton", "edited");
+			Run(Dialog("OnLoadMapButton", "edited"));
 			Assert.Equal(painted, editor.GetMapString());
 		}
 		finally {
@@ -223,22 +217,29 @@ public class DevToolsTests : GameTest
 	}
 
 	[Fact]
-	public void ErrorLogShowsTheCrashScreenWhoseButtonsShareAndClose()
+	public void ACommandThatThrowsShowsTheCrashScreenWhoseButtonsShareAndClose()
 	{
+		const string Toggle = "call DebugMenu/GraphicsSettings/GraphicsQualityDebugUIComponent.ToggleGameObjectActive ";
 		BootAtHome();
-		Debug.LogError("boom at home");
-		Assert.Contains("boom at home", Program.Find("BSOD(Clone)/Text").GetComponent<TextMeshProUGUI>().text);
-		Program.Press("BSOD(Clone)/ShareButton");
+		// A wrong path is refused and makes nothing; a hidden object's listener can't be called.
+		Assert.Contains("! nothing at HomeScreen/NoSuchButton", Run("press HomeScreen/NoSuchButton"));
+		Assert.Throws<ArgumentException>(() => Program.Find("HomeScreen/NoSuchButton"));
+		Assert.Contains("! hidden", Run(Toggle + "DebugMenu/Buttons2"));
+		Run("key F1", Toggle + "DebugMenu/Buttons2");
+		Assert.False(Program.Find("DebugMenu/Buttons2").activeSelf);
+
+		// A listener that throws is logged as the engine logs it: the crash screen shows it.
+		Run(Toggle + "null");
+		Assert.Contains("NullReferenceException", Program.Find("BSOD(Clone)/Text").GetComponent<TextMeshProUGUI>().text);
+		Run("press BSOD(Clone)/ShareButton");
 		Assert.Equal(new[] { TeamPath }, NativeShare.Shared.Last().Files);
-		Program.Press("BSOD(Clone)/Button");
-		Frames(1);
+		Run("press BSOD(Clone)/Button", "key F1");
 		Assert.Throws<ArgumentException>(() => Program.Find("BSOD(Clone)"));
 
 		// In a mission the replay is shared too.
 		StartFirstDebugMission();
-		Debug.LogError("boom in a mission");
-		Program.Press("BSOD(Clone)/ShareButton");
+		Run("key F1", Toggle + "null", "press BSOD(Clone)/ShareButton");
 		Assert.Equal(new[] { Path.Combine(DataPath, "sky", "replay.json"), TeamPath }, NativeShare.Shared.Last().Files);
-		Assert.Contains("boom in a mission", NativeShare.Shared.Last().Text);
+		Assert.Contains("NullReferenceException", NativeShare.Shared.Last().Text);
 	}
 }

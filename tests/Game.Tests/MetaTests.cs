@@ -16,7 +16,7 @@ public class MetaTests : GameTest
 	void StartPastFtue(params string[] more)
 	{
 		BootAtHome();
-		Run(new[] { "call DebugMenu.SkipAllTutorial", "call DebugMenu.CompleteNormalCampaign" }.Concat(more).Concat(new[] { "call HomeScreen.OnRefresh", "wait 20" }).ToArray());
+		Run(new[] { "key F1", "call DebugMenu.SkipAllTutorial", "call DebugMenu.CompleteNormalCampaign", "key F1" }.Concat(more).Concat(new[] { "call HomeScreen.OnRefresh", "wait 20" }).ToArray());
 		Assert.Same(SM.HomeScreen, SM.GetTopScreen());
 	}
 
@@ -24,7 +24,7 @@ public class MetaTests : GameTest
 	public void HomeButtonsOpenTheirScreensLinksAndPips()
 	{
 		Application.OpenedURLs.Clear();
-		StartPastFtue("call DebugMenu.GetRegular", "call DebugMenu.MeetGolem");
+		StartPastFtue("key F1", "call DebugMenu.GetRegular", "call DebugMenu.MeetGolem", "key F1");
 		Assert.True(Active("HomeScreen/bg_pieces/passive_button") && Active("HomeScreen/bg_pieces/market_button"));
 		Assert.True(Active("HomeScreen/bg_pieces/market_button/pip") && Active("HomeScreen/bg_pieces/units_button/pip"));
 		Assert.False(Active("HomeScreen/bg_pieces/player_button/pip"));
@@ -46,7 +46,7 @@ public class MetaTests : GameTest
 	[Fact]
 	public void HeaderShowsCurrenciesAndItsPopupsTheLiveFoodCountdown()
 	{
-		StartPastFtue("call DebugMenu.GetRegular", "call DebugMenu.GetPlayerXP");
+		StartPastFtue("key F1", "call DebugMenu.GetRegular", "call DebugMenu.GetPlayerXP", "key F1");
 		Assert.Equal(("10,000", "30", "1", "2"), (Text("Header/Regular/Text"), Text("Header/Energy/Text"), Text("Header/UnitXP/Text"), Text("Header/PlayerLevel/Level")));
 		Run("call Header.OnButtonGold");
 		Assert.Equal("GOLD", Text("PopupScreen/Title"));
@@ -60,22 +60,22 @@ public class MetaTests : GameTest
 		Energy.Consume("campaign", 10, ServerTime.Get());
 		Run("call Header.OnButtonEnergy", "wait 1");
 		Assert.Matches(@"\+ 1 Food in (5:00|4:59)$", Text("PopupScreen/Description")); // the clock may tick meanwhile
-		Run("call DebugMenu.TimeTravel 60", "wait 1");
+		Run("key F1", "call DebugMenu.TimeTravel 60", "key F1", "wait 1");
 		Assert.Matches(@"\+ 1 Food in (4:00|3:59)$", Text("PopupScreen/Description"));
-		Run("call PopupScreen.OnCloseDialog", "call DebugMenu.TimeTravel 600", "pause", "resume");
+		Run("call PopupScreen.OnCloseDialog", "key F1", "call DebugMenu.TimeTravel 600", "key F1", "pause", "resume");
 		Assert.Equal("22", Text("Header/Energy/Text"));
 	}
 
 	[Fact]
 	public void GolemCountdownEndsInGolemReady()
 	{
-		StartPastFtue("call DebugMenu.MeetGolem");
+		StartPastFtue("key F1", "call DebugMenu.MeetGolem", "key F1");
 		Assert.Matches("^(24:00:00|23:59:59)$", Text("HomeScreen/golem/counter/text"));
 		Run("call GolemWidget.OnClicked", "wait 2");
 		Assert.Equal("GOLEM", Text("UnitScreen/Banner/title"));
 		Assert.Matches("^He'll be ready in (24:00:00|23:59:59)$", Text("UnitScreen/GolemCounter/text"));
 
-		Run("call UIScreen.PopToHome", "call DebugMenu.TimeTravel 86400", "wait 2");
+		Run("call UIScreen.PopToHome", "key F1", "call DebugMenu.TimeTravel 86400", "key F1", "wait 2");
 		Assert.False(Active("HomeScreen/golem"));
 		Assert.True((bool)Team["golem_ready"]);
 		Assert.True(SM.DialogueScreen.IsVisible());
@@ -87,7 +87,7 @@ public class MetaTests : GameTest
 	[Fact]
 	public void CreatureListUnitScreenLevelUpAndPaging()
 	{
-		StartPastFtue("call DebugMenu.MeetGolem", "call DebugMenu.GetPlayerXP");
+		StartPastFtue("key F1", "call DebugMenu.MeetGolem", "call DebugMenu.GetPlayerXP", "key F1");
 		Run("call HomeScreen.OnButtonUnits", "wait 2");
 		Assert.Equal(1, Program.Find("UnitListScreen/Scroll View/Viewport/Content/Owned").transform.childCount);
 		Assert.Equal(6, Program.Find("UnitListScreen/Scroll View/Viewport/Content/NotFound").transform.childCount);
@@ -102,7 +102,7 @@ public class MetaTests : GameTest
 		// No unit XP: refused with a message; with it, the level rises up to the player level only.
 		Run("call UnitScreen.OnButtonLevelUp");
 		Assert.Equal("Not enough unit xp", Text("PopupScreen/Title"));
-		Run("call PopupScreen.OnCloseDialog", "call DebugMenu.GetUnitXP", "call UnitScreen.OnButtonLevelUp", "call UnitScreen.OnButtonLevelUp");
+		Run("call PopupScreen.OnCloseDialog", "key F1", "call DebugMenu.GetUnitXP", "key F1", "call UnitScreen.OnButtonLevelUp", "call UnitScreen.OnButtonLevelUp");
 		Assert.Equal(2, (int)Team["units"]["Golem"]["level"]);
 		Assert.Equal(90, (int)Team["inventory"]["unitxp"]);
 
@@ -117,13 +117,13 @@ public class MetaTests : GameTest
 	[Fact]
 	public void EquipmentSlotPreviewEquipUnequipAndStats()
 	{
-		StartPastFtue("call DebugMenu.GetAllItems");
+		StartPastFtue("key F1", "call DebugMenu.GetAllItems", "key F1");
 		Run("call HomeScreen.OnButtonPlayer", "wait 2");
 		Run("press PlayerScreen/paperdoll/hand1", "wait 2");
 		Assert.Equal("OUTFIT SLOT LOCKED", Text("EquipmentScreen/Locked/title"));
 		Assert.False(Active("EquipmentScreen/EquipButton"));
 
-		Run("call UIScreen.PopScreen", "call DebugMenu.UnlockTree", "wait 1", "press PlayerScreen/paperdoll/hand1", "wait 2");
+		Run("call UIScreen.PopScreen", "key F1", "call DebugMenu.UnlockTree", "key F1", "wait 1", "press PlayerScreen/paperdoll/hand1", "wait 2");
 		Run("press EquipmentScreen/noscroll/EquipmentWidgetPrefab(Clone)", "wait 2");
 		Assert.Equal(("RUSTY SWORD", "PREVIEW"), (Text("EquipmentScreen/Info/Name"), Text("EquipmentScreen/Info/Status")));
 		var props = SM.PlayerAvatar.Player.GetComponent<PlayerProps>();
@@ -137,7 +137,7 @@ public class MetaTests : GameTest
 		Run("call PlayerScreen.OnButtonToggleStats", "wait 30");
 		Assert.Equal(("4", "SLASH"), (Text("PlayerScreen/PlayerStats/Damage/stat"), Text("PlayerScreen/PlayerStats/Skill/TextStack/SkillName")));
 
-		Run("press PlayerScreen/paperdoll/hand1", "wait 2", "call EquipmentScreen.OnButtonUnequip", "call EquipmentScreen.OnButtonEquip");
+		Run("call PlayerScreen.OnButtonToggleStats", "wait 30", "press PlayerScreen/paperdoll/hand1", "wait 2", "call EquipmentScreen.OnButtonUnequip", "call EquipmentScreen.OnButtonEquip");
 		Assert.Equal("", (string)Team["player"]["hand1"]);
 	}
 
@@ -156,7 +156,7 @@ public class MetaTests : GameTest
 		Assert.Equal("TALENT POINTS", Text("PopupScreen/Title"));
 		Assert.Empty(Team["tree"]);
 
-		Run("call PopupScreen.OnCloseDialog", "call DebugMenu.GetSkillPoints", "press SkillTreeScreen/1-hand", "call SkillTreeTooltip.OnUnlock");
+		Run("call PopupScreen.OnCloseDialog", "key F1", "call DebugMenu.GetSkillPoints", "key F1", "press SkillTreeScreen/1-hand", "call SkillTreeTooltip.OnUnlock");
 		var anim = Program.Find("SkillTreeScreen/1-hand").GetComponent<Animator>();
 		Assert.Equal(("skill_node_unlock", true), (anim.CurrentState, anim.enabled));
 		Assert.Equal(1, (int)Team["tree"]["1-hand"]);
@@ -183,7 +183,7 @@ public class MetaTests : GameTest
 		Assert.Equal("GOLD", Text("PopupScreen/Title"));
 		Assert.Empty(Team["units"]);
 
-		var log = Run("call PopupScreen.OnCloseDialog", "call DebugMenu.GetRegular", "press CratesScreen/items/BuyButton", "wait 2");
+		var log = Run("call PopupScreen.OnCloseDialog", "key F1", "call DebugMenu.GetRegular", "key F1", "press CratesScreen/items/BuyButton", "wait 2");
 		Assert.Same(SM.StoneBreakScreen, SM.GetTopScreen());
 		Assert.Equal(9900, (int)Team["inventory"]["regular"]);
 		Assert.NotNull(Team["equipment"]["leather_vest"]);
@@ -214,7 +214,7 @@ public class MetaTests : GameTest
 		Assert.Equal("Fishing time: 1 min/Gold", Text("PassiveIncomeScreen/CoinsPanel/FishingTime"));
 		Assert.Equal("Fishing time: 1 hr/Talent Point", Text("PassiveIncomeScreen/TalentPanel/FishingTime"));
 
-		Run("call PassiveIncomeScreen.OnButtonStartRegular", "call DebugMenu.TimeTravel 150", "wait 2");
+		Run("call PassiveIncomeScreen.OnButtonStartRegular", "key F1", "call DebugMenu.TimeTravel 150", "key F1", "wait 2");
 		Assert.Equal("2", Text("PassiveIncomeScreen/CoinsPanel/total_fished/num"));
 		Assert.Matches("^(30|29) s$", Text("PassiveIncomeScreen/CoinsPanel/Next/NextInTime"));
 		Assert.Equal("SWITCH", Text("PassiveIncomeScreen/TalentPanel/StartButton/caption"));
@@ -224,7 +224,7 @@ public class MetaTests : GameTest
 		Assert.Equal("2", Text("Header/Regular/Text"));
 		Assert.Equal(2, (int)Team["inventory"]["regular"]);
 
-		Run("call PassiveIncomeScreen.OnButtonStartSkillPoints", "call DebugMenu.TimeTravel 9000", "wait 1");
+		Run("call PassiveIncomeScreen.OnButtonStartSkillPoints", "key F1", "call DebugMenu.TimeTravel 9000", "key F1", "wait 1");
 		Assert.Equal("MAX", Text("PassiveIncomeScreen/TalentPanel/Next/NextInTime"));
 		Run("call PassiveIncomeScreen.OnButtonCollect", "call ItemUnlock.CloseDialog");
 		Assert.Equal("2", Text("Header/UnitXP/Text"));
@@ -236,9 +236,7 @@ public class MetaTests : GameTest
 		ALVIVELAnalytics.Helios.Recorded.Clear();
 		StartPastFtue();
 		Run("call HomeScreen.OnButtonOptions");
-		var dialog = Program.Find("HomeScreen/settings/dialog").transform;
-		dialog.Find("MusicSwitch").GetComponent<SwitchYesNo>().Toggle();
-		dialog.Find("SFXSwitch").GetComponent<SwitchYesNo>().Toggle();
+		Run("call HomeScreen/settings/dialog/MusicSwitch/SwitchYesNo.Toggle", "call HomeScreen/settings/dialog/SFXSwitch/SwitchYesNo.Toggle");
 		Assert.Equal((false, false), ((bool)Team["options"]["music"], (bool)Team["options"]["sfx"]));
 		Assert.True(RuntimeManager.BusMuted["bus:/Bus_Music"] && RuntimeManager.BusMuted["bus:/Bus_SoundEffects"]);
 
@@ -248,8 +246,7 @@ public class MetaTests : GameTest
 		Assert.Empty(LocalNotification.Scheduled);
 		Assert.Equal(new[] { "gameClose", "gameLaunch" }, ALVIVELAnalytics.Helios.Recorded.Select(e => e.Name).Where(n => n.StartsWith("game")).Skip(1));
 
-		dialog.Find("NotificationsSwitch").GetComponent<SwitchYesNo>().Toggle();
-		Run("call OptionsWidget.Hide", "pause");
+		Run("call HomeScreen/settings/dialog/NotificationsSwitch/SwitchYesNo.Toggle", "call HomeScreen/settings/OptionsWidget.Hide", "pause");
 		Assert.False((bool)Team["options"]["notifications"]);
 		Assert.Empty(LocalNotification.Scheduled);
 	}
@@ -258,14 +255,12 @@ public class MetaTests : GameTest
 	public void EnterNameRefusesAnEmptyNameThenSavesAndShowsOne()
 	{
 		StartPastFtue();
-		Run("call DebugMenu.KeyEnterName");
-		var input = Program.Find("EnterName/InputField").GetComponent<TMP_InputField>();
+		Run("key F1", "call DebugMenu.KeyEnterName", "key F1");
 		Run("call EnterName.OnOk");
 		Assert.True(SM.EnterName.gameObject.activeSelf);
 		Assert.Null(Team["name"]);
 
-		input.text = "Hero";
-		Run("call EnterName.OnOk", "call HomeScreen.OnRefresh");
+		Run("type EnterName/InputField Hero", "call EnterName.OnOk", "call HomeScreen.OnRefresh");
 		Assert.False(SM.EnterName.gameObject.activeSelf);
 		Assert.Equal("Hero", (string)Team["name"]);
 		Assert.Equal("HERO", Text("HomeScreen/bg_pieces/player_button/Banner/text"));

@@ -25,7 +25,7 @@ public class MissionTests : GameTest
 	void OnMap(int next = 0, Action<JObject> prep = null)
 	{
 		BootAtHome();
-		Run("call DebugMenu.SkipAllTutorial");
+		Run("key F1", "call DebugMenu.SkipAllTutorial", "key F1");
 		BoardLogic.TeamDoc["campaign"]["normal"]["next"] = next;
 		prep?.Invoke(BoardLogic.TeamDoc);
 		Run("call HomeScreen.OnButtonCampaign", "wait 5");
@@ -62,7 +62,7 @@ public class MissionTests : GameTest
 		Assert.False(Active(Intro + "Difficulty"));
 
 		// With hard unlocked the toggle switches the intro between the hard terms and a free normal replay.
-		Run("call CampaignScreen.OnButtonCloseMissionInfo", "call DebugMenu.CompleteNormalCampaign", "call CampaignScreen.OnRefresh", $"press {Map}Node15");
+		Run("call CampaignScreen.OnButtonCloseMissionInfo", "key F1", "call DebugMenu.CompleteNormalCampaign", "key F1", "call CampaignScreen.OnRefresh", $"press {Map}Node15");
 		Assert.True(Active(Intro + "Difficulty"));
 		Assert.Equal(("40", "5"), (Text(Intro + "Coins/Amount"), Text(Intro + "FancyButton/EnergyCost")));
 		Run("call CampaignScreen.OnButtonToggleDifficulty");
@@ -79,7 +79,7 @@ public class MissionTests : GameTest
 		Assert.Same(SM.CampaignScreen, SM.GetTopScreen());
 		Assert.Equal("FOOD", Text("PopupScreen/Title"));
 
-		Run("call PopupScreen.OnCloseDialog", "call DebugMenu.GetEnergy");
+		Run("call PopupScreen.OnCloseDialog", "key F1", "call DebugMenu.GetEnergy", "key F1");
 		int food = Food;
 		Run($"press {Intro}FancyButton", "wait 40");
 		Assert.Same(SM.HUDScreen, SM.GetTopScreen());
@@ -96,16 +96,17 @@ public class MissionTests : GameTest
 	[Fact]
 	public void SummonPhasePlacesAUnitOnAStartTileForItsEmbers()
 	{
-		OnMap(next: 2, Fairy);
+		OnMap(next: 2, t => { t["units"]["Wolf"] = new JObject { ["level"] = 1, ["xp"] = 0 }; t["units"]["Golem"] = new JObject { ["level"] = 1, ["xp"] = 0 }; Fairy(t); });
 		Play(2);
 		Run("call HUDScreen.OnSpawnButton", "wait 20");
-		const string card = "HUDScreen/UnitsSpawner/Scroller/Viewport/UnitsGrid/UnitWidgetPrefab(Clone)/";
+		// The third card is the Fairy's.
+		const string card = "HUDScreen/UnitsSpawner/Scroller/Viewport/UnitsGrid/UnitWidgetPrefab(Clone)#3/";
 		Assert.Equal(("2", "8"), (Text(card + "UnitListWidget/SpawnCost"), Text(card + "UnitHealth")));
-		Run("call UnitWidget.OnClick", "tap 2 1", "wait 5");
+		Run($"call {card}UnitWidget.OnClick", "tap 2 1", "wait 5");
 		Assert.Null(At(2, 1));
 		Assert.Equal(4, Board.GetSpawnPoints(1));
 
-		Summon(1, 0);
+		Run("call HUDScreen.OnSpawnButton", "wait 20", $"call {card}UnitWidget.OnClick", "tap 1 0", "wait 5");
 		Assert.Equal("Fairy", At(1, 0).GetUnitType());
 		Assert.NotNull(((GameObject)At(1, 0).GameObject).GetComponent<UnitAvatar>());
 		Assert.Equal(2, Board.GetSpawnPoints(1));
@@ -197,8 +198,7 @@ public class MissionTests : GameTest
 		Play(2);
 		Run("call HUDScreen.OnButtonPauseMenu");
 		Assert.Equal((0f, "3"), (Time.timeScale, Text("HUDScreen/PauseScreen/RestartButton/cost")));
-		Program.Find("HUDScreen/PauseScreen/MusicSwitch2").GetComponent<SwitchYesNo>().Toggle();
-		Program.Find("HUDScreen/PauseScreen/SFXSwitch2").GetComponent<SwitchYesNo>().Toggle();
+		Run("call HUDScreen/PauseScreen/MusicSwitch2/SwitchYesNo.Toggle", "call HUDScreen/PauseScreen/SFXSwitch2/SwitchYesNo.Toggle");
 		Assert.Equal((false, false), ((bool)Team["options"]["music"], (bool)Team["options"]["sfx"]));
 		Assert.True(RuntimeManager.BusMuted["bus:/Bus_Music"] && RuntimeManager.BusMuted["bus:/Bus_SoundEffects"]);
 
@@ -222,7 +222,7 @@ public class MissionTests : GameTest
 	{
 		OnMap(next: 1, t => t["xp"] = 95);
 		Play(1);
-		Run("call DebugMenu.DebugWin", "wait 10");
+		Run("key F1", "call DebugMenu.DebugWin", "key F1", "wait 10");
 		Assert.Same(SM.MissionVictoryScreen, SM.GetTopScreen());
 		Assert.Equal("10", Text("MissionVictoryScreen/Reward/Amount"));
 		Run("wait 120");
@@ -263,7 +263,7 @@ public class MissionTests : GameTest
 		Run("call MissionDefeatScreen.OnButtonRestart");
 		Assert.Equal("FOOD", Text("PopupScreen/Title"));
 		Assert.Same(SM.MissionDefeatScreen, SM.GetTopScreen());
-		Run("call PopupScreen.OnCloseDialog", "call DebugMenu.GetEnergy", "call MissionDefeatScreen.OnButtonRestart", "wait 40");
+		Run("call PopupScreen.OnCloseDialog", "key F1", "call DebugMenu.GetEnergy", "key F1", "call MissionDefeatScreen.OnButtonRestart", "wait 40");
 		Assert.Same(SM.HUDScreen, SM.GetTopScreen());
 		Assert.True(Board.IsSpawningTurn() && Board.GetPlayerUnit().GetHealth() == 15);
 		Assert.DoesNotContain("[Exception]", Log.ToString());

@@ -41,7 +41,7 @@ public class StartTests : GameTest
 		Run("key F1", "wait 2");
 		var graphics = Program.Find("DebugMenu/GraphicsSettings");
 		Assert.Equal(2, graphics.transform.childCount);
-		graphics.transform.GetChild(1).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Run("press DebugMenu/GraphicsSettings/ButtonPrefab(Clone)#2");
 		Assert.Equal((int)QualitySettingsProfile.QualityTier.High, QualitySettings.Level);
 		Assert.Equal(ShadowQuality.All, QualitySettings.shadows);
 	}

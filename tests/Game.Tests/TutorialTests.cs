@@ -174,7 +174,7 @@ public class TutorialTests : GameTest
 			team["equipment"]["rusty_sword"] = new JObject();
 			team["player"]["hand1"] = "rusty_sword";
 		});
-		Run("call DebugMenu.GetEnergy");
+		Run("key F1", "call DebugMenu.GetEnergy", "key F1");
 		string[] Enter(int node) => new[] { Node + node, Play, "wait 20", "call DialogueScreen.Close" };
 		Step("Myconi_M6_TapMyconi", Enter(10));
 		Step("Myconi_M6_MyconiInfo", "tap 1 5");
@@ -205,7 +205,7 @@ public class TutorialTests : GameTest
 	{
 		StartWith(6, new[] { "Myconi", "Crystal" });
 		// Forest03's first victory starts CrystalAndTalent on the victory screen.
-		Step("Talent_M7_Saga_Wait", Node + "9", Play, "wait 20", "call DialogueScreen.Close", "call DebugMenu.DebugWin");
+		Step("Talent_M7_Saga_Wait", Node + "9", Play, "wait 20", "call DialogueScreen.Close", "key F1", "call DebugMenu.DebugWin", "key F1");
 		Step("Talent_TalentTreeDialogue", "wait 30", "call MissionVictoryScreen.OnButtonClaim", "call ItemUnlock.CloseDialog");
 		Step("Talent_M7_TapHome", Next, Next);
 		Step("Talent_TalentPointInfo", "call CampaignScreen.PopToHome");
@@ -221,7 +221,7 @@ public class TutorialTests : GameTest
 		Step(null, "call EquipmentScreen.OnButtonEquip");
 		Assert.Equal("rusty_sword", (string)Team["player"]["hand1"]);
 		// Crates open at mission 9: StonesUnlocked starts on Home and buys the item stone.
-		Step("Stone_GoldInfo", "call DebugMenu.WinNext", "call DebugMenu.WinNext", "call DebugMenu.GetRegular", "call PlayerScreen.PopToHome");
+		Step("Stone_GoldInfo", "key F1", "call DebugMenu.WinNext", "call DebugMenu.WinNext", "call DebugMenu.GetRegular", "key F1", "call PlayerScreen.PopToHome");
 		Step("Stone_TapMarket", Tap);
 		Step("Market_StoneInfo", "call HomeScreen.OnButtonCrates");
 		Step("Market_BuyItemStone", "call PopupScreen.OnCloseDialog");
@@ -229,7 +229,7 @@ public class TutorialTests : GameTest
 		Step("Market_ItemUnlock_LeaveForXP", Tap);
 		Step(null, "call ItemUnlock.CloseDialog");
 		// A talent point on the campaign map starts Talent2: the chest talent, then the stone's vest.
-		Step("Talent2_Saga_TapHome", "call CratesScreen.PopToHome", "call DebugMenu.GetSkillPoints", "call HomeScreen.OnButtonCampaign");
+		Step("Talent2_Saga_TapHome", "call CratesScreen.PopToHome", "key F1", "call DebugMenu.GetSkillPoints", "key F1", "call HomeScreen.OnButtonCampaign");
 		Step("Talent2_TalentPointInfo", "call CampaignScreen.PopToHome");
 		Step("Talent2_TapPlayer", Tap);
 		Step("Talent2_TapTalentTree", "call HomeScreen.OnButtonPlayer");
@@ -242,7 +242,7 @@ public class TutorialTests : GameTest
 		Step(null, "call EquipmentScreen.OnButtonEquip");
 		Assert.Equal("leather_vest", (string)Team["player"]["chest"]);
 		// Fishing opens at mission 12 and starts on Home.
-		Run("call DebugMenu.WinNext", "call DebugMenu.WinNext", "call DebugMenu.WinNext", "call PlayerScreen.PopToHome");
+		Run("key F1", "call DebugMenu.WinNext", "call DebugMenu.WinNext", "call DebugMenu.WinNext", "key F1", "call PlayerScreen.PopToHome");
 		Assert.Equal("Passive", Tutorial.Instance.GetActiveTutorial().GetName());
 		Step("FTUE_Passive_TapPassive", Next, Next);
 		Step("FTUE_Passive_IncomeInfo", "call HomeScreen.OnButtonPassive");
@@ -258,12 +258,12 @@ public class TutorialTests : GameTest
 	public void VictoryUnlocksPlayTheirDialogueAndTheCampaignsEndResumesAfterARestart()
 	{
 		StartWith(8, new[] { "Myconi", "Crystal", "CrystalAndTalent", "SwordSkill", "StonesUnlocked", "Talent2", "FastTiles", "Passive" });
-		Step("FTUE_M11_end_Saga_Wait", Node + "7", Play, "wait 20", "call DialogueScreen.Close", "call DebugMenu.DebugWin");
+		Step("FTUE_M11_end_Saga_Wait", Node + "7", Play, "wait 20", "call DialogueScreen.Close", "key F1", "call DebugMenu.DebugWin", "key F1");
 		Step("FTUE_Unlock_Treant_Dialogue", "wait 30", "call MissionVictoryScreen.OnButtonClaim", "call UnitUnlock.CloseDialog");
 		Step(null, Next, Next);
 		// Mage09, the last mission: its win dialogue, then the victory screen starts UnlockEyeMage.
-		Run(Enumerable.Repeat("call DebugMenu.WinNext", 6).ToArray());
-		Step(null, Node + "0", Play, "wait 20", "call DebugMenu.DebugWin", "wait 5");
+		Run(Enumerable.Repeat("call DebugMenu.WinNext", 6).Prepend("key F1").Append("key F1").ToArray());
+		Step(null, Node + "0", Play, "wait 20", "key F1", "call DebugMenu.DebugWin", "key F1", "wait 5");
 		Assert.True(ScreenManager.Instance.DialogueScreen.IsVisible());
 		Step("FTUE_M52_end_Saga_Wait", Next, Next);
 		Step("FTUE_Unlock_EyeMage_Dialogue", "wait 30", "call MissionVictoryScreen.OnButtonClaim", "call UnitUnlock.CloseDialog");
@@ -312,7 +312,7 @@ public class TutorialTests : GameTest
 		Run("call HUDScreen.OnButtonQuitMission", Node + "9", Play, "wait 5", "call DialogueScreen.Close", "wait 40");
 		Assert.Contains("Name: CORRUPT LEY CRYSTAL", Run("show"));
 		// Home: the Golem is ready a day after meeting him, with his own line.
-		Run("call DialogueScreen.Close", "call HUDScreen.OnButtonQuitMission", "call DebugMenu.MeetGolem", "call DebugMenu.TimeTravel 86400", "call CampaignScreen.PopToHome");
+		Run("call DialogueScreen.Close", "call HUDScreen.OnButtonQuitMission", "key F1", "call DebugMenu.MeetGolem", "call DebugMenu.TimeTravel 86400", "key F1", "call CampaignScreen.PopToHome");
 		Assert.Contains("I am ready. Summon me", Run("wait 40", Next, "show"));
 		Assert.True((bool)Team["golem_ready"]);
 		// A sequence the data lacks closes at once and still calls back.

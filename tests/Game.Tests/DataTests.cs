@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -21,5 +22,16 @@ public class DataTests : GameTest
 			}
 		Assert.DoesNotContain("[Exception]", Log.ToString());
 		Assert.DoesNotContain("[Error]", Log.ToString());
+	}
+
+	/// <summary>Attack range is in tiles, as the unit detail shows it and the AI's approach goal counts it: the adventurer's detail reads how far its attack tiles reach past its moves.</summary>
+	[Fact]
+	public void UnitDetailShowsTheRangeItsAttackTilesReach()
+	{
+		Boot();
+		Run("wait 5", "tap 2 0");
+		var avatar = BoardLogic.Instance.GetSelectedUnit();
+		int reach = avatar.AttackTiles.Max(a => avatar.MoveTiles.Min(m => Math.Abs(a.x - m.x) + Math.Abs(a.y - m.y)));
+		Assert.Equal(reach.ToString(), Program.Find("HUDScreen/UnitDetail/Range").GetComponent<TMPro.TextMeshProUGUI>().text);
 	}
 }

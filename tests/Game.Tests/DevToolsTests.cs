@@ -92,6 +92,7 @@ public class DevToolsTests : GameTest
 		Run("call HomeScreen.OnButtonCampaign", "wait 2");
 		Press("Debug Names");
 		Assert.True(ScreenManager.Instance.CampaignScreen.IsDebugNames());
+		Assert.Equal("FTUE01", Program.Find("CampaignScreen/Scroll/Viewport/map/missions/Node15/button/node").GetComponent<TextMeshProUGUI>().text);
 
 		// The new save resumes the FTUE's first mission.
 		Press("Reset TeamDoc");

@@ -52,12 +52,12 @@ public class MissionTests : GameTest
 	public void MapShowsTheScheduleAndANodeOpensItsIntro()
 	{
 		OnMap(next: 2);
-		Assert.Equal(new[] { "FTUE01", "FTUE02", "Forest02" }, new[] { 15, 14, 13 }.Select(n => Text(Map + "Node" + n + "/button/node")));
+		Assert.Equal(new[] { "A Wolf on the Path", "Bunnies Ahead", "Clearing the Way" }, new[] { 15, 14, 13 }.Select(n => Text(Map + "Node" + n + "/button/node")));
 		Assert.False(Active(Map + "Node12/button/node"));
 		Assert.Equal("Node13", SM.CampaignScreen.GetPlayerButton().transform.parent.name);
 
 		Run($"press {Map}Node13");
-		Assert.Equal(("ENCOUNTER 3", "FOREST02", "Defeat all enemies", "15", "3"), (Text(Intro + "BattleNum"), Text(Intro + "Title"),
+		Assert.Equal(("ENCOUNTER 3", "CLEARING THE WAY", "Defeat all enemies", "15", "3"), (Text(Intro + "BattleNum"), Text(Intro + "Title"),
 			Text(Intro + "Description"), Text(Intro + "Coins/Amount"), Text(Intro + "FancyButton/EnergyCost")));
 		Assert.False(Active(Intro + "Difficulty"));
 
@@ -241,7 +241,7 @@ public class MissionTests : GameTest
 		Assert.Equal("FAIRY UNLOCKED", Text("UnitUnlock/BannerBig/title"));
 		Run("call UnitUnlock.CloseDialog", "wait 60");
 		Assert.Same(SM.CampaignScreen, SM.GetTopScreen());
-		Assert.Equal(("Forest02", "10"), (Text(Map + "Node13/button/node"), Text("Header/Regular/Text")));
+		Assert.Equal(("Clearing the Way", "10"), (Text(Map + "Node13/button/node"), Text("Header/Regular/Text")));
 	}
 
 	[Fact]

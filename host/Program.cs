@@ -145,13 +145,16 @@ public static class Program
 	/// </summary>
 	public static GameObject Find(string path)
 	{
-		var parts = path.Split('/');
-		var found = Sibling(Enumerable.Range(0, SceneManager.sceneCount).SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects())
-			.Select(g => g.transform), parts[0], path);
-		foreach (var part in parts.Skip(1))
-			found = Sibling(Enumerable.Range(0, found.childCount).Select(found.GetChild), part, path);
+		Transform found = null;
+		foreach (var part in path.Split('/'))
+			found = Sibling(Children(found), part, path);
 		return found.gameObject;
 	}
+
+	/// <summary>A transform's children; for null, the roots of every loaded scene.</summary>
+	static IEnumerable<Transform> Children(Transform parent) => parent != null
+		? Enumerable.Range(0, parent.childCount).Select(parent.GetChild)
+		: Enumerable.Range(0, SceneManager.sceneCount).SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects()).Select(g => g.transform);
 
 	static Transform Sibling(IEnumerable<Transform> siblings, string part, string path)
 	{
@@ -237,19 +240,18 @@ public static class Program
 	{
 		var top = ScreenManager.Instance != null ? ScreenManager.Instance.GetTopScreen() : null;
 		output.WriteLine("screen: " + (top != null ? top.name : "none"));
-		for (int i = 0; i < SceneManager.sceneCount; i++)
-			foreach (var root in SceneManager.GetSceneAt(i).GetRootGameObjects()) {
-				if (!root.activeInHierarchy) continue;
-				var lines = Lines<TMP_Text>(root, t => t.text).Concat(Lines<Text>(root, t => t.text))
-					.Concat(Lines<InputField>(root, f => "field \"" + f.text + "\"")).Concat(Lines<TMP_InputField>(root, f => "field \"" + f.text + "\""))
-					.Concat(Lines<Dropdown>(root, d => Option(d.value, d.options.Select(o => o.text).ToList())))
-					.Concat(Lines<TMP_Dropdown>(root, d => d is TMP_MultiDropdown m
-						? "options " + (m.values.Count == 0 ? "none" : string.Join(", ", m.values.Select(v => v + " \"" + m.options[v].text + "\"")))
-						: Option(d.value, d.options.Select(o => o.text).ToList()))).ToList();
-				if (lines.Count == 0) continue;
-				output.WriteLine("[" + root.name + "]");
-				foreach (var line in lines) output.WriteLine("  " + line);
-			}
+		foreach (var root in Children(null).Select(t => t.gameObject)) {
+			if (!root.activeInHierarchy) continue;
+			var lines = Lines<TMP_Text>(root, t => t.text).Concat(Lines<Text>(root, t => t.text))
+				.Concat(Lines<InputField>(root, f => "field \"" + f.text + "\"")).Concat(Lines<TMP_InputField>(root, f => "field \"" + f.text + "\""))
+				.Concat(Lines<Dropdown>(root, d => Option(d.value, d.options.Select(o => o.text).ToList())))
+				.Concat(Lines<TMP_Dropdown>(root, d => d is TMP_MultiDropdown m
+					? "options " + (m.values.Count == 0 ? "none" : string.Join(", ", m.values.Select(v => v + " \"" + m.options[v].text + "\"")))
+					: Option(d.value, d.options.Select(o => o.text).ToList()))).ToList();
+			if (lines.Count == 0) continue;
+			output.WriteLine("[" + root.name + "]");
+			foreach (var line in lines) output.WriteLine("  " + line);
+		}
 		var units = BoardLogic.Instance?.GetUnits();
 		if (units == null || units.Count == 0) return;
 		output.WriteLine("[board]");
@@ -265,9 +267,7 @@ public static class Program
 	/// <summary>The path from the scene root, as Find reads it: "Name#n" for the n-th of same-named siblings.</summary>
 	static string PathOf(Transform t)
 	{
-		var siblings = t.parent != null ? Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild).ToList()
-			: t.gameObject.scene.GetRootGameObjects().Select(g => g.transform).ToList();
-		var same = siblings.Where(s => s != null && s.name == t.name).ToList();
+		var same = Children(t.parent).Where(s => s != null && s.name == t.name).ToList();
 		var name = same.Count > 1 ? t.name + "#" + (same.IndexOf(t) + 1) : t.name;
 		return t.parent == null ? name : PathOf(t.parent) + "/" + name;
 	}

@@ -226,7 +226,9 @@ public class DialogueScreen : MonoBehaviour
 
         _currentPanel.panel.gameObject.SetActive(true);
         _currentPanel.low = true;
-        _activePanels.Add(_currentPanel);
+        // A panel that is already showing is not listed twice.
+        if (shouldScroll)
+            _activePanels.Add(_currentPanel);
 
         _currentPanel.panel.gameObject.SetActive(true);
 
@@ -303,8 +305,9 @@ public class DialogueScreen : MonoBehaviour
             speaker = unitTuning != null ? (string)unitTuning["name"] : "";
         }
         _currentPanel.name.SetText(speaker.ToUpper());
-        // Recorded so NextDialogue can tell a speaker change.
-        _lastCharacter = speaker;
+        // Recorded as NextDialogue reads it (the speaker key, else the unit), so it can tell a
+        // speaker change.
+        _lastCharacter = Utils.JSONGet(dialogue, "speaker", unit);
 
         UpdateText();
     }

@@ -45,7 +45,7 @@ public class TutorialOverlays : MonoBehaviour
     {
         Vector3 c = (GameBoard.Instance.Tile2TopLeft(x, y) + GameBoard.Instance.Tile2TopRight(x, y)) / 2f;
         Vector2 screen = GameBoard.Instance.Camera.WorldToScreenPoint(c);
-        _actions.Add(new ActionData(Action.MessageWorldPos, message, (float)x, (float)y, null, OverlayAnchor.Middle, -1));
+        _actions.Add(new ActionData(Action.MessageWorldPos, message, screen.x, screen.y, null, OverlayAnchor.Middle, -1));
     }
 
     public void ShowArrow(float x, float y, OverlayAnchor anchor = OverlayAnchor.Middle, int arrowIndex = 0)
@@ -170,6 +170,7 @@ public class TutorialOverlays : MonoBehaviour
                     {
                         GameObject panel = GetTutorialPanel();
                         panel.transform.position = new Vector3(d.x, d.y, 0f);
+                        UnityInterface.FindChild<TextMeshProUGUI>(panel, "Text").SetText(d.message);
                         break;
                     }
                 case Action.ArrowWorldPos:

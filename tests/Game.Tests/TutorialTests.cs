@@ -176,8 +176,15 @@ public class TutorialTests : GameTest
 		});
 		Run("key F1", "call DebugMenu.GetEnergy", "key F1");
 		string[] Enter(int node) => new[] { Node + node, Play, "wait 20", "call DialogueScreen.Close" };
-		Step("Myconi_M6_TapMyconi", Enter(10));
-		Step("Myconi_M6_MyconiInfo", "tap 1 5");
+		// Forest01: the Myconi tutorial waits out the spawn turn and the player's turn, until the enemy's turn is over.
+		Step("Myconi_Wait_EnemyEnd1", Enter(10));
+		EndTurn();
+		Frames(5);
+		Assert.Equal("Myconi_Wait_EnemyEnd1", Stage);
+		EndTurn();
+		Step("Myconi_M6_TapMyconi");
+		var myconi = BoardLogic.Instance.GetUnits().First(u => u.GetUnitType() == "Myconi");
+		Step("Myconi_M6_MyconiInfo", $"tap {myconi.GetX()} {myconi.GetY()}");
 		Step(null, Tap, "call HUDScreen.OnButtonQuitMission");
 		// Forest03: the crystal's info waits until the AI-spawn dialogue is over.
 		Step("Crystal_M7_MissionStart_Wait", Enter(9));

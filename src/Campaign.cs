@@ -75,7 +75,7 @@ public class Campaign
 		}
 
 		// Hard needs to be unlocked first.
-		if (!Utils.JSONGet(BoardLogic.TeamDoc["campaign"][campaign] as JObject, "unlocked", false))
+		if (campaign == "hard" && !IsHardUnlocked())
 		{
 			return false;
 		}

@@ -130,6 +130,7 @@ public class Challenges
 			int secondsToReset = (int)tuning["secs_to_reset"];
 			if ((int)(currTime - lastTime) >= secondsToReset)
 			{
+				challenges["last_time"] = currTime;
 				RefreshMission();
 			}
 		}

@@ -105,7 +105,8 @@ public class Energy
 	}
 
 	/// <summary>
-	/// Moving last_time to now discards partial progress toward the next point.
+	/// Below the cap, last_time moves only by the points refilled, keeping partial progress toward
+	/// the next point.
 	/// </summary>
 	private static int CalculateAndUpdate(string energyType, long currTime)
 	{
@@ -114,6 +115,12 @@ public class Energy
 
 		// Update the energy & time
 		var energy = BoardLogic.TeamDoc["energy"][energyType] as JObject;
+		long lastTime = (long)energy["last_time"];
+		int secondsPerPoint = (int)BoardLogic.Instance.GetEnergyTuning(energyType)["secs_per_point"];
+		if (calculated < GetCap(energyType) && currTime > lastTime && secondsPerPoint > 0)
+		{
+			currTime -= (currTime - lastTime) % secondsPerPoint;
+		}
 		energy["amount"] = calculated;
 		energy["last_time"] = currTime;
 

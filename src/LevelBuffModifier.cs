@@ -10,8 +10,11 @@ public class LevelBuffModifier : IModifier {
 	}
 
 	public override string GetText() {
-		// Always prefixes "+", even for negative levels.
-		return "+" + (int)_config[ "level" ] + " Level";
+		var amount = (int)_config[ "level" ];
+		if (amount >= 0) {
+			return "+" + amount + " Level";
+		}
+		return amount + " Level";
 	}
 
 	public override BuffType Type {

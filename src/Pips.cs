@@ -146,7 +146,7 @@ public class Pips
 	public static void SetCratesDirty()
 	{
 		sUnitCrateDirty = true;
-		sItemCrateEmpty = true;
+		sItemCrateDirty = true;
 	}
 
 	static bool IsItemCrateEmpty()

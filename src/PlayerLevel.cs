@@ -52,8 +52,8 @@ public class PlayerLevel
 			++i;
 		}
 
-		// At the last threshold xp2 equals xp1, so callers must handle a zero-width bar.
-		int xp2 = (i < levelsData.Count) ? (int)levelsData[i] : xp1;
+		// At the cap or the last threshold xp2 equals xp1, so callers must handle a zero-width bar.
+		int xp2 = (i < levelsData.Count && i < cap) ? (int)levelsData[i] : xp1;
 		return new LevelInfo() { level = i, xp1 = xp1, xp2 = xp2 };
 	}
 

@@ -58,8 +58,8 @@ public class PlayerTree
 		var tree = BoardLogic.TeamDoc["tree"] as JObject;
 		foreach (var kp in tuning)
 		{
-			// A node under tier 2 still counts as locked, even if its tuning has fewer tiers.
-			if (Utils.JSONGet(tree, kp.Key, 0) < 2)
+			// A node under its tuning's top tier still counts as locked.
+			if (Utils.JSONGet(tree, kp.Key, 0) < GetMaxTier(kp.Key))
 				return true;
 		}
 

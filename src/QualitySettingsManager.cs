@@ -164,8 +164,8 @@ public class QualitySettingsManager : Singleton<QualitySettingsManager>
         {
             if (chain.Contains(currentProfile.ParentProfile))
             {
-                Debug.LogWarningFormat("Quality Settings: circular reference: {0} references {1}", profile.name,
-                    profile.ParentProfile.name);
+                Debug.LogWarningFormat("Quality Settings: circular reference: {0} references {1}", currentProfile.name,
+                    currentProfile.ParentProfile.name);
                 break;
             }
 

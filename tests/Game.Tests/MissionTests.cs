@@ -91,6 +91,12 @@ public class MissionTests : GameTest
 		Assert.Equal(("Defeat all enemies", "BEGIN ENCOUNTER", "4"), (Text("HUDScreen/MissionGoals"), Text("HUDScreen/EndTurnButton/Text"),
 			Text("HUDScreen/UnitsSpawner/MySpawnPoints/Player1SpawnPoints")));
 		Assert.Equal("forest02", (string)JObject.Parse(File.ReadAllText(Path.Combine(DataPath, "sky", "replay.json")))["mission"]["map"]);
+
+		// Food taken partway through a refill keeps the time earned toward the next point.
+		long refillStart = ServerTime.Get() - 100;
+		BoardLogic.TeamDoc["energy"]["campaign"] = new JObject { ["amount"] = 10, ["last_time"] = refillStart };
+		Run("call HUDScreen.OnButtonRestart", "wait 40");
+		Assert.Equal((7, refillStart), ((int)Team["energy"]["campaign"]["amount"], (long)Team["energy"]["campaign"]["last_time"]));
 	}
 
 	[Fact]

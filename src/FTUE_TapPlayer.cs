@@ -11,7 +11,7 @@ public class FTUE_TapPlayer : ITutorialStage
     private int _tileY;
 
     /// <summary>
-    /// The tile arguments are stored but Start uses the unit's live position.
+    /// The arguments are the message's offset from the arrow; the arrow follows the unit's live position.
     /// </summary>
     public FTUE_TapPlayer (int tileX, int tileY)
     {
@@ -27,7 +27,7 @@ public class FTUE_TapPlayer : ITutorialStage
             int x = player.GetX();
             int y = player.GetY();
             ScreenManager.Instance.TutorialOverlays.ShowArrowAtTile(x, y);
-            ScreenManager.Instance.TutorialOverlays.ShowTutorialMessageAtArrow(x, y, "Tap on the Adventurer");
+            ScreenManager.Instance.TutorialOverlays.ShowTutorialMessageAtArrow(_tileX, _tileY, "Tap on the Adventurer");
             // HUD buttons are hidden so only the player tile can be tapped.
             ScreenManager.Instance.HUDScreen.DisplayButtons(false);
             Tutorial.Instance.TileWhitelist.Add(new Tile(x, y));

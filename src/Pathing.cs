@@ -145,8 +145,8 @@ public static class Pathing
 	public static Vector3 ClosestPointOnSegment(Vector3 pos, Node node)
 	{
 		if (node.Circular) {
-			Vector3 diff0 = node.To - node.Center;
-			Vector3 diff1 = node.From - node.Center;
+			Vector3 diff0 = node.From - node.Center;
+			Vector3 diff1 = node.To - node.Center;
 			Vector3 diff = pos - node.Center;
 			float dist = diff0.magnitude;
 			float dot0 = Vector3.Dot(diff0, diff);
@@ -209,10 +209,10 @@ public static class Pathing
 			Vector3 diff2 = path[node].To - path[node].Center;
 			float dist = diff2.magnitude;
 			// Arc length divided by radius gives radians, and RotateTowards takes radians.
-			// Vector3.Angle returns degrees, though, so the comparison and the carried-over
-			// distance mix units.
+			// Vector3.Angle returns degrees, so it is converted before the comparison and the
+			// carried-over distance.
 			float desiredDegrees = distance / dist;
-			float degrees = Vector3.Angle(diff, diff2);
+			float degrees = Vector3.Angle(diff, diff2) * Mathf.Deg2Rad;
 			if (desiredDegrees <= degrees) {
 				Vector3 vector = Vector3.RotateTowards(diff, diff2, desiredDegrees, 0.0f);
 				newPos = vector + path[node].Center;
@@ -277,15 +277,16 @@ public static class Pathing
 		float toDest = Vector3.Distance(dest, path[node].From);
 		Vector3 diff = path[node].To - path[node].From;
 		float nodeDist = diff.magnitude;
-		// The move passes the end of this node. Any remaining time is scaled to the unused share
-		// of the step and spent on the next node. For example, 0.2 units left of a 0.5 step keeps
-		// 40% of dt.
+		// The move passes the end of this node. The step stops at the node's end and the
+		// remaining time is scaled to the unused share of the step and spent on the next node.
+		// For example, 0.2 units left of a 0.5 step keeps 60% of dt.
 		if (toDest > nodeDist) {
 			// overshoot
 			float toPos = Vector3.Distance(pos, path[node].From);
 			float diffPos = nodeDist - toPos;
 			if (diffPos > 0.0f && diffPos < distance) {
-				dt *= diffPos / distance;
+				dt *= 1.0f - diffPos / distance;
+				dest = pos + facing * diffPos;
 			} else {
 				dt = 0.0f;
 			}
@@ -297,7 +298,7 @@ public static class Pathing
 		Vector3 newFacing = (path[node].To - pos).normalized;
 		facing.Normalize();
 		//adjust new orientation, but limit it per step to avoid instant turning
-		//orientSpeed and turnSpeed are in degrees per second.
+		//orientSpeed and turnSpeed are in radians per second, as RotateTowards takes them.
 		float degrees = node == 0 ? orientSpeed * dt : turnSpeed * dt;
 		facing = AdjustFacing(facing, newFacing, degrees);
 		return false;

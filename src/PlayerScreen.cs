@@ -79,11 +79,19 @@ public class PlayerScreen : UIScreenWithBack
 
         _playerName.SetText(Player.GetName().ToUpper());
 
-        // Every slot key in the team doc must have a cached EquipmentSlot, or the dictionary
-        // lookup throws; CacheSlot skips slots it cannot find.
+        // A slot key added since the first refresh is cached now; CacheSlot skips slots it
+        // cannot find, and those are left out.
         foreach (KeyValuePair<string, JToken> kv in (JObject)BoardLogic.TeamDoc["player"])
         {
-            _nodes[kv.Key].SetSlot(kv.Key, OnSlotSelected);
+            EquipmentSlot node;
+            if (!_nodes.ContainsKey(kv.Key))
+            {
+                CacheSlot(kv.Key);
+            }
+            if (_nodes.TryGetValue(kv.Key, out node))
+            {
+                node.SetSlot(kv.Key, OnSlotSelected);
+            }
         }
 
         // An argument of -1 is passed to RefreshXP instead of an XP value.
@@ -111,8 +119,8 @@ public class PlayerScreen : UIScreenWithBack
     }
 
     /// <summary>
-    /// Built once from the slot keys present on the first refresh; slots added later are not
-    /// cached.
+    /// Built once from the slot keys present on the first refresh; OnRefresh caches slots added
+    /// later.
     /// </summary>
     void CacheNodes()
     {
@@ -148,6 +156,11 @@ public class PlayerScreen : UIScreenWithBack
     {
         _statsMode = false;
         TransitionDone();
+        // The panels take the places the stats -> gear slide leaves them in.
+        _paperdoll.gameObject.SetActive(true);
+        _paperdoll.anchoredPosition = new Vector2(0, _paperdoll.anchoredPosition.y);
+        _stats.anchoredPosition = new Vector2(2000, _stats.anchoredPosition.y);
+        _player.anchoredPosition = new Vector2(0, _player.anchoredPosition.y);
         RefreshStatsText();
     }
     void TransitionDone()

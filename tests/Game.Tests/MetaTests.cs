@@ -139,6 +139,15 @@ public class MetaTests : GameTest
 
 		Run("call PlayerScreen.OnButtonToggleStats", "wait 30", "press PlayerScreen/paperdoll/hand1", "wait 2", "call EquipmentScreen.OnButtonUnequip", "call EquipmentScreen.OnButtonEquip");
 		Assert.Equal("", (string)Team["player"]["hand1"]);
+
+		// Left in stats mode, the screen is put back in outfit mode when Talent2 points at the player.
+		Run("call PlayerScreen.OnButtonToggleStats", "wait 30", "call PlayerScreen.PopToHome");
+		((JObject)BoardLogic.TeamDoc["tutorial"]["completed"]).Remove("Talent2");
+		Run("key F1", "call DebugMenu.GetSkillPoints", "key F1", "call HomeScreen.OnButtonCampaign", "wait 2", "call CampaignScreen.PopToHome", "wait 2",
+			"call TutorialOverlays.OnButtonPressed", "wait 2", "call HomeScreen.OnButtonPlayer", "wait 2");
+		Assert.Equal("Talent2_TapTalentTree", Tutorial.Instance.GetActiveTutorial().GetCurrentStage().GetName());
+		var paperdoll = Program.Find("PlayerScreen/paperdoll").GetComponent<RectTransform>();
+		Assert.Equal((true, 0f, false, "STATS"), (paperdoll.gameObject.activeInHierarchy, paperdoll.anchoredPosition.x, Active("PlayerScreen/PlayerStats"), Text("PlayerScreen/StatsButton/text")));
 	}
 
 	[Fact]

@@ -81,6 +81,7 @@ public class PlayerAvatar : MonoBehaviour {
         existingEquipment?.TryGetValue("hand1", out oldHand1);
         string oldHand2 = null;
         existingEquipment?.TryGetValue("hand2", out oldHand2);
+        bool mountsCleared = false;
         if(newHand1 != oldHand1 || newHand2 != oldHand2) {
             // Equal hand values mark one item held in both hands; entering or leaving that state
             // clears both weapon mounts.
@@ -88,6 +89,7 @@ public class PlayerAvatar : MonoBehaviour {
             bool rightChanged = oldHand1 == oldHand2;
 
             if(leftChanged || rightChanged) {
+                mountsCleared = true;
                 UnityInterface.AddWeapon(player, null,
                     true, 0, 0, 0, 0, 0, 0, 1);
                 UnityInterface.AddWeapon(player, null,
@@ -112,7 +114,8 @@ public class PlayerAvatar : MonoBehaviour {
             string newEquipment = (string)pair.Value;
             string oldEquipment = null;
             existingEquipment?.TryGetValue(pair.Key, out oldEquipment);
-            if(newEquipment == oldEquipment) {
+            // A hand is redressed even when unchanged if both weapon mounts were cleared above.
+            if(newEquipment == oldEquipment && !(mountsCleared && (pair.Key == "hand1" || pair.Key == "hand2"))) {
                 continue;
             }
 

@@ -104,10 +104,10 @@ public class Inventory
 		var unitInstance = GetUnit(unit);
 		if (unitInstance != null)
 		{
-			// Tops up XP to exactly this level's requirement so the level-up cost stays consistent
-			// with the level.
-			int xpRequired = GetUnitLevelUpCost(unit);
-			unitInstance["xp"] = (int)unitInstance["xp"] + xpRequired;
+			// Sets XP to exactly what the levels below this one require, so the level-up cost stays
+			// consistent with the level.
+			int xpRequired = (int)BoardLogic.LevelsTuning["Units"]["xp"][level - 1];
+			unitInstance["xp"] = xpRequired;
 			unitInstance["level"] = level;
 		}
 	}

@@ -89,7 +89,7 @@ public class UnitVS : MonoBehaviour
 		_levelText.SetText(attacker.GetLevel().ToString());
 
 		// same team or not
-		bool showEnemy = (attacker != target);
+		bool showEnemy = (target != null && attacker != target);
 		ShowEnemy(showEnemy);
 		if (showEnemy)
 		{
@@ -211,7 +211,8 @@ public class UnitVS : MonoBehaviour
 
 	/// <summary>
 	/// With useDamage false, the damage comes from the attacker's min/max range after the target's
-	/// reduction; otherwise the fixed value is used as is (negative means a heal).
+	/// reduction; otherwise the fixed value is shown and taken after the same reduction (negative
+	/// means a heal, taken as is).
 	/// </summary>
 	private void Attack(Unit attacker, Unit target, bool useDamage, int damage)
 	{
@@ -253,10 +254,9 @@ public class UnitVS : MonoBehaviour
 			if (damage > 0)
 			{
 				_damageText.SetText(damage.ToString());
-				// On this path the return value is ignored and the raw damage is subtracted with
-				// no reduction.
-				target.CalculateDamageTaken(attacker, damage);
-				minHealth -= damage;
+				// The health row takes the damage after the target's reduction, as the skill
+				// applies it.
+				minHealth -= target.CalculateDamageTaken(attacker, damage);
 				maxHealth = minHealth;
 			}
 			else if (damage < 0)
@@ -324,6 +324,7 @@ public class UnitVS : MonoBehaviour
 		_enemyBG.SetActive(show);
 		_enemyLevelText.gameObject.SetActive(show);
 		_enemyUnitImage.gameObject.SetActive(show);
+		_playerEnemyImage.SetActive(show);
 		_enemyDiamond.SetActive(show);
 	}
 

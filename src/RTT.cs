@@ -38,6 +38,9 @@ public class RTT : MonoBehaviour
 
     void OnDestroy()
     {
+        if (_tex != null) {
+            Destroy(_tex);
+        }
     }
 
 }

@@ -249,23 +249,23 @@ public class SkillTreeTooltip : MonoBehaviour
 			// the opposite direction, so the arrow still points at the node.
 			if (x < 0f)
 			{
-				_arrowUp.anchoredPosition = new Vector2(x - DownArrowHorizOffset, _arrowUp.anchoredPosition.y);
+				_arrowUp.anchoredPosition = new Vector2(x - UpArrowHorizOffset, _arrowUp.anchoredPosition.y);
 				((Transform)_arrowUp).localEulerAngles = new Vector3(((Transform)_arrowUp).localEulerAngles.x, 180f, ((Transform)_arrowUp).localEulerAngles.z);
 			}
 			else
 			{
-				_arrowUp.anchoredPosition = new Vector2(x + DownArrowHorizOffset, _arrowUp.anchoredPosition.y);
+				_arrowUp.anchoredPosition = new Vector2(x + UpArrowHorizOffset, _arrowUp.anchoredPosition.y);
 				((Transform)_arrowUp).localEulerAngles = new Vector3(((Transform)_arrowUp).localEulerAngles.x, 0f, ((Transform)_arrowUp).localEulerAngles.z);
 			}
 		}
 		else if (x < 0f)
 		{
-			_arrowDown.anchoredPosition = new Vector2(x - UpArrowHorizOffset, _arrowDown.anchoredPosition.y);
+			_arrowDown.anchoredPosition = new Vector2(x - DownArrowHorizOffset, _arrowDown.anchoredPosition.y);
 			((Transform)_arrowDown).localEulerAngles = new Vector3(((Transform)_arrowDown).localEulerAngles.x, 180f, ((Transform)_arrowDown).localEulerAngles.z);
 		}
 		else
 		{
-			_arrowDown.anchoredPosition = new Vector2(x + UpArrowHorizOffset, _arrowDown.anchoredPosition.y);
+			_arrowDown.anchoredPosition = new Vector2(x + DownArrowHorizOffset, _arrowDown.anchoredPosition.y);
 			((Transform)_arrowDown).localEulerAngles = new Vector3(((Transform)_arrowDown).localEulerAngles.x, 0f, ((Transform)_arrowDown).localEulerAngles.z);
 		}
 		// Corner 2 is the panel's top-right corner in local space; the close button is placed

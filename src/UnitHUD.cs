@@ -30,10 +30,11 @@ public class UnitHUD : MonoBehaviour
         _maxHealth = maxHealth;
         // The skill icon shows only when the cooldown is exactly 0 and the unit deals damage.
         bool flag = cooldown == 0;
+        ((Component)_damageText).gameObject.SetActive(true);
+        ((Component)_damageIcon).gameObject.SetActive(true);
         if (minDamage == maxDamage)
         {
-            // A fixed damage of 0 hides the damage text and icon. Nothing here reactivates them,
-            // so a later nonzero call relies on them being active already.
+            // A fixed damage of 0 hides the damage text and icon shown above.
             if (minDamage == 0)
             {
                 ((Component)_damageText).gameObject.SetActive(false);

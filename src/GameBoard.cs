@@ -311,17 +311,27 @@ public class GameBoard : MonoBehaviour
                 return;
             } else {
                 SceneManager.UnloadScene(_environmentScene);
+                // Forgotten at once, so a call made before the new scene is loaded neither reuses
+                // nor unloads it again.
+                _environmentScene = default(Scene);
                 Resources.UnloadUnusedAssets();
             }
         }
         _sceneLoadInProgress = SceneManager.LoadSceneAsync(sceneName, new LoadSceneParameters { loadSceneMode = LoadSceneMode.Additive });
-        StartCoroutine(WaitEnvironmentLoaded(sceneName));
+        StartCoroutine(WaitEnvironmentLoaded(sceneName, _sceneLoadInProgress));
     }
 
-    IEnumerator WaitEnvironmentLoaded(string sceneName) {
+    IEnumerator WaitEnvironmentLoaded(string sceneName, AsyncOperation load) {
         // Polled each frame because the load is asynchronous and additive.
-        while(!_sceneLoadInProgress.isDone) {
+        while(!load.isDone) {
             yield return null;
+        }
+
+        // A later call started another load before this one finished: this scene is dropped and
+        // that load records its own scene and runs the callback.
+        if(load != _sceneLoadInProgress) {
+            SceneManager.UnloadScene(SceneManager.GetSceneByName(sceneName));
+            yield break;
         }
 
         _sceneLoadInProgress = null;

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,12 +15,14 @@ public class DevToolsTests : GameTest
 {
 	// The tutorial state is static: each test starts from a fresh one.
 
-	/// <summary>Presses the debug menu button whose label `show` lists at "<path>/Text".</summary>
-	void Press(string label)
+	/// <summary>The path of the debug menu button whose label `show` lists at "<path>/Text".</summary>
+	string Button(string label)
 	{
 		var line = Run("show").Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("DebugMenu/") && l.EndsWith("/Text: " + label));
-		Run("press " + line.Substring(0, line.Length - ("/Text: " + label).Length));
+		return line.Substring(0, line.Length - ("/Text: " + label).Length);
 	}
+
+	void Press(string label) => Run("press " + Button(label));
 
 	static UIScreen Top => ScreenManager.Instance.GetTopScreen();
 	int Inventory(string currency) => (int)Team["inventory"][currency];
@@ -215,6 +218,29 @@ public class DevToolsTests : GameTest
 		finally {
 			Application.streamingAssetsPath = assets;
 		}
+	}
+
+	/// <summary>
+	/// The first mission of a run loads its environment scene; the debug menu's replay, pressed while
+	/// that load is still going, loads it again. One copy stays loaded and nothing throws.
+	/// </summary>
+	[Fact]
+	public void AMissionStartedWhileTheEnvironmentLoadsLeavesOneEnvironment()
+	{
+		// A first run plays a mission, which saves a replay.
+		BootAtHome();
+		StartFirstDebugMission();
+		Engine.Reset();
+		Tutorial.Instance = new Tutorial();
+		BootAtHome();
+		Run("key F1", "wait 1");
+		Press("Skip All Tutorial");
+		Press("Missions");
+		Run("key F1");
+		Run("press DebugMissionScreen/MissionList/Viewport/Content/MissionSelectionNodePrefab(Clone)", "press " + Button("Play Replay"), "wait 30");
+		Assert.IsType<HUDScreen>(Top);
+		Assert.Single(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).name == "proto_level_01");
+		Assert.DoesNotContain("NullReferenceException", Log.ToString());
 	}
 
 	[Fact]

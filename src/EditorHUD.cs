@@ -463,8 +463,12 @@ public class EditorHUD : UIScreen
 	private void OnLoadMission(Dialog dlg)
 	{
 		LoadJSON();
-		SetCurrentMissionName(dlg.GetInputText());
-		LoadMission(_currentMissionName);
+		string missionName = dlg.GetInputText();
+		if (_missionsJSON["Missions"][missionName] != null)
+		{
+			SetCurrentMissionName(missionName);
+			LoadMission(missionName);
+		}
 	}
 
 	private List<string> GetMissions()
@@ -501,8 +505,8 @@ public class EditorHUD : UIScreen
 			int x = (int)unit["x"];
 			int y = (int)unit["y"];
 			int level = (int)unit["level"];
-			// Skill level is not read back from the file, so every loaded unit starts at skill 1.
-			int skillLevel = 1;
+			// SaveMission leaves the skill level out when it equals the level.
+			int skillLevel = Utils.JSONGet(unit, "skillLevel", level);
 			int player = Utils.JSONGet(unit, "player", 2);
 			JArray aiRoles = unit["ai"] as JArray;
 			bool target = Utils.JSONGet(unit, "target", false);
@@ -638,6 +642,11 @@ public class EditorHUD : UIScreen
 	private void LoadMap(string mapName)
 	{
 		ClearTerrain();
+		// Stored actions point at the board before the load, so the undo history goes too.
+		_actions.Clear();
+		_actionsCursor = 0;
+		UndoButton.interactable = false;
+		RedoButton.interactable = false;
 		SetCurrentMapName(mapName);
 		string mapString = (string)_mapsJSON["Maps"][mapName];
 		Utils.Assert(mapString.Length == _board.GetSize() * 3);
@@ -755,8 +764,8 @@ public class EditorHUD : UIScreen
 				unitJSON["y"] = unit.y;
 				unitJSON["level"] = unit.Level;
 
-				// Skill level is written only when it differs from the level, yet LoadMission
-				// never reads it back.
+				// Skill level is written only when it differs from the level; LoadMission reads
+				// the level when it is absent.
 				if (unit.SkillLevel != unit.Level) {
 					unitJSON["skillLevel"] = unit.SkillLevel;
 				}

@@ -182,7 +182,7 @@ public class DevToolsTests : GameTest
 			var painted = editor.GetMapString();
 			Assert.Equal("01a" + original.Substring(3), painted);
 			Run("select EditorHUD/ModeSelect 1", "select EditorHUD/UnitDropdown " + Option(editor.UnitDropdown, "Wolf"), "select EditorHUD/AIRoleDropdown 1 2",
-				"tap 4 6", "call EditorHUD.Undo", "call EditorHUD.Undo");
+				"type EditorHUD/SkillLevelInput 3", "tap 4 6", "call EditorHUD.Undo", "call EditorHUD.Undo");
 			Assert.Equal(original, editor.GetMapString());
 			Run("call EditorHUD.Redo", "call EditorHUD.Redo");
 			Assert.Equal(painted, editor.GetMapString());
@@ -195,11 +195,20 @@ public class DevToolsTests : GameTest
 			var mission = JObject.Parse(File.ReadAllText(Path.Combine(json, "missions.json")))["Missions"]["Edited"];
 			Assert.Equal("edited", (string)mission["map"]);
 			Assert.Contains(mission["units"], u => (string)u["id"] == "Wolf" && (int)u["x"] == 4 && (int)u["y"] == 6
-				&& u["ai"].Values<string>().SequenceEqual(new[] { "hunter", "spawn_seeker" }));
+				&& u["ai"].Values<string>().SequenceEqual(new[] { "hunter", "spawn_seeker" }) && (int)u["skillLevel"] == 3);
 			Assert.Equal("0402", (string)mission["playerSpawn"]);
 			Assert.Contains("0403", mission["unitSpawn"].Values<string>());
 			Assert.Contains("0404", mission["startSpawn"].Values<string>());
 			Assert.Equal(new[] { "0405" }, mission["aiSpawn"].Values<string>());
+
+			// A load drops the undo history: undo can't bring back the board of before the load.
+			Run(Dialog("OnLoadMissionButton", "Edited"));
+			Run("call EditorHUD.Undo", "call EditorHUD.Undo");
+			Assert.Equal(painted, editor.GetMapString());
+			// A mission name that names none leaves the editor as it was.
+			Run(Dialog("OnLoadMissionButton", "Missing"));
+			Assert.Equal("Edited", editor.MissionLabel.text);
+			Assert.Equal(painted, editor.GetMapString());
 
 			Run("key P", "wait 40");
 			Assert.IsType<HUDScreen>(Top);
@@ -208,11 +217,18 @@ public class DevToolsTests : GameTest
 			Run("call HUDScreen.OnButtonPauseMenu", "call HUDScreen.OnButtonQuitMission", "wait 5");
 			Assert.IsType<EditorHUD>(Top);
 			Assert.Equal(painted, editor.GetMapString());
+			// The reloaded mission keeps the unit's skill level for the next save.
+			Run(Dialog("OnSaveMissionButton", "Edited"));
+			mission = JObject.Parse(File.ReadAllText(Path.Combine(json, "missions.json")))["Missions"]["Edited"];
+			Assert.Contains(mission["units"], u => (string)u["id"] == "Wolf" && (int?)u["skillLevel"] == 3);
 
 			Engine.Reset();
 			Program.Start(true);
 			editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
+			Run("tap 0 0");
 			Run(Dialog("OnLoadMapButton", "edited"));
+			Assert.Equal(painted, editor.GetMapString());
+			Run("call EditorHUD.Undo");
 			Assert.Equal(painted, editor.GetMapString());
 		}
 		finally {

@@ -789,7 +789,7 @@ public class BoardLogic
         _initialSpawnPoints[0] = _spawnPoints[0];
         _initialSpawnPoints[1] = _spawnPoints[1];
         _aiSpawnList = mission["spawn_ai_list"] as JObject;
-        _waiting_for_ai_spawn = Utils.JSONGet(mission, "dialogue_ai_spawn", 0);
+        _waiting_for_ai_spawn = Utils.JSONGet(mission, "dialogue_ai_spawn", 0f);
 
         {
                 var pSpawn = (string)mission["playerSpawn"];

@@ -31,11 +31,10 @@ public class DebugMissionSelectionNode : MonoBehaviour
 
         button.interactable = true;
 
-        // colors is a struct copy and is never assigned back, so these colours don't reach the
-        // button.
         var colors = button.colors;
         colors.normalColor = Color.white;
         colors.highlightedColor = Color.white;
+        button.colors = colors;
     }
 
     private void OnClick()

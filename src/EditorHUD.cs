@@ -520,7 +520,7 @@ public class EditorHUD : UIScreen
 		// When spawns_ai is absent it falls back to the plain spawns count.
 		int spawns_ai = Utils.JSONGet(mission, "spawns_ai", spawns);
 		SpawnsAIInput.text = spawns_ai.ToString();
-		_dialogue_ai_spawn = Utils.JSONGet(mission, "dialogue_ai_spawn", 0);
+		_dialogue_ai_spawn = Utils.JSONGet(mission, "dialogue_ai_spawn", 0f);
 		_aiSpawnList = mission["spawn_ai_list"] as JObject;
 		if (_aiSpawnList != null && _aiSpawnList.Count > 0)
 		{

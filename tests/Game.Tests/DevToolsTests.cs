@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -14,12 +15,14 @@ public class DevToolsTests : GameTest
 {
 	// The tutorial state is static: each test starts from a fresh one.
 
-	/// <summary>Presses the debug menu button whose label `show` lists at "<path>/Text".</summary>
-	void Press(string label)
+	/// <summary>The path of the debug menu button whose label `show` lists at "<path>/Text".</summary>
+	string Button(string label)
 	{
 		var line = Run("show").Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("DebugMenu/") && l.EndsWith("/Text: " + label));
-		Run("press " + line.Substring(0, line.Length - ("/Text: " + label).Length));
+		return line.Substring(0, line.Length - ("/Text: " + label).Length);
 	}
+
+	void Press(string label) => Run("press " + Button(label));
 
 	static UIScreen Top => ScreenManager.Instance.GetTopScreen();
 	int Inventory(string currency) => (int)Team["inventory"][currency];
@@ -179,7 +182,7 @@ public class DevToolsTests : GameTest
 			var painted = editor.GetMapString();
 			Assert.Equal("01a" + original.Substring(3), painted);
 			Run("select EditorHUD/ModeSelect 1", "select EditorHUD/UnitDropdown " + Option(editor.UnitDropdown, "Wolf"), "select EditorHUD/AIRoleDropdown 1 2",
-				"tap 4 6", "call EditorHUD.Undo", "call EditorHUD.Undo");
+				"type EditorHUD/SkillLevelInput 3", "tap 4 6", "call EditorHUD.Undo", "call EditorHUD.Undo");
 			Assert.Equal(original, editor.GetMapString());
 			Run("call EditorHUD.Redo", "call EditorHUD.Redo");
 			Assert.Equal(painted, editor.GetMapString());
@@ -192,11 +195,20 @@ public class DevToolsTests : GameTest
 			var mission = JObject.Parse(File.ReadAllText(Path.Combine(json, "missions.json")))["Missions"]["Edited"];
 			Assert.Equal("edited", (string)mission["map"]);
 			Assert.Contains(mission["units"], u => (string)u["id"] == "Wolf" && (int)u["x"] == 4 && (int)u["y"] == 6
-				&& u["ai"].Values<string>().SequenceEqual(new[] { "hunter", "spawn_seeker" }));
+				&& u["ai"].Values<string>().SequenceEqual(new[] { "hunter", "spawn_seeker" }) && (int)u["skillLevel"] == 3);
 			Assert.Equal("0402", (string)mission["playerSpawn"]);
 			Assert.Contains("0403", mission["unitSpawn"].Values<string>());
 			Assert.Contains("0404", mission["startSpawn"].Values<string>());
 			Assert.Equal(new[] { "0405" }, mission["aiSpawn"].Values<string>());
+
+			// A load drops the undo history: undo can't bring back the board of before the load.
+			Run(Dialog("OnLoadMissionButton", "Edited"));
+			Run("call EditorHUD.Undo", "call EditorHUD.Undo");
+			Assert.Equal(painted, editor.GetMapString());
+			// A mission name that names none leaves the editor as it was.
+			Run(Dialog("OnLoadMissionButton", "Missing"));
+			Assert.Equal("Edited", editor.MissionLabel.text);
+			Assert.Equal(painted, editor.GetMapString());
 
 			Run("key P", "wait 40");
 			Assert.IsType<HUDScreen>(Top);
@@ -205,16 +217,46 @@ public class DevToolsTests : GameTest
 			Run("call HUDScreen.OnButtonPauseMenu", "call HUDScreen.OnButtonQuitMission", "wait 5");
 			Assert.IsType<EditorHUD>(Top);
 			Assert.Equal(painted, editor.GetMapString());
+			// The reloaded mission keeps the unit's skill level for the next save.
+			Run(Dialog("OnSaveMissionButton", "Edited"));
+			mission = JObject.Parse(File.ReadAllText(Path.Combine(json, "missions.json")))["Missions"]["Edited"];
+			Assert.Contains(mission["units"], u => (string)u["id"] == "Wolf" && (int?)u["skillLevel"] == 3);
 
 			Engine.Reset();
 			Program.Start(true);
 			editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
+			Run("tap 0 0");
 			Run(Dialog("OnLoadMapButton", "edited"));
+			Assert.Equal(painted, editor.GetMapString());
+			Run("call EditorHUD.Undo");
 			Assert.Equal(painted, editor.GetMapString());
 		}
 		finally {
 			Application.streamingAssetsPath = assets;
 		}
+	}
+
+	/// <summary>
+	/// The first mission of a run loads its environment scene; the debug menu's replay, pressed while
+	/// that load is still going, loads it again. One copy stays loaded and nothing throws.
+	/// </summary>
+	[Fact]
+	public void AMissionStartedWhileTheEnvironmentLoadsLeavesOneEnvironment()
+	{
+		// A first run plays a mission, which saves a replay.
+		BootAtHome();
+		StartFirstDebugMission();
+		Engine.Reset();
+		Tutorial.Instance = new Tutorial();
+		BootAtHome();
+		Run("key F1", "wait 1");
+		Press("Skip All Tutorial");
+		Press("Missions");
+		Run("key F1");
+		Run("press DebugMissionScreen/MissionList/Viewport/Content/MissionSelectionNodePrefab(Clone)", "press " + Button("Play Replay"), "wait 30");
+		Assert.IsType<HUDScreen>(Top);
+		Assert.Single(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).name == "proto_level_01");
+		Assert.DoesNotContain("NullReferenceException", Log.ToString());
 	}
 
 	[Fact]

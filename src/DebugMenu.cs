@@ -177,7 +177,7 @@ public class DebugMenu : MonoBehaviour
 	public void ToggleNoAI()
 	{
 		bool noAI = BoardLogic.Instance.ToggleNoAI();
-		SetButtonLabel(_noAIButton, noAI ? "No AI" : "AI");
+		SetButtonLabel(_noAIButton, noAI ? "AI" : "No AI");
 	}
 
 	/// <summary>

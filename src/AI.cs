@@ -1660,7 +1660,7 @@ public class AI
 
         int dirX;
         int dirY;
-        Actions.CalculateLineAoEDirection(_unitInfo[unit].x, _unitInfo[unit].y, x, y, out dirX, out dirY);
+        Actions.CalculateLineAoEDirection(posX, posY, x, y, out dirX, out dirY);
 
         int distance = GetSkillActionParam(unit, "distance", 1);
         int damage = GetSkillActionParam(unit, "damage", 0);
@@ -2055,6 +2055,10 @@ public class AI
         ApplyAttack(moves, unit, posX, posY, x, y);
 
         PosInfo posInfo = _unitPositions[BoardLogic.Instance.GetOffset(x, y)];
+        if (posInfo.player < 0)
+        {
+            return; // the attack killed the target and emptied its cell
+        }
         Unit target = _enemyInfo[posInfo.index].unit;
         Unit us = _unitInfo[unit].unit;
         int distance = GetSkillActionParam(unit, "distance", 1);

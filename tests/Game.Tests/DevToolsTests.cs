@@ -161,15 +161,7 @@ public class DevToolsTests : GameTest
 	[Fact]
 	public void EditorPaintsSavesPlaysAndReloadsAMission()
 	{
-		var assets = Application.streamingAssetsPath;
-		Application.streamingAssetsPath = Path.Combine(DataPath, "assets");
-		try {
-			Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "JSON"));
-			foreach (var f in Directory.GetFiles(Path.Combine(assets, "JSON")))
-				File.Copy(f, Path.Combine(Application.streamingAssetsPath, "JSON", Path.GetFileName(f)));
-			File.Copy(Path.Combine(assets, "buildconfig.json"), Path.Combine(Application.streamingAssetsPath, "buildconfig.json"));
-			Program.Start(true);
-			var editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
+		InEditor(editor => {
 			string[] Dialog(string open, string text) => new[] { "call EditorHUD." + open, "type DialogPrefab(Clone)/InputField " + text, "key Return", "wait 2" };
 			int Option(Dropdown dropdown, string text) => dropdown.options.FindIndex(o => o.text == text);
 
@@ -211,10 +203,7 @@ public class DevToolsTests : GameTest
 			editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
 			Run(Dialog("OnLoadMapButton", "edited"));
 			Assert.Equal(painted, editor.GetMapString());
-		}
-		finally {
-			Application.streamingAssetsPath = assets;
-		}
+		});
 	}
 
 	[Fact]

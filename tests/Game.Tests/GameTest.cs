@@ -59,6 +59,24 @@ public abstract class GameTest : IDisposable
 		Frames(3);
 	}
 
+	/// <summary>Starts the map editor on a copy of the data (the editor saves into it) and runs <paramref name="body"/> with it.</summary>
+	protected void InEditor(Action<EditorHUD> body)
+	{
+		var assets = Application.streamingAssetsPath;
+		Application.streamingAssetsPath = Path.Combine(DataPath, "assets");
+		try {
+			Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "JSON"));
+			foreach (var f in Directory.GetFiles(Path.Combine(assets, "JSON")))
+				File.Copy(f, Path.Combine(Application.streamingAssetsPath, "JSON", Path.GetFileName(f)));
+			File.Copy(Path.Combine(assets, "buildconfig.json"), Path.Combine(Application.streamingAssetsPath, "buildconfig.json"));
+			Program.Start(true);
+			body(UnityEngine.Object.FindObjectOfType<EditorHUD>());
+		}
+		finally {
+			Application.streamingAssetsPath = assets;
+		}
+	}
+
 	/// <summary>Runs host commands (a frame after each); returns what they printed, log lines included.</summary>
 	protected string Run(params string[] commands)
 	{

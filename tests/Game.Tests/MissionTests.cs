@@ -268,4 +268,26 @@ public class MissionTests : GameTest
 		Assert.True(Board.IsSpawningTurn() && Board.GetPlayerUnit().GetHealth() == 15);
 		Assert.DoesNotContain("[Exception]", Log.ToString());
 	}
+
+	[Fact]
+	public void AnAIGolemsStompThatKillsFromARuneIsPlannedAndPlayed()
+	{
+		InEditor(editor => {
+			string Option(UnityEngine.UI.Dropdown dropdown, string text) => dropdown.options.FindIndex(o => o.text == text).ToString();
+			// Forest02 without its bunnies: an AI Golem two tiles from a player's Wolf (5 health), a Potency Rune between.
+			Run("call EditorHUD.OnLoadMissionButton", "type DialogPrefab(Clone)/InputField Forest02", "key Return", "wait 2",
+				"select EditorHUD/TerrainDropdown " + Option(editor.TerrainDropdown, "Potency Rune"), "tap 2 4",
+				"select EditorHUD/ModeSelect 1", "select EditorHUD/UnitDropdown 0", "tap 1 4", "tap 3 4", "tap 2 5",
+				"select EditorHUD/UnitDropdown " + Option(editor.UnitDropdown, "Golem"), "tap 2 5",
+				"select EditorHUD/UnitDropdown " + Option(editor.UnitDropdown, "Wolf"), "select EditorHUD/UnitPlayerSelect 1", "tap 2 3",
+				"key P", "wait 40", "key F1", "call DebugMenu.SkipAllTutorial", "key F1");
+			var wolf = At(2, 3);
+			EndTurn();
+			// The Golem's 4 damage can't kill from where it stands; its Stomp from the rune (+3) does.
+			var turn = Run("call HUDScreen.OnEndTurnButton", "call PopupScreen.OnAcceptDialog", "wait 200");
+			Assert.DoesNotContain("[Exception]", turn);
+			Assert.Equal(("Golem", 0), (At(2, 4).GetUnitType(), wolf.GetHealth()));
+			Assert.False(Board.IsAITurn());
+		});
+	}
 }

@@ -2238,12 +2238,15 @@ public class BoardLogic
         {
                 int moveIndex = _aiCurrentMove;
                 ++_aiCurrentMove;
+                // The unit is kept here: a match that ends while the action plays clears _aiMoves
+                // before the callback runs.
+                Unit unit = _aiMoves[moveIndex].unit;
                 if (_aiMoves[moveIndex].skillX >= 0)
                 {
                         Unit_Skill(_aiMoves[moveIndex].unit, _aiMoves[moveIndex].skillX, _aiMoves[moveIndex].skillY, _aiMoves[moveIndex].posX, _aiMoves[moveIndex].posY,
                                    ()=>
                                    {
-                                           _aiMoves[moveIndex].unit.CheckAllMovesDone();
+                                           unit.CheckAllMovesDone();
                                            AI_NextMove();
                                    }
                         );
@@ -2253,7 +2256,7 @@ public class BoardLogic
                         Unit_Attack(_aiMoves[moveIndex].unit, _aiMoves[moveIndex].target, _aiMoves[moveIndex].posX, _aiMoves[moveIndex].posY,
                                     ()=>
                                     {
-                                            _aiMoves[moveIndex].unit.CheckAllMovesDone();
+                                            unit.CheckAllMovesDone();
                                             AI_NextMove();
                                     }
                         );
@@ -2263,7 +2266,7 @@ public class BoardLogic
                         Unit_Move(_aiMoves[moveIndex].unit, _aiMoves[moveIndex].posX, _aiMoves[moveIndex].posY,
                                   ()=>
                                   {
-                                          _aiMoves[moveIndex].unit.CheckAllMovesDone();
+                                          unit.CheckAllMovesDone();
                                           AI_NextMove();
                                   }
                         );

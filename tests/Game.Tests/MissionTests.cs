@@ -270,6 +270,25 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
+	public void AMatchEndingAsTheAIsBlowLandsEndsTheAITurnCleanly()
+	{
+		OnMap(next: 3);
+		Play(3);
+		// The player waits in the boar's reach; the AI's turns run in short steps until the blow that kills lands.
+		var player = Board.GetPlayerUnit();
+		for (int turn = 0; turn < 12 && player.GetHealth() > 0; turn++) {
+			if (turn > 0 && player.GetY() < 2) Run($"tap 1 {player.GetY()}", $"tap 1 {player.GetY() + 1}", "wait 30");
+			Run("call HUDScreen.OnEndTurnButton");
+			if (SM.PopupScreen.IsVisible()) Run("call PopupScreen.OnAcceptDialog");
+			for (int step = 0; step < 20 && player.GetHealth() > 0; step++) Run("wait 10");
+		}
+		Assert.True(Board.IsAITurn() && player.GetHealth() == 0);
+		// The match ends while the attack's completion waits on the fall.
+		Assert.DoesNotContain("[Exception]", Run("key F1", "call DebugMenu.DebugWin", "key F1", "wait 90"));
+		Assert.Same(SM.MissionVictoryScreen, SM.GetTopScreen());
+	}
+
+	[Fact]
 	public void AnAIGolemsStompThatKillsFromARuneIsPlannedAndPlayed()
 	{
 		InEditor(editor => {

@@ -80,10 +80,8 @@ public abstract class IModifier {
 			_expiresIn--;
 
 			if (_expiresIn <= 0) {
+				// RemoveModifier runs End, which removes any persistent VFX and calls OnEnd.
 				_unit.RemoveModifier( this );
-				// The expiry path calls only OnEnd, not End, so any persistent VFX is not removed
-				// by this path.
-				OnEnd();
 				return false;
 			}
 		}

@@ -436,7 +436,7 @@ public class Unit
 
     public void SetAttacksLeft(int attacks)
     {
-        _attacksLeft = 1;
+        _attacksLeft = attacks;
         _tilesDirty = true;
     }
 

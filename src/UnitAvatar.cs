@@ -373,7 +373,10 @@ public class UnitAvatar : MonoBehaviour
 
 		// The animator may have been disabled by FreezeAnimation, so it is re-enabled before any
 		// new action plays.
-		_animator.enabled = true;
+		if(_animator != null)
+		{
+			_animator.enabled = true;
+		}
 
 		// A queued action cancels an in-progress teleport by snapping straight to its destination,
 		// so the action starts from the final position.

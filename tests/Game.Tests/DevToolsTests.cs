@@ -164,15 +164,7 @@ public class DevToolsTests : GameTest
 	[Fact]
 	public void EditorPaintsSavesPlaysAndReloadsAMission()
 	{
-		var assets = Application.streamingAssetsPath;
-		Application.streamingAssetsPath = Path.Combine(DataPath, "assets");
-		try {
-			Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, "JSON"));
-			foreach (var f in Directory.GetFiles(Path.Combine(assets, "JSON")))
-				File.Copy(f, Path.Combine(Application.streamingAssetsPath, "JSON", Path.GetFileName(f)));
-			File.Copy(Path.Combine(assets, "buildconfig.json"), Path.Combine(Application.streamingAssetsPath, "buildconfig.json"));
-			Program.Start(true);
-			var editor = UnityEngine.Object.FindObjectOfType<EditorHUD>();
+		InEditor(editor => {
 			string[] Dialog(string open, string text) => new[] { "call EditorHUD." + open, "type DialogPrefab(Clone)/InputField " + text, "key Return", "wait 2" };
 			int Option(Dropdown dropdown, string text) => dropdown.options.FindIndex(o => o.text == text);
 
@@ -230,10 +222,7 @@ public class DevToolsTests : GameTest
 			Assert.Equal(painted, editor.GetMapString());
 			Run("call EditorHUD.Undo");
 			Assert.Equal(painted, editor.GetMapString());
-		}
-		finally {
-			Application.streamingAssetsPath = assets;
-		}
+		});
 	}
 
 	/// <summary>

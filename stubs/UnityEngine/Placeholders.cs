@@ -1,4 +1,4 @@
-// Stand-in for editor-made content (scenes, prefabs, Resources): the placeholder rules of DESIGN.md.
+// Stand-in for editor-made content (scenes, prefabs, Resources).
 // A null serialized field of a placeholder's component gets the loaded scene's object of that type,
 // a template for a prefab, or a child placeholder; Resources.Load gives one blank asset per path.
 // Also Unity's serialized-field copy used by Instantiate.

@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Home, header and the meta screens (jobs J11-J18), each from the start past the FTUE.</summary>
+/// <summary>Home, header and the meta screens, each from the start past the FTUE.</summary>
 public class MetaTests : GameTest
 {
 	static ScreenManager SM => ScreenManager.Instance;

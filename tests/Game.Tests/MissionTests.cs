@@ -7,7 +7,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>A campaign mission from the map to its rewards (jobs J2-J8), each from the start past the FTUE.</summary>
+/// <summary>A campaign mission from the map to its rewards, each from the start past the FTUE.</summary>
 public class MissionTests : GameTest
 {
 	const string Map = "CampaignScreen/Scroll/Viewport/map/missions/";

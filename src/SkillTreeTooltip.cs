@@ -83,9 +83,9 @@ public class SkillTreeTooltip : MonoBehaviour
 	/// </summary>
 	public void SetNode(SkillTreeNode nodeWidget, Callback callback)
 	{
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 		_callback = callback;
-		if ((Object)(object)_nodeWidget != (Object)null)
+		if (_nodeWidget != null)
 		{
 			_nodeWidget.ShowHighlight(false);
 		}
@@ -93,13 +93,13 @@ public class SkillTreeTooltip : MonoBehaviour
 		nodeWidget.ShowHighlight(true);
 		// Child lookups run once, on the first call; _movable is the marker that they have already
 		// been done.
-		if ((Object)(object)_movable == (Object)null)
+		if (_movable == null)
 		{
-			_movable = UnityInterface.FindChild<RectTransform>(base.gameObject, "movable");
-			_arrowDown = UnityInterface.FindChild<RectTransform>(base.gameObject, "movable/point_down");
-			_arrowUp = UnityInterface.FindChild<RectTransform>(base.gameObject, "movable/point_up");
-			_movable = UnityInterface.FindChild<RectTransform>(base.gameObject, "movable");
-			_panel = UnityInterface.FindChild<RectTransform>(base.gameObject, "movable/panel");
+			_movable = UnityInterface.FindChild<RectTransform>(gameObject, "movable");
+			_arrowDown = UnityInterface.FindChild<RectTransform>(gameObject, "movable/point_down");
+			_arrowUp = UnityInterface.FindChild<RectTransform>(gameObject, "movable/point_up");
+			_movable = UnityInterface.FindChild<RectTransform>(gameObject, "movable");
+			_panel = UnityInterface.FindChild<RectTransform>(gameObject, "movable/panel");
 			_title = UnityInterface.FindChild<TextMeshProUGUI>(_movable.gameObject, "panel/title");
 			_locked1 = UnityInterface.FindChild<TextMeshProUGUI>(_movable.gameObject, "panel/unlock_previous/desc");
 			_lockedbg1 = UnityInterface.FindChild<Image>(_movable.gameObject, "panel/unlock_previous");
@@ -119,11 +119,11 @@ public class SkillTreeTooltip : MonoBehaviour
 		// would throw on the index.
 		JObject tuning = BoardLogic.SkillTreeTuning["SkillTree"][_nodeId] as JObject;
 		string name = (string)tuning["name"];
-		((TMP_Text)_title).SetText(name.ToUpper() + " NODE");
+		_title.SetText(name.ToUpper() + " NODE");
 		string tier1Desc = (string)tuning["tiers"][0]["desc"];
 		string tier2Desc = (string)tuning["tiers"][1]["desc"];
-		((TMP_Text)_desc1).SetText(tier1Desc);
-		((TMP_Text)_desc2).SetText(tier2Desc);
+		_desc1.SetText(tier1Desc);
+		_desc2.SetText(tier2Desc);
 		bool active = false;
 		string lockedText1 = null;
 		string lockedText2 = null;
@@ -170,30 +170,30 @@ public class SkillTreeTooltip : MonoBehaviour
 			}
 			icon1Sprite = SpriteComplete;
 		}
-		((Component)_button).gameObject.SetActive(active);
+		_button.gameObject.SetActive(active);
 		if (lockedText1 != null)
 		{
-			((Component)_lockedbg1).gameObject.SetActive(true);
-			((TMP_Text)_locked1).SetText(lockedText1);
+			_lockedbg1.gameObject.SetActive(true);
+			_locked1.SetText(lockedText1);
 		}
 		else
 		{
-			((Component)_lockedbg1).gameObject.SetActive(false);
+			_lockedbg1.gameObject.SetActive(false);
 		}
 		if (lockedText2 != null)
 		{
-			((Component)_lockedbg2).gameObject.SetActive(true);
-			((TMP_Text)_locked2).SetText(lockedText2);
+			_lockedbg2.gameObject.SetActive(true);
+			_locked2.SetText(lockedText2);
 		}
 		else
 		{
-			((Component)_lockedbg2).gameObject.SetActive(false);
+			_lockedbg2.gameObject.SetActive(false);
 		}
-		((Graphic)_bg1).color = bg1Color;
-		((Graphic)_bg2).color = bg2Color;
+		_bg1.color = bg1Color;
+		_bg2.color = bg2Color;
 		_icon1.sprite = icon1Sprite;
 		_icon2.sprite = icon2Sprite;
-		RectTransform nodeRect = ((Component)nodeWidget).GetComponent<RectTransform>();
+		RectTransform nodeRect = nodeWidget.GetComponent<RectTransform>();
 		// A node in the upper half (y above 0) gets the panel anchored and pivoted at its top
 		// edge. A node at or below 0 gets it anchored at the bottom edge.
 		if (nodeRect.anchoredPosition.y > 0f)
@@ -203,7 +203,7 @@ public class SkillTreeTooltip : MonoBehaviour
 			_panel.anchorMax = new Vector2(0.5f, 1f);
 			_panel.pivot = new Vector2(0.5f, 1f);
 			_movable.anchoredPosition = new Vector2(0f, y);
-			((MonoBehaviour)this).StartCoroutine(ShowArrow(true, nodeRect.anchoredPosition.x));
+			StartCoroutine(ShowArrow(true, nodeRect.anchoredPosition.x));
 		}
 		else
 		{
@@ -212,11 +212,11 @@ public class SkillTreeTooltip : MonoBehaviour
 			_panel.anchorMax = new Vector2(0.5f, 0f);
 			_panel.pivot = new Vector2(0.5f, 0f);
 			_movable.anchoredPosition = new Vector2(0f, y);
-			((MonoBehaviour)this).StartCoroutine(ShowArrow(false, nodeRect.anchoredPosition.x));
+			StartCoroutine(ShowArrow(false, nodeRect.anchoredPosition.x));
 		}
-		((Component)_arrowDown).gameObject.SetActive(false);
-		((Component)_arrowUp).gameObject.SetActive(false);
-		((Component)_closeButton).gameObject.SetActive(false);
+		_arrowDown.gameObject.SetActive(false);
+		_arrowUp.gameObject.SetActive(false);
+		_closeButton.gameObject.SetActive(false);
 	}
 
 	public void OnUnlock()
@@ -226,8 +226,8 @@ public class SkillTreeTooltip : MonoBehaviour
 
 	public void Hide()
 	{
-		base.gameObject.SetActive(false);
-		if ((Object)(object)_nodeWidget != (Object)null)
+		gameObject.SetActive(false);
+		if (_nodeWidget != null)
 		{
 			_nodeWidget.ShowHighlight(false);
 			_nodeWidget = null;
@@ -241,8 +241,8 @@ public class SkillTreeTooltip : MonoBehaviour
 	private IEnumerator ShowArrow(bool pointUp, float x)
 	{
 		yield return null;
-		((Component)_arrowDown).gameObject.SetActive(!pointUp);
-		((Component)_arrowUp).gameObject.SetActive(pointUp);
+		_arrowDown.gameObject.SetActive(!pointUp);
+		_arrowUp.gameObject.SetActive(pointUp);
 		if (pointUp)
 		{
 			// A node on the left half mirrors the arrow (Y rotation 180) and applies the offset in
@@ -250,29 +250,29 @@ public class SkillTreeTooltip : MonoBehaviour
 			if (x < 0f)
 			{
 				_arrowUp.anchoredPosition = new Vector2(x - UpArrowHorizOffset, _arrowUp.anchoredPosition.y);
-				((Transform)_arrowUp).localEulerAngles = new Vector3(((Transform)_arrowUp).localEulerAngles.x, 180f, ((Transform)_arrowUp).localEulerAngles.z);
+				_arrowUp.localEulerAngles = new Vector3(_arrowUp.localEulerAngles.x, 180f, _arrowUp.localEulerAngles.z);
 			}
 			else
 			{
 				_arrowUp.anchoredPosition = new Vector2(x + UpArrowHorizOffset, _arrowUp.anchoredPosition.y);
-				((Transform)_arrowUp).localEulerAngles = new Vector3(((Transform)_arrowUp).localEulerAngles.x, 0f, ((Transform)_arrowUp).localEulerAngles.z);
+				_arrowUp.localEulerAngles = new Vector3(_arrowUp.localEulerAngles.x, 0f, _arrowUp.localEulerAngles.z);
 			}
 		}
 		else if (x < 0f)
 		{
 			_arrowDown.anchoredPosition = new Vector2(x - DownArrowHorizOffset, _arrowDown.anchoredPosition.y);
-			((Transform)_arrowDown).localEulerAngles = new Vector3(((Transform)_arrowDown).localEulerAngles.x, 180f, ((Transform)_arrowDown).localEulerAngles.z);
+			_arrowDown.localEulerAngles = new Vector3(_arrowDown.localEulerAngles.x, 180f, _arrowDown.localEulerAngles.z);
 		}
 		else
 		{
 			_arrowDown.anchoredPosition = new Vector2(x + DownArrowHorizOffset, _arrowDown.anchoredPosition.y);
-			((Transform)_arrowDown).localEulerAngles = new Vector3(((Transform)_arrowDown).localEulerAngles.x, 0f, ((Transform)_arrowDown).localEulerAngles.z);
+			_arrowDown.localEulerAngles = new Vector3(_arrowDown.localEulerAngles.x, 0f, _arrowDown.localEulerAngles.z);
 		}
 		// Corner 2 is the panel's top-right corner in local space; the close button is placed
 		// there using the panel's anchors.
 		_panel.GetLocalCorners(_localCorners);
 		Vector3 corner = _localCorners[2];
-		((Component)_closeButton).gameObject.SetActive(true);
+		_closeButton.gameObject.SetActive(true);
 		_closeButton.anchorMin = _panel.anchorMin;
 		_closeButton.anchorMax = _panel.anchorMax;
 		_closeButton.anchoredPosition = (Vector2)corner;

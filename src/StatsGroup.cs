@@ -27,15 +27,15 @@ public class StatsGroup : MonoBehaviour
 
 	public void SetStats(JObject config)
 	{
-		if ((Object)(object)_damageText == (Object)null)
+		if (_damageText == null)
 		{
-			_damageText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Damage/stat");
-			_attackRangeText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "AttackRange/stat");
-			_healthText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Health/stat");
-			_armorText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Armor/stat");
-			_moveRange = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "MovementRange/text");
-			_moveType = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "MovementType/text");
-			_skill = UnityInterface.FindChild<SkillName>(base.gameObject, "Skill");
+			_damageText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Damage/stat");
+			_attackRangeText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "AttackRange/stat");
+			_healthText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Health/stat");
+			_armorText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Armor/stat");
+			_moveRange = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "MovementRange/text");
+			_moveType = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "MovementType/text");
+			_skill = UnityInterface.FindChild<SkillName>(gameObject, "Skill");
 		}
 		PopulateStats(config);
 	}
@@ -48,18 +48,18 @@ public class StatsGroup : MonoBehaviour
 		int maxDamage = Utils.JSONGet(config, "maxdmg", minDamage);
 		if (minDamage == maxDamage)
 		{
-			((TMP_Text)_damageText).SetText(((object)minDamage).ToString());
+			_damageText.SetText(minDamage.ToString());
 		}
 		else
 		{
-			((TMP_Text)_damageText).SetText(string.Concat(minDamage, "-", maxDamage));
+			_damageText.SetText(string.Concat(minDamage, "-", maxDamage));
 		}
-		((TMP_Text)_attackRangeText).SetText(((object)(int)config["attack"]).ToString());
-		((TMP_Text)_healthText).SetText(((object)(int)config["health"]).ToString());
-		((TMP_Text)_armorText).SetText(Utils.JSONGet(config, "armor", 0).ToString());
-		((TMP_Text)_moveRange).SetText(((int)config["move"] / 10).ToString());
+		_attackRangeText.SetText(((int)config["attack"]).ToString());
+		_healthText.SetText(((int)config["health"]).ToString());
+		_armorText.SetText(Utils.JSONGet(config, "armor", 0).ToString());
+		_moveRange.SetText(((int)config["move"] / 10).ToString());
 		bool canFly = Utils.JSONGet(config, "fly", false);
-		((TMP_Text)_moveType).SetText((string)(canFly ? "Air" : "Ground"));
+		_moveType.SetText(canFly ? "Air" : "Ground");
 		// A missing "skill" key passes null to SetSkill.
 		_skill.SetSkill(config["skill"] as JObject);
 	}

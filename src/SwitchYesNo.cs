@@ -28,9 +28,9 @@ public class SwitchYesNo : MonoBehaviour
 	/// </summary>
 	public void Set(bool yes, OnChanged callback)
 	{
-		_bg = UnityInterface.FindChild<Image>(base.gameObject, "bg");
-		_yesText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "yes");
-		_noText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "no");
+		_bg = UnityInterface.FindChild<Image>(gameObject, "bg");
+		_yesText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "yes");
+		_noText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "no");
 		_callback = callback;
 		_yes = yes;
 		Refresh();
@@ -40,15 +40,15 @@ public class SwitchYesNo : MonoBehaviour
 	{
 		if (_yes)
 		{
-			((Component)_bg).transform.localScale = new Vector3(-1f, 1f, 1f);
-			((Graphic)_yesText).color = Color.black;
-			((Graphic)_noText).color = new Color(0.5f, 0.5f, 0.5f);
+			_bg.transform.localScale = new Vector3(-1f, 1f, 1f);
+			_yesText.color = Color.black;
+			_noText.color = new Color(0.5f, 0.5f, 0.5f);
 		}
 		else
 		{
-			((Component)_bg).transform.localScale = new Vector3(1f, 1f, 1f);
-			((Graphic)_noText).color = Color.black;
-			((Graphic)_yesText).color = new Color(0.5f, 0.5f, 0.5f);
+			_bg.transform.localScale = new Vector3(1f, 1f, 1f);
+			_noText.color = Color.black;
+			_yesText.color = new Color(0.5f, 0.5f, 0.5f);
 		}
 	}
 

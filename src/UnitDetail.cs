@@ -51,7 +51,7 @@ public class UnitDetail : MonoBehaviour
 
 	public void Hide()
 	{
-		base.gameObject.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -62,7 +62,7 @@ public class UnitDetail : MonoBehaviour
 	{
 		if (unit == null)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 			return;
 		}
 		_isRealUnit = true;
@@ -88,7 +88,7 @@ public class UnitDetail : MonoBehaviour
 	{
 		if (unitType == null)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 			return;
 		}
 		_isRealUnit = false;
@@ -105,51 +105,51 @@ public class UnitDetail : MonoBehaviour
 	/// </summary>
 	private void SetUnit(int spawnCost, int moveRange, int bonusMoveRange, int attackRange, int bonusAttackRange, int level, int bonusLevels, int health, int maxHealth, int minDamage, int maxDamage, int bonusDamage, int armor, int bonusArmor, JObject skillConfig, int skillCooldown, bool isThePlayer, string unitName, string iconName, bool canFly, List<IModifier> mods, bool enemy)
 	{
-		base.gameObject.SetActive(true);
+		gameObject.SetActive(true);
 		// _unitImage is the marker that the one-time child lookups are done.
-		if ((UnityEngine.Object)_unitImage == (UnityEngine.Object)null)
+		if (_unitImage == null)
 		{
-			_healthText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Health");
-			_damageText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Damage");
-			_armorText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Armor");
-			_moveText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Move");
-			_rangeText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Range");
-			_skill = (GameObject)UnityInterface.FindChild(base.gameObject, "Skill");
+			_healthText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Health");
+			_damageText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Damage");
+			_armorText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Armor");
+			_moveText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Move");
+			_rangeText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Range");
+			_skill = (GameObject)UnityInterface.FindChild(gameObject, "Skill");
 			_skillText = UnityInterface.FindChild<TextMeshProUGUI>(_skill, "SkillDescription");
 			_skillLabel = UnityInterface.FindChild<TextMeshProUGUI>(_skill, "SkillName");
 			_skillIcon = UnityInterface.FindChild<UnityEngine.UI.Image>(_skill, "SkillIcon");
 			_skillReady = UnityInterface.FindChild<TextMeshProUGUI>(_skill, "SkillReady");
-			_buffs = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "Buffs");
-			_unitImage = UnityInterface.FindChild<UnityEngine.UI.Image>(base.gameObject, "Image");
-			_spawnWidget = (GameObject)UnityInterface.FindChild(base.gameObject, "spawn_bg");
-			_level = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "UnitLevel");
-			_playerImage = (GameObject)UnityInterface.FindChild(base.gameObject, "Player");
-			_spawnCost = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "spawn_bg/SpawnCost");
+			_buffs = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Buffs");
+			_unitImage = UnityInterface.FindChild<UnityEngine.UI.Image>(gameObject, "Image");
+			_spawnWidget = (GameObject)UnityInterface.FindChild(gameObject, "spawn_bg");
+			_level = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "UnitLevel");
+			_playerImage = (GameObject)UnityInterface.FindChild(gameObject, "Player");
+			_spawnCost = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "spawn_bg/SpawnCost");
 		}
-		((TMP_Text)_moveText).SetText(((object)(moveRange / 10)).ToString());
-		((TMP_Text)_rangeText).SetText(((object)attackRange).ToString());
-		((TMP_Text)_level).SetText(((object)level).ToString());
-		((TMP_Text)_spawnCost).SetText(((object)spawnCost).ToString());
+		_moveText.SetText((moveRange / 10).ToString());
+		_rangeText.SetText(attackRange.ToString());
+		_level.SetText(level.ToString());
+		_spawnCost.SetText(spawnCost.ToString());
 		if (maxHealth > 0)
 		{
-			((TMP_Text)_healthText).SetText(health + "/" + maxHealth);
+			_healthText.SetText(health + "/" + maxHealth);
 		}
 		else
 		{
-			((TMP_Text)_healthText).SetText(((object)health).ToString());
+			_healthText.SetText(health.ToString());
 		}
 		// Bonus damage shifts both ends of the range, for example 2-4 with +1 shows 3-5.
 		minDamage += bonusDamage;
 		maxDamage += bonusDamage;
 		if (minDamage == maxDamage)
 		{
-			((TMP_Text)_damageText).SetText(minDamage.ToString());
+			_damageText.SetText(minDamage.ToString());
 		}
 		else
 		{
-			((TMP_Text)_damageText).SetText(minDamage.ToString() + "-" + maxDamage.ToString());
+			_damageText.SetText(minDamage.ToString() + "-" + maxDamage.ToString());
 		}
-		((TMP_Text)_armorText).SetText(armor.ToString());
+		_armorText.SetText(armor.ToString());
 		if (skillConfig == null)
 		{
 			_skill.SetActive(false);
@@ -160,36 +160,36 @@ public class UnitDetail : MonoBehaviour
 			// A skill config must contain a "ui" object with "name", "text" and "icon", or this
 			// throws.
 			string skillName = ((string)skillConfig["ui"]["name"]).ToUpper();
-			((TMP_Text)_skillLabel).SetText(skillName);
+			_skillLabel.SetText(skillName);
 			// Any cooldown at or below zero counts as ready.
 			if (skillCooldown <= 0)
 			{
-				((TMP_Text)_skillReady).SetText("READY");
+				_skillReady.SetText("READY");
 			}
 			else
 			{
-				((TMP_Text)_skillReady).SetText(((object)skillCooldown).ToString());
+				_skillReady.SetText(skillCooldown.ToString());
 			}
 			string skillText = (string)skillConfig["ui"]["text"];
-			((TMP_Text)_skillText).SetText(skillText);
+			_skillText.SetText(skillText);
 			_skillIcon.sprite = Resources.Load<Sprite>((string)skillConfig["ui"]["icon"]);
 		}
-		UnityEngine.UI.Image image = UnityInterface.FindChild<UnityEngine.UI.Image>(base.gameObject, "Image");
+		UnityEngine.UI.Image image = UnityInterface.FindChild<UnityEngine.UI.Image>(gameObject, "Image");
 		if (isThePlayer)
 		{
-			((Component)_unitImage).gameObject.SetActive(false);
+			_unitImage.gameObject.SetActive(false);
 			_spawnWidget.gameObject.SetActive(false);
 			_playerImage.SetActive(true);
 		}
 		else
 		{
-			((Component)_unitImage).gameObject.SetActive(true);
+			_unitImage.gameObject.SetActive(true);
 			_playerImage.SetActive(false);
 			// The spawn cost is shown only for non-player units that are not enemies.
 			_spawnWidget.gameObject.SetActive(!enemy);
 			Sprite icon = LoadIcon(iconName);
 			// If the icon fails to load, the previous sprite stays.
-			if ((UnityEngine.Object)icon != (UnityEngine.Object)null)
+			if (icon != null)
 			{
 				image.sprite = icon;
 			}
@@ -215,7 +215,7 @@ public class UnitDetail : MonoBehaviour
 				}
 			}
 		}
-		((TMP_Text)_buffs).SetText(stringBuilder.ToString());
+		_buffs.SetText(stringBuilder.ToString());
 	}
 
 	private Sprite LoadIcon(string icon)

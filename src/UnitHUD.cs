@@ -29,17 +29,17 @@ public class UnitHUD : MonoBehaviour
         _health = health;
         _maxHealth = maxHealth;
         // The skill icon shows only when the cooldown is exactly 0 and the unit deals damage.
-        bool flag = cooldown == 0;
-        ((Component)_damageText).gameObject.SetActive(true);
-        ((Component)_damageIcon).gameObject.SetActive(true);
+        bool showSkill = cooldown == 0;
+        _damageText.gameObject.SetActive(true);
+        _damageIcon.gameObject.SetActive(true);
         if (minDamage == maxDamage)
         {
             // A fixed damage of 0 hides the damage text and icon shown above.
             if (minDamage == 0)
             {
-                ((Component)_damageText).gameObject.SetActive(false);
-                ((Component)_damageIcon).gameObject.SetActive(false);
-                flag = false;
+                _damageText.gameObject.SetActive(false);
+                _damageIcon.gameObject.SetActive(false);
+                showSkill = false;
             }
             else
             {
@@ -50,9 +50,9 @@ public class UnitHUD : MonoBehaviour
         {
             _damageText.SetText(minDamage.ToString() + "-" + maxDamage);
         }
-        if (flag && skillIcon != "")
+        if (showSkill && skillIcon != "")
         {
-            ((Component)_skillIcon).gameObject.SetActive(true);
+            _skillIcon.gameObject.SetActive(true);
             // The sprite is reloaded only when the icon path changes.
             if (skillIcon != _skill)
             {
@@ -62,7 +62,7 @@ public class UnitHUD : MonoBehaviour
         }
         else
         {
-            ((Component)_skillIcon).gameObject.SetActive(false);
+            _skillIcon.gameObject.SetActive(false);
         }
         _healthText.SetText(health.ToString());
     }

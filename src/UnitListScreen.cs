@@ -57,8 +57,8 @@ public class UnitListScreen : UIScreenWithBack
         for (int index = 0; index < grid.transform.childCount; )
         {
             Transform child = grid.transform.GetChild(index);
-            if ((UnityEngine.Object)((Component)child).GetComponent<UnitListWidget>() != (UnityEngine.Object)null)
-                this._pool.Return(((Component)child).gameObject);
+            if (child.GetComponent<UnitListWidget>() != null)
+                this._pool.Return(child.gameObject);
             else
                 ++index;
         }
@@ -81,7 +81,7 @@ public class UnitListScreen : UIScreenWithBack
 
         Clear(_ownedUnitsGrid);
         Clear(_notFoundUnitsGrid);
-        Array.Clear((Array)_ownedPlayerUnits, 0, _ownedPlayerUnits.Length);
+        Array.Clear(_ownedPlayerUnits, 0, _ownedPlayerUnits.Length);
         _units.Clear();
 
         using (IEnumerator<KeyValuePair<string, JToken>> enumerator = ((JObject)BoardLogic.TeamDoc["units"]).GetEnumerator())
@@ -94,14 +94,13 @@ public class UnitListScreen : UIScreenWithBack
                 if (indexOf >= 0)
                 {
                     this._ownedPlayerUnits[indexOf] = true;
-                    UnitListWidget component = this._pool.Borrow(this._ownedUnitsGrid).GetComponent<UnitListWidget>();
+                    UnitListWidget widget = this._pool.Borrow(this._ownedUnitsGrid).GetComponent<UnitListWidget>();
                     // count is this unit's position in the _units paging order, captured per
                     // widget.
                     int count = this._units.Count;
-                    component.SetUnit(unit.Key, (UnitListWidget.Callback)(() => this.OnUnitSelected(count, unit.Key)));
+                    widget.SetUnit(unit.Key, () => this.OnUnitSelected(count, unit.Key));
                     this._units.Add(indexOf);
-                    bool flag = this._pipped && Pips.IsUnitPipped(unit.Key);
-                    component.SetPip(flag);
+                    widget.SetPip(this._pipped && Pips.IsUnitPipped(unit.Key));
                 }
             }
         }
@@ -110,7 +109,7 @@ public class UnitListScreen : UIScreenWithBack
         {
             if (!this._ownedPlayerUnits[i])
             {
-                UnitListWidget component = this._pool.Borrow(this._notFoundUnitsGrid).GetComponent<UnitListWidget>();
+                UnitListWidget widget = this._pool.Borrow(this._notFoundUnitsGrid).GetComponent<UnitListWidget>();
                 int index = i;
                 int count = this._units.Count;
                 string unitTypeId = this._validPlayerUnits[i];
@@ -118,11 +117,11 @@ public class UnitListScreen : UIScreenWithBack
                 // paging and OpenUnit skip them.
                 if (Crates.IsUnitAvailable(unitTypeId))
                 {
-                    component.SetUnit(unitTypeId, (UnitListWidget.Callback)(() => this.OnUnitSelected(count, this._validPlayerUnits[index])));
+                    widget.SetUnit(unitTypeId, () => this.OnUnitSelected(count, this._validPlayerUnits[index]));
                     this._units.Add(i);
                 }
                 else
-                    component.SetUnit(unitTypeId, (UnitListWidget.Callback)null);
+                    widget.SetUnit(unitTypeId, null);
             }
         }
 
@@ -132,7 +131,7 @@ public class UnitListScreen : UIScreenWithBack
         if (this._started)
         {
             bool hasActiveTutorial = Tutorial.Instance.GetActiveTutorial() != null;
-            ((Behaviour)this._scroller).enabled = !hasActiveTutorial;
+            this._scroller.enabled = !hasActiveTutorial;
         }
     }
 
@@ -161,7 +160,7 @@ public class UnitListScreen : UIScreenWithBack
 
         this._unitScreenData.index = index;
         this._unitScreenData.unitType = unitId;
-        ScreenManager.Instance.Push(ScreenManager.Instance.UnitScreen, (object)this._unitScreenData);
+        ScreenManager.Instance.Push(ScreenManager.Instance.UnitScreen, this._unitScreenData);
     }
 
     public void OnButtonLeft(int index)
@@ -176,7 +175,7 @@ public class UnitListScreen : UIScreenWithBack
         this._unitScreenData.unitType = this._validPlayerUnits[this._units[index]];
         // The unit screen is popped and pushed again so it reloads with the new data.
         ScreenManager.Instance.Pop(ScreenManager.Instance.UnitScreen);
-        ScreenManager.Instance.Push(ScreenManager.Instance.UnitScreen, (object)this._unitScreenData);
+        ScreenManager.Instance.Push(ScreenManager.Instance.UnitScreen, this._unitScreenData);
     }
 
     public void OnButtonRight(int index)
@@ -189,7 +188,7 @@ public class UnitListScreen : UIScreenWithBack
         this._unitScreenData.index = index;
         this._unitScreenData.unitType = this._validPlayerUnits[this._units[index]];
         ScreenManager.Instance.Pop(ScreenManager.Instance.UnitScreen);
-        ScreenManager.Instance.Push(ScreenManager.Instance.UnitScreen, (object)this._unitScreenData);
+        ScreenManager.Instance.Push(ScreenManager.Instance.UnitScreen, this._unitScreenData);
     }
 
     /// <summary>
@@ -201,8 +200,8 @@ public class UnitListScreen : UIScreenWithBack
         for (int i = 0; i < childCount; ++i)
         {
             UnitListWidget widget = _ownedUnitsGrid.transform.GetChild(i).GetComponent<UnitListWidget>();
-            if ((UnityEngine.Object)widget != (UnityEngine.Object)null && widget.GetUnitType() == unitId)
-                return ((Component)widget).gameObject;
+            if (widget != null && widget.GetUnitType() == unitId)
+                return widget.gameObject;
         }
         return null;
     }

@@ -27,33 +27,33 @@ public class UnitListWidget : MonoBehaviour
 	public void SetUnit(string unitType, Callback callback = null)
 	{
 		_unitType = unitType;
-		if ((UnityEngine.Object)_icon == (UnityEngine.Object)null)
+		if (_icon == null)
 		{
-			_pip = (GameObject)UnityInterface.FindChild(base.gameObject, "pip");
-			_icon = UnityInterface.FindChild<Image>(base.gameObject, "Image");
-			_spawnCostText = UnityInterface.FindChild<TextMeshProUGUI>(base.gameObject, "SpawnCost");
+			_pip = (GameObject)UnityInterface.FindChild(gameObject, "pip");
+			_icon = UnityInterface.FindChild<Image>(gameObject, "Image");
+			_spawnCostText = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "SpawnCost");
 		}
 		// Old listeners are removed first so a reused widget does not fire the callbacks of
 		// earlier units.
-		Button button = ((Component)this).GetComponent<Button>();
-		if ((UnityEngine.Object)button != (UnityEngine.Object)null)
+		Button button = GetComponent<Button>();
+		if (button != null)
 		{
-			((UnityEvent)button.onClick).RemoveAllListeners();
+			button.onClick.RemoveAllListeners();
 		}
 		JObject unitTuning = BoardLogic.Instance.GetUnitTuning(unitType);
 		int spawnCost = (int)unitTuning["spawn"];
-		((TMP_Text)_spawnCostText).SetText(((object)spawnCost).ToString());
+		_spawnCostText.SetText(spawnCost.ToString());
 		Sprite icon = LoadIcon(Utils.JSONGet(unitTuning, "icon", ""));
 		_icon.sprite = icon;
 		// Units present in the team document are always drawn at full colour. Any other unit is
 		// dimmed and not clickable unless a callback is given.
 		if (BoardLogic.TeamDoc["units"][unitType] is JObject)
 		{
-			((Graphic)_icon).color = Color.white;
-			if ((UnityEngine.Object)button != (UnityEngine.Object)null)
+			_icon.color = Color.white;
+			if (button != null)
 			{
-				((Selectable)button).interactable = true;
-				((UnityEvent)button.onClick).AddListener((UnityAction)delegate
+				button.interactable = true;
+				button.onClick.AddListener(delegate
 				{
 					callback?.Invoke();
 				});
@@ -61,13 +61,13 @@ public class UnitListWidget : MonoBehaviour
 		}
 		else
 		{
-			((Graphic)_icon).color = (((object)callback != null) ? Color.white : UnavailableUnit);
-			if ((UnityEngine.Object)button != (UnityEngine.Object)null)
+			_icon.color = ((callback != null) ? Color.white : UnavailableUnit);
+			if (button != null)
 			{
-				((Selectable)button).interactable = callback != null;
+				button.interactable = callback != null;
 				if (callback != null)
 				{
-					((UnityEvent)button.onClick).AddListener((UnityAction)delegate
+					button.onClick.AddListener(delegate
 					{
 						callback?.Invoke();
 					});
@@ -75,7 +75,7 @@ public class UnitListWidget : MonoBehaviour
 			}
 		}
 		// Every SetUnit call clears the pip; callers set it again through SetPip.
-		if ((UnityEngine.Object)_pip != (UnityEngine.Object)null)
+		if (_pip != null)
 		{
 			_pip.SetActive(false);
 		}

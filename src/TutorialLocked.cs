@@ -44,7 +44,7 @@ public class TutorialLocked : MonoBehaviour
         {
             alpha = 1f;
         }
-        ((UnityEngine.UI.Graphic)image).color = new Color(1f, 1f, 1f, alpha);
+        image.color = new Color(1f, 1f, 1f, alpha);
     }
 
     private void FadeDone()

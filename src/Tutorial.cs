@@ -16,7 +16,7 @@ public class Tutorial
 
 		public bool IsCompleted()
 		{
-			return Utils.JSONGet((JObject)(BoardLogic.TeamDoc["tutorial"]["completed"] as JObject), GetName(), defaultValue: false);
+			return Utils.JSONGet(BoardLogic.TeamDoc["tutorial"]["completed"] as JObject, GetName(), defaultValue: false);
 		}
 
 		public void Resume(string resumePoint)
@@ -128,10 +128,10 @@ public class Tutorial
 		{
 			// The overlay is hidden while a popup, the pause menu or a mission intro is showing,
 			// so it does not cover them.
-			bool flag = ScreenManager.Instance.PopupScreen.IsVisible();
-			flag = flag || (ScreenManager.Instance.GetTopScreen() == ScreenManager.Instance.HUDScreen && ScreenManager.Instance.HUDScreen.IsPauseMenuVisible());
-			flag = flag || (ScreenManager.Instance.GetTopScreen() == ScreenManager.Instance.CampaignScreen && ScreenManager.Instance.CampaignScreen.IsMissionIntroVisible());
-			ScreenManager.Instance.TutorialOverlays.gameObject.SetActive(!flag);
+			bool hideOverlay = ScreenManager.Instance.PopupScreen.IsVisible();
+			hideOverlay = hideOverlay || (ScreenManager.Instance.GetTopScreen() == ScreenManager.Instance.HUDScreen && ScreenManager.Instance.HUDScreen.IsPauseMenuVisible());
+			hideOverlay = hideOverlay || (ScreenManager.Instance.GetTopScreen() == ScreenManager.Instance.CampaignScreen && ScreenManager.Instance.CampaignScreen.IsMissionIntroVisible());
+			ScreenManager.Instance.TutorialOverlays.gameObject.SetActive(!hideOverlay);
 			Update();
 		}
 
@@ -315,13 +315,13 @@ public class Tutorial
 		{
 			return false;
 		}
-		Tile item = new Tile(x, y);
+		Tile tile = new Tile(x, y);
 		// A non-empty tile whitelist takes precedence, and the tile blacklist is then ignored.
 		if (TileWhitelist.Count > 0)
 		{
-			return TileWhitelist.Contains(item);
+			return TileWhitelist.Contains(tile);
 		}
-		return !TileBlacklist.Contains(item);
+		return !TileBlacklist.Contains(tile);
 	}
 
 	public bool ValidateButtonClick(object button)
@@ -345,22 +345,22 @@ public class Tutorial
 
 	public bool EventGameStart()
 	{
-		if (!(BoardLogic.TeamDoc["tutorial"]["active"] is JObject jObject))
+		if (!(BoardLogic.TeamDoc["tutorial"]["active"] is JObject active))
 		{
 			return false;
 		}
-		string text = (string)jObject["id"];
-		string text2 = (string)jObject["stage"];
-		if (text2 == "")
+		string name = (string)active["id"];
+		string resumePoint = (string)active["stage"];
+		if (resumePoint == "")
 		{
 			return false;
 		}
 		for (int i = 0; i < _tutorials.Count; i++)
 		{
-			if (!_tutorials[i].IsCompleted() && _tutorials[i].GetName() == text)
+			if (!_tutorials[i].IsCompleted() && _tutorials[i].GetName() == name)
 			{
 				_activeTutorial = _tutorials[i];
-				_activeTutorial.Resume(text2);
+				_activeTutorial.Resume(resumePoint);
 				return true;
 			}
 		}

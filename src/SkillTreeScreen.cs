@@ -136,11 +136,11 @@ public class SkillTreeScreen : UIScreenWithBack
 
         for (int i = 0; i < img.transform.childCount; ++i)
         {
-            Image scope = img.transform.GetChild(i).GetComponent<Image>();
+            Image childImage = img.transform.GetChild(i).GetComponent<Image>();
 
-            if (scope != null)
+            if (childImage != null)
             {
-                SetSpriteRecursively(scope, sprite, tiled);
+                SetSpriteRecursively(childImage, sprite, tiled);
             }
         }
     }

@@ -22,20 +22,20 @@ public class Saga_TapEncounter : ITutorialStage
     public override void Start()
     {
         // Nothing is whitelisted or shown when no button exists for this mission in normal mode.
-        GameObject g = ScreenManager.Instance.CampaignScreen.GetButtonForMission("normal", _mission);
-        if (g != null)
+        GameObject button = ScreenManager.Instance.CampaignScreen.GetButtonForMission("normal", _mission);
+        if (button != null)
         {
-            Tutorial.Instance.Whitelist.Add(g);
+            Tutorial.Instance.Whitelist.Add(button);
 
             // The campaign and header unlocks run only when the mission button is found.
             UnlockCampaignButtons();
             UnlockHeader();
 
-            RectTransform rt = g.GetComponent<RectTransform>();
+            RectTransform rt = button.GetComponent<RectTransform>();
             if (rt != null)
             {
                 // Get the Player sizeDelta y rect
-                RectTransform rt2 = ScreenManager.Instance.CampaignScreen.Player.GetComponent<RectTransform>();
+                RectTransform playerRect = ScreenManager.Instance.CampaignScreen.Player.GetComponent<RectTransform>();
 
                 // Arrow starts 10 right of the button, the hint 20 right, so the text clears the
                 // arrow.
@@ -46,13 +46,13 @@ public class Saga_TapEncounter : ITutorialStage
                 float altX = rt.anchoredPosition.x + 20;
                 float altY = rt.anchoredPosition.y;
 
-                if (rt2 != null)
+                if (playerRect != null)
                 {
                     // Height is taken from the Player object; with a height of 300 the arrow rises
                     // 230 and the hint 445.
-                    y += (int) rt2.sizeDelta.y - 70;
+                    y += (int) playerRect.sizeDelta.y - 70;
 
-                    altY += rt2.sizeDelta.y + 145;
+                    altY += playerRect.sizeDelta.y + 145;
                 }
                 else
                 {

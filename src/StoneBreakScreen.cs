@@ -52,13 +52,13 @@ public class StoneBreakScreen : UIScreen
         {
             if (this._rewards["units"] != null)
             {
-                string str = (string)this._rewards["units"][0];
-                ScreenManager.Instance.UnitUnlock.SetUnit(str);
+                string unit = (string)this._rewards["units"][0];
+                ScreenManager.Instance.UnitUnlock.SetUnit(unit);
             }
             else if (this._rewards["items"] != null)
             {
-                string str = (string)this._rewards["items"][0];
-                ScreenManager.Instance.ItemUnlock.SetItem(str, 1);
+                string item = (string)this._rewards["items"][0];
+                ScreenManager.Instance.ItemUnlock.SetItem(item, 1);
             }
         }
     }

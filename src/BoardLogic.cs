@@ -2435,7 +2435,7 @@ public class BoardLogic
                 _teamDoc = Utils.LoadJSONDoc("team.json");
                 // A saved team document with another version number is discarded and rebuilt from
                 // defaultteamdoc.json.
-                if ((int)Utils.JSONGet(_teamDoc, "version", 0) != _teamDocVersion)
+                if (Utils.JSONGet(_teamDoc, "version", 0) != _teamDocVersion)
                 {
                         _teamDoc = null;
                 }
@@ -2515,7 +2515,7 @@ public class BoardLogic
                 _replayMovePending = true;
         }
 
-        _dangerZoneVisible = (bool)Utils.JSONGet(_teamDoc, "dz", false);
+        _dangerZoneVisible = Utils.JSONGet(_teamDoc, "dz", false);
         RefreshDangerZone();
     }
 

@@ -127,8 +127,7 @@ public class AI
                 // can not deal more damage to a unit than it has health
                 damage = health;
             }
-            int newHealth = health - damage;
-            health = newHealth;
+            health -= damage;
             return health <= 0;
         }
 
@@ -606,7 +605,6 @@ public class AI
         // Starting at 0 means only a strictly positive score is taken.
         float maxScore = 0f;
         UnitInfo.Target usedTarget = UnitInfo.Target.Empty;
-        BoardLogic logic = BoardLogic.Instance;
         for (int i=0; i < _unitInfo.Count; i++)
         {
             if (_unitInfo[i].done)
@@ -725,7 +723,6 @@ public class AI
         float maxScore = 0f;
         AttackTile usedSkillTile = null;
         MoveTile usedMoveTile = default(MoveTile);
-        BoardLogic logic = BoardLogic.Instance;
         for (int i = 0; i < _unitInfo.Count; i++)
         {
             // Units on cooldown are skipped. So are skills whose "ai" value has no score function,
@@ -874,7 +871,6 @@ public class AI
         float maxScore = 0f;
         AttackTile usedSkillTile = null;
         MoveTile usedMoveTile = default(MoveTile);
-        BoardLogic logic = BoardLogic.Instance;
         for (int i = 0; i < _unitInfo.Count; i++)
         {
             if (_unitInfo[i].done || _unitInfo[i].unit.GetSkillCooldown() > 0)
@@ -1703,7 +1699,6 @@ public class AI
         }
 
         Unit target = _enemyInfo[posInfo.index].unit;
-        Unit us = _unitInfo[unit].unit;
         int distance = GetSkillActionParam(unit, "distance", 1);
         int posX2;
         int posY2;
@@ -2060,7 +2055,6 @@ public class AI
             return; // the attack killed the target and emptied its cell
         }
         Unit target = _enemyInfo[posInfo.index].unit;
-        Unit us = _unitInfo[unit].unit;
         int distance = GetSkillActionParam(unit, "distance", 1);
         int posX2;
         int posY2;

@@ -583,8 +583,8 @@ public class AI
 
             // FindIndex gives a list index here; it only checks that the cell is reachable this
             // turn.
-            int cost = _unitInfo[i].moves.FindIndex(p => p.x == x && p.y == y);
-            if (cost < 0)
+            int moveIndex = _unitInfo[i].moves.FindIndex(p => p.x == x && p.y == y);
+            if (moveIndex < 0)
             {
                 continue;
             }
@@ -1787,11 +1787,10 @@ public class AI
 
         int posOffset = BoardLogic.Instance.GetOffset(unitX, unitY);
         int newPosOffset = BoardLogic.Instance.GetOffset(posX, posY);
-        PosInfo tmp;
-        tmp = _unitPositions[posOffset];
-        PosInfo tmpNew = _unitPositions[newPosOffset];
-        _unitPositions[posOffset] = tmpNew;
-        _unitPositions[newPosOffset] = tmp;
+        PosInfo posInfo = _unitPositions[posOffset];
+        PosInfo newPosInfo = _unitPositions[newPosOffset];
+        _unitPositions[posOffset] = newPosInfo;
+        _unitPositions[newPosOffset] = posInfo;
 
         int moveRange = GetSkillActionParam(unit, "move", 10);
         BoardLogic.Instance.FloodFill(_scratchMove, null, null, posX, posY, moveRange, 0, 0, _unitInfo[unit].player, _unitInfo[unit].flags, PlayerOnXY);
@@ -1812,8 +1811,8 @@ public class AI
             }
         }
 
-        _unitPositions[posOffset] = tmp;
-        _unitPositions[newPosOffset] = tmpNew;
+        _unitPositions[posOffset] = posInfo;
+        _unitPositions[newPosOffset] = newPosInfo;
         if (index >= 0)
         {
             newX = _scratchMove[index].x;

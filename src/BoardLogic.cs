@@ -665,12 +665,10 @@ public class BoardLogic
     void LoadMap(string mapName)
     {
         var mapType = (string)_mapsTuning["Maps"][mapName];
-        JArray tiles = (JArray)_tilesTuning["Tiles"];
         // A map string holds 3 characters per tile: a two-digit number for the tile row in
         // tiles.json, then a character choosing the prefab. A 5x7 map is therefore 105 characters.
         Utils.Assert(mapType.Length == _width * _height * 3);
         int tileStringIndex = 0;
-        int index = 0;
         // x is the outer loop, so the order in the string matches the column-major offsets from
         // GetOffset.
         for (int i = 0; i < _width; i++)
@@ -681,7 +679,6 @@ public class BoardLogic
                         char tileModel = mapType[tileStringIndex + 2];
                         SetTile(i, j, tile, tileModel);
                         tileStringIndex += 3;
-                        index++;
                 }
         }
     }
@@ -2681,7 +2678,7 @@ public class BoardLogic
                 {
                         _draggingLastTile = new Tile(x, y);
 
-                        int totalCost = FindShortestPath(ref _dragPath, _selectedUnit.GetX(), _selectedUnit.GetY(), teleportX, teleportY, _selectedUnit.GetMovesLeft(), _selectedUnit.GetPlayer(), _selectedUnit.GetFloodFillFlags());
+                        FindShortestPath(ref _dragPath, _selectedUnit.GetX(), _selectedUnit.GetY(), teleportX, teleportY, _selectedUnit.GetMovesLeft(), _selectedUnit.GetPlayer(), _selectedUnit.GetFloodFillFlags());
 
                         UnityInterface.ClearSmallHighlights();
 

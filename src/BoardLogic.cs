@@ -635,8 +635,8 @@ public class BoardLogic
         JArray prefabOptions = (JArray)tileRow["prefab"];
         // '?' picks a random prefab variant. Otherwise the letter indexes the variants from 'a',
         // so 'c' selects the third.
-        int randomTile = tileIndex == '?' ? Utils.Rand(0, prefabOptions.Count) : tileIndex - 'a';
-        string prefab = (string)prefabOptions[randomTile];
+        int prefabIndex = tileIndex == '?' ? Utils.Rand(0, prefabOptions.Count) : tileIndex - 'a';
+        string prefab = (string)prefabOptions[prefabIndex];
 
         // An empty prefab name still goes through OnTileSpawned, so any object already on that
         // tile is destroyed.
@@ -664,10 +664,10 @@ public class BoardLogic
 
     void LoadMap(string mapName)
     {
-        var mapType = (string)_mapsTuning["Maps"][mapName];
+        var mapString = (string)_mapsTuning["Maps"][mapName];
         // A map string holds 3 characters per tile: a two-digit number for the tile row in
         // tiles.json, then a character choosing the prefab. A 5x7 map is therefore 105 characters.
-        Utils.Assert(mapType.Length == _width * _height * 3);
+        Utils.Assert(mapString.Length == _width * _height * 3);
         int tileStringIndex = 0;
         // x is the outer loop, so the order in the string matches the column-major offsets from
         // GetOffset.
@@ -675,8 +675,8 @@ public class BoardLogic
         {
                 for (int j = 0; j < _height; j++)
                 {
-                        int tile = Utils.BCD2Num(mapType, tileStringIndex);
-                        char tileModel = mapType[tileStringIndex + 2];
+                        int tile = Utils.BCD2Num(mapString, tileStringIndex);
+                        char tileModel = mapString[tileStringIndex + 2];
                         SetTile(i, j, tile, tileModel);
                         tileStringIndex += 3;
                 }
@@ -830,8 +830,8 @@ public class BoardLogic
         {
                 for (int i = 0; i < spawns.Count; i++)
                 {
-                        var num = (string)spawns[i];
-                        _startSpawnPoints.Add(new Tile(Utils.BCD2Num(num, 0), Utils.BCD2Num(num, 2)));
+                        var pSpawn = (string)spawns[i];
+                        _startSpawnPoints.Add(new Tile(Utils.BCD2Num(pSpawn, 0), Utils.BCD2Num(pSpawn, 2)));
                 }
         }
 

@@ -127,8 +127,7 @@ public class AI
                 // can not deal more damage to a unit than it has health
                 damage = health;
             }
-            int newHealth = health - damage;
-            health = newHealth;
+            health -= damage;
             return health <= 0;
         }
 
@@ -584,8 +583,8 @@ public class AI
 
             // FindIndex gives a list index here; it only checks that the cell is reachable this
             // turn.
-            int cost = _unitInfo[i].moves.FindIndex(p => p.x == x && p.y == y);
-            if (cost < 0)
+            int moveIndex = _unitInfo[i].moves.FindIndex(p => p.x == x && p.y == y);
+            if (moveIndex < 0)
             {
                 continue;
             }
@@ -606,7 +605,6 @@ public class AI
         // Starting at 0 means only a strictly positive score is taken.
         float maxScore = 0f;
         UnitInfo.Target usedTarget = UnitInfo.Target.Empty;
-        BoardLogic logic = BoardLogic.Instance;
         for (int i=0; i < _unitInfo.Count; i++)
         {
             if (_unitInfo[i].done)
@@ -725,7 +723,6 @@ public class AI
         float maxScore = 0f;
         AttackTile usedSkillTile = null;
         MoveTile usedMoveTile = default(MoveTile);
-        BoardLogic logic = BoardLogic.Instance;
         for (int i = 0; i < _unitInfo.Count; i++)
         {
             // Units on cooldown are skipped. So are skills whose "ai" value has no score function,
@@ -874,7 +871,6 @@ public class AI
         float maxScore = 0f;
         AttackTile usedSkillTile = null;
         MoveTile usedMoveTile = default(MoveTile);
-        BoardLogic logic = BoardLogic.Instance;
         for (int i = 0; i < _unitInfo.Count; i++)
         {
             if (_unitInfo[i].done || _unitInfo[i].unit.GetSkillCooldown() > 0)
@@ -1703,7 +1699,6 @@ public class AI
         }
 
         Unit target = _enemyInfo[posInfo.index].unit;
-        Unit us = _unitInfo[unit].unit;
         int distance = GetSkillActionParam(unit, "distance", 1);
         int posX2;
         int posY2;
@@ -1792,11 +1787,10 @@ public class AI
 
         int posOffset = BoardLogic.Instance.GetOffset(unitX, unitY);
         int newPosOffset = BoardLogic.Instance.GetOffset(posX, posY);
-        PosInfo tmp;
-        tmp = _unitPositions[posOffset];
-        PosInfo tmpNew = _unitPositions[newPosOffset];
-        _unitPositions[posOffset] = tmpNew;
-        _unitPositions[newPosOffset] = tmp;
+        PosInfo posInfo = _unitPositions[posOffset];
+        PosInfo newPosInfo = _unitPositions[newPosOffset];
+        _unitPositions[posOffset] = newPosInfo;
+        _unitPositions[newPosOffset] = posInfo;
 
         int moveRange = GetSkillActionParam(unit, "move", 10);
         BoardLogic.Instance.FloodFill(_scratchMove, null, null, posX, posY, moveRange, 0, 0, _unitInfo[unit].player, _unitInfo[unit].flags, PlayerOnXY);
@@ -1817,8 +1811,8 @@ public class AI
             }
         }
 
-        _unitPositions[posOffset] = tmp;
-        _unitPositions[newPosOffset] = tmpNew;
+        _unitPositions[posOffset] = posInfo;
+        _unitPositions[newPosOffset] = newPosInfo;
         if (index >= 0)
         {
             newX = _scratchMove[index].x;
@@ -2060,7 +2054,6 @@ public class AI
             return; // the attack killed the target and emptied its cell
         }
         Unit target = _enemyInfo[posInfo.index].unit;
-        Unit us = _unitInfo[unit].unit;
         int distance = GetSkillActionParam(unit, "distance", 1);
         int posX2;
         int posY2;

@@ -635,8 +635,8 @@ public class BoardLogic
         JArray prefabOptions = (JArray)tileRow["prefab"];
         // '?' picks a random prefab variant. Otherwise the letter indexes the variants from 'a',
         // so 'c' selects the third.
-        int randomTile = tileIndex == '?' ? Utils.Rand(0, prefabOptions.Count) : tileIndex - 'a';
-        string prefab = (string)prefabOptions[randomTile];
+        int prefabIndex = tileIndex == '?' ? Utils.Rand(0, prefabOptions.Count) : tileIndex - 'a';
+        string prefab = (string)prefabOptions[prefabIndex];
 
         // An empty prefab name still goes through OnTileSpawned, so any object already on that
         // tile is destroyed.
@@ -664,24 +664,21 @@ public class BoardLogic
 
     void LoadMap(string mapName)
     {
-        var mapType = (string)_mapsTuning["Maps"][mapName];
-        JArray tiles = (JArray)_tilesTuning["Tiles"];
+        var mapString = (string)_mapsTuning["Maps"][mapName];
         // A map string holds 3 characters per tile: a two-digit number for the tile row in
         // tiles.json, then a character choosing the prefab. A 5x7 map is therefore 105 characters.
-        Utils.Assert(mapType.Length == _width * _height * 3);
+        Utils.Assert(mapString.Length == _width * _height * 3);
         int tileStringIndex = 0;
-        int index = 0;
         // x is the outer loop, so the order in the string matches the column-major offsets from
         // GetOffset.
         for (int i = 0; i < _width; i++)
         {
                 for (int j = 0; j < _height; j++)
                 {
-                        int tile = Utils.BCD2Num(mapType, tileStringIndex);
-                        char tileModel = mapType[tileStringIndex + 2];
+                        int tile = Utils.BCD2Num(mapString, tileStringIndex);
+                        char tileModel = mapString[tileStringIndex + 2];
                         SetTile(i, j, tile, tileModel);
                         tileStringIndex += 3;
-                        index++;
                 }
         }
     }
@@ -833,8 +830,8 @@ public class BoardLogic
         {
                 for (int i = 0; i < spawns.Count; i++)
                 {
-                        var num = (string)spawns[i];
-                        _startSpawnPoints.Add(new Tile(Utils.BCD2Num(num, 0), Utils.BCD2Num(num, 2)));
+                        var pSpawn = (string)spawns[i];
+                        _startSpawnPoints.Add(new Tile(Utils.BCD2Num(pSpawn, 0), Utils.BCD2Num(pSpawn, 2)));
                 }
         }
 
@@ -2435,7 +2432,7 @@ public class BoardLogic
                 _teamDoc = Utils.LoadJSONDoc("team.json");
                 // A saved team document with another version number is discarded and rebuilt from
                 // defaultteamdoc.json.
-                if ((int)Utils.JSONGet(_teamDoc, "version", 0) != _teamDocVersion)
+                if (Utils.JSONGet(_teamDoc, "version", 0) != _teamDocVersion)
                 {
                         _teamDoc = null;
                 }
@@ -2515,7 +2512,7 @@ public class BoardLogic
                 _replayMovePending = true;
         }
 
-        _dangerZoneVisible = (bool)Utils.JSONGet(_teamDoc, "dz", false);
+        _dangerZoneVisible = Utils.JSONGet(_teamDoc, "dz", false);
         RefreshDangerZone();
     }
 
@@ -2681,7 +2678,7 @@ public class BoardLogic
                 {
                         _draggingLastTile = new Tile(x, y);
 
-                        int totalCost = FindShortestPath(ref _dragPath, _selectedUnit.GetX(), _selectedUnit.GetY(), teleportX, teleportY, _selectedUnit.GetMovesLeft(), _selectedUnit.GetPlayer(), _selectedUnit.GetFloodFillFlags());
+                        FindShortestPath(ref _dragPath, _selectedUnit.GetX(), _selectedUnit.GetY(), teleportX, teleportY, _selectedUnit.GetMovesLeft(), _selectedUnit.GetPlayer(), _selectedUnit.GetFloodFillFlags());
 
                         UnityInterface.ClearSmallHighlights();
 

@@ -891,7 +891,7 @@ public class EditorHUD : UIScreen
 		}
 		else
 		{
-			int subTile = (int)(variant - 'a');
+			int subTile = variant - 'a';
 			string prefab = (string)prefabs[subTile];
 			if (prefab != "")
 			{

@@ -1204,14 +1204,14 @@ public class EditorHUD : UIScreen
 		JObject jobject = json as JObject;
 		if (jobject != null)
 		{
-			List<JProperty> list = new List<JProperty>(jobject.Properties());
-			list.Sort((JProperty a, JProperty b) => a.Name.CompareTo(b.Name));
-			JObject jobject2 = new JObject();
-			foreach (JProperty jproperty in list)
+			List<JProperty> properties = new List<JProperty>(jobject.Properties());
+			properties.Sort((JProperty a, JProperty b) => a.Name.CompareTo(b.Name));
+			JObject sortedObject = new JObject();
+			foreach (JProperty jproperty in properties)
 			{
-				jobject2.Add(jproperty.Name, Sorted(jproperty.Value));
+				sortedObject.Add(jproperty.Name, Sorted(jproperty.Value));
 			}
-			return jobject2;
+			return sortedObject;
 		}
 		JArray jarray = json as JArray;
 		if (jarray != null)

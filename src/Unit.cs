@@ -565,9 +565,9 @@ public class Unit
         bool valid = true;
         if (conditions != null)
         {
-            for (int i2 = 0; i2 < conditions.Count; i2++)
+            for (int i = 0; i < conditions.Count; i++)
             {
-                if (!ConditionFactory.Make((string)conditions[i2]).Invoke(/*source=*/ this, target, x, y))
+                if (!ConditionFactory.Make((string)conditions[i]).Invoke(/*source=*/ this, target, x, y))
                 {
                     valid = false;
                     break;

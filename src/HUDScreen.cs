@@ -180,9 +180,8 @@ public class HUDScreen : UIScreen {
 
     void Update() {
         if (BuildConfig.IsDev) {
-            int s = (int)(ServerTime.Get() - BoardLogic.Instance.GetMissionStartTime());
-            string t = Utils.FormatTime(s);
-            _timer.SetText(_currentMission + ": " + t);
+            int seconds = (int)(ServerTime.Get() - BoardLogic.Instance.GetMissionStartTime());
+            _timer.SetText(_currentMission + ": " + Utils.FormatTime(seconds));
 
             Tutorial.ITutorial tut = Tutorial.Instance.GetActiveTutorial();
             if (tut != null) {
@@ -252,8 +251,7 @@ public class HUDScreen : UIScreen {
         // "<mission>_before" entry. Drift texts stay hidden until it finishes.
         if (_currentMode == "normal") {
             string before = _currentMission + "_before";
-            JToken d = BoardLogic.DialogueTuning["Dialogue"][before];
-            if (d != null) {
+            if (BoardLogic.DialogueTuning["Dialogue"][before] != null) {
                 FreezeDriftText(true);
                 ScreenManager.Instance.PlayDialogue(before, OnBeforeDialogueCompleted);
             } else {
@@ -670,9 +668,8 @@ public class HUDScreen : UIScreen {
     /// </summary>
     public void OnSpawnButton() {
         if (!_spawner.IsOpen()) {
-            UnitsSpawner.UnitSelectedCallback cb = new UnitsSpawner.UnitSelectedCallback(OnUnitToSpawnSelected);
             _unitToSpawn.Hide();
-            _spawner.Show(cb);
+            _spawner.Show(OnUnitToSpawnSelected);
             BoardLogic.Instance.SelectUnit(null);
         } else {
             _spawner.Hide(false);
@@ -754,8 +751,7 @@ public class HUDScreen : UIScreen {
         _victory = victory;
         if (victory && _currentMode == "normal") {
             string dialogue = _currentMission + "_win";
-            JToken d = BoardLogic.DialogueTuning["Dialogue"][dialogue];
-            if (d != null) {
+            if (BoardLogic.DialogueTuning["Dialogue"][dialogue] != null) {
                 ScreenManager.Instance.PlayDialogue(dialogue, OnPostDialogueCompleted);
             } else {
                 OnPostDialogueCompleted();

@@ -497,9 +497,9 @@ public class HUDScreen : UIScreen {
         Vector3 pos = GameBoard.Instance.Camera.WorldToScreenPoint(tile);
         pos.y += GetDriftOffset(unit);
 
-        GameObject d = Instantiate(DamageDriftTextPrefab, pos, Quaternion.identity, transform);
-        d.GetComponent<DamageDriftText>().SetValues(value);
-        _driftText.Add(d);
+        GameObject driftText = Instantiate(DamageDriftTextPrefab, pos, Quaternion.identity, transform);
+        driftText.GetComponent<DamageDriftText>().SetValues(value);
+        _driftText.Add(driftText);
     }
 
     public void SpawnHealthDriftText(Unit unit, string value) {
@@ -507,9 +507,9 @@ public class HUDScreen : UIScreen {
         Vector3 pos = GameBoard.Instance.Camera.WorldToScreenPoint(tile);
         pos.y += GetDriftOffset(unit);
 
-        GameObject d = Instantiate(HealthDriftTextPrefab, pos, Quaternion.identity, transform);
-        d.GetComponent<DamageDriftText>().SetValues(value);
-        _driftText.Add(d);
+        GameObject driftText = Instantiate(HealthDriftTextPrefab, pos, Quaternion.identity, transform);
+        driftText.GetComponent<DamageDriftText>().SetValues(value);
+        _driftText.Add(driftText);
     }
 
     public void SpawnInfoDriftText(Unit unit, string text) {
@@ -517,10 +517,10 @@ public class HUDScreen : UIScreen {
         Vector3 pos = GameBoard.Instance.Camera.WorldToScreenPoint(tile);
         pos.y += GetDriftOffset(unit);
 
-        GameObject d = Instantiate(InfoDriftTextPrefab, pos, Quaternion.identity, transform);
+        GameObject driftText = Instantiate(InfoDriftTextPrefab, pos, Quaternion.identity, transform);
         // Info texts are always shown in upper case.
-        d.GetComponent<DamageDriftText>().SetValues(text.ToUpper());
-        _driftText.Add(d);
+        driftText.GetComponent<DamageDriftText>().SetValues(text.ToUpper());
+        _driftText.Add(driftText);
     }
 
     /// <summary>
@@ -579,9 +579,9 @@ public class HUDScreen : UIScreen {
 
     public string GetEnvironmentScene() {
         // A mission missing from the tuning falls back to proto_level_01.
-        JObject m = BoardLogic.MissionsTuning["Missions"][_currentMission] as JObject;
-        if (m == null) return "proto_level_01";
-        return (string)m["scene"];
+        JObject mission = BoardLogic.MissionsTuning["Missions"][_currentMission] as JObject;
+        if (mission == null) return "proto_level_01";
+        return (string)mission["scene"];
     }
 
     public bool IsPauseMenuVisible() {
@@ -783,12 +783,12 @@ public class HUDScreen : UIScreen {
                 int i = BoardLogic.Instance.GetOffset(x, y);
                 // The value is shown with at most two decimals, so 0.125 shows as "0.13" and 2
                 // shows as "2".
-                string n = string.Format("{0:0.##}", mat[i]);
+                string label = string.Format("{0:0.##}", mat[i]);
                 Vector3 tile = GameBoard.Instance.Tile2World(x, y);
                 Vector3 pos = UnityEngine.Camera.main.WorldToScreenPoint(tile);
                 GameObject go = Instantiate(HUDTextPrefab, pos, Quaternion.identity, transform);
                 TextMeshProUGUI ui = go.GetComponent<TextMeshProUGUI>();
-                ui.SetText(n);
+                ui.SetText(label);
                 // Positive values are green, negative red and zero white.
                 ui.color = mat[i] > 0 ? Color.green : (mat[i] < 0 ? Color.red : Color.white);
                 _influenceText.Add(go);

@@ -408,7 +408,7 @@ public class HUDScreen : UIScreen {
     }
 
     private void UpdateSpawnPoints() {
-        _player1SpawnPoints.SetText("" + BoardLogic.Instance.GetSpawnPoints(1));
+        _player1SpawnPoints.SetText("" + BoardLogic.Instance.GetSpawnPoints(BoardLogic.TeamColor.PLAYER1));
         _player2SpawnPoints.SetText("" + BoardLogic.Instance.GetSpawnPoints(2));
     }
 

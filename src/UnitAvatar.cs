@@ -57,8 +57,7 @@ public class UnitAvatar : MonoBehaviour
 		if(_animator != null)
 		{
 			// Randomize idle
-			float v = UnityEngine.Random.Range(0f, 1f);
-			_animator.SetFloat("IdleStartOffset", v);
+			_animator.SetFloat("IdleStartOffset", UnityEngine.Random.Range(0f, 1f));
 		}
 
 		if(_attackParticles != null)

@@ -64,8 +64,8 @@ public static class UnityInterface
 
     public static void SetUnitDefaultRotation(object obj, float rotX, float rotY)
     {
-        GameObject prefab = (GameObject)obj;
-        UnitAvatar unitAvatar = prefab != null ? prefab.GetComponent<UnitAvatar>() : null;
+        GameObject unit = (GameObject)obj;
+        UnitAvatar unitAvatar = unit != null ? unit.GetComponent<UnitAvatar>() : null;
         if (unitAvatar != null)
         {
             Quaternion q = Quaternion.Euler(rotX, rotY, 0);

@@ -144,7 +144,7 @@ public class TutorialOverlays : MonoBehaviour
                             rt.anchoredPosition = new Vector2(x, y);
                         }
                         TMP_Text tmp = UnityInterface.FindChild<TextMeshProUGUI>(panel, "Text");
-                        ((TMP_Text)tmp).SetText(d.message);
+                        tmp.SetText(d.message);
                         break;
                     }
                 case Action.Arrow:
@@ -298,7 +298,7 @@ public class TutorialOverlays : MonoBehaviour
     {
         // There is only one panel, so each message replaces the previous text and position.
         if (_tutorialPanel == null)
-            _tutorialPanel = (GameObject)UnityEngine.Object.Instantiate(TutorialPanelPrefab, this.transform);
+            _tutorialPanel = Instantiate(TutorialPanelPrefab, this.transform);
         else
             _tutorialPanel.SetActive(true);
         return _tutorialPanel;
@@ -313,7 +313,7 @@ public class TutorialOverlays : MonoBehaviour
         GameObject arrow;
         if (!_tutorialArrows.TryGetValue(arrowIndex, out arrow))
         {
-            arrow = (GameObject)UnityEngine.Object.Instantiate(TutorialArrowPrefab, Vector3.zero, Quaternion.identity, this.transform);
+            arrow = Instantiate(TutorialArrowPrefab, Vector3.zero, Quaternion.identity, this.transform);
             _tutorialArrows[arrowIndex] = arrow;
             SetArrowAnim(arrow, true);
             return arrow;
@@ -464,7 +464,7 @@ public class TutorialOverlays : MonoBehaviour
             done = false;
             // Only the X ease reports completion, and both eases share a duration, so they restart
             // together.
-            easeX = new Utils.Ease(from.x, to.x, 1f, new Utils.Ease.Callback(OnDone));
+            easeX = new Utils.Ease(from.x, to.x, 1f, OnDone);
             easeY = new Utils.Ease(from.y, to.y, 1f, null);
         }
 

@@ -143,8 +143,7 @@ public class TutorialOverlays : MonoBehaviour
                             SetAnchoring(panel, d.anchor);
                             rt.anchoredPosition = new Vector2(x, y);
                         }
-                        TMP_Text tmp = UnityInterface.FindChild<TextMeshProUGUI>(panel, "Text");
-                        tmp.SetText(d.message);
+                        UnityInterface.FindChild<TextMeshProUGUI>(panel, "Text").SetText(d.message);
                         break;
                     }
                 case Action.Arrow:

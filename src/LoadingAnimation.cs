@@ -13,8 +13,8 @@ public class LoadingAnimation : MonoBehaviour {
     private float _t;
 
     void Start() {
-        _loading = (TextMeshProUGUI) UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Loading");
-        _bg = (Image) UnityInterface.FindChild<Image>(gameObject, "Tile");
+        _loading = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Loading");
+        _bg = UnityInterface.FindChild<Image>(gameObject, "Tile");
         // Copies the shared material so scrolling its texture offset moves only this tile, not
         // every Image using the same material.
         _mat = new Material(_bg.material);

@@ -234,7 +234,7 @@ public class MissionVictoryScreen : UIScreen
         {
             Vector3 finalPos = coinPos;
 
-            GameObject coin = (GameObject)GameObject.Instantiate(ScreenManager.Instance.MissionVictoryScreen.CoinPrefab, finalPos, Quaternion.identity, ScreenManager.Instance.Header.transform);
+            GameObject coin = GameObject.Instantiate(ScreenManager.Instance.MissionVictoryScreen.CoinPrefab, finalPos, Quaternion.identity, ScreenManager.Instance.Header.transform);
             CoinCollect cc = coin.GetComponent<CoinCollect>();
             cc.Init(finalPos, false);
         }

@@ -15,7 +15,7 @@ public class PolymorphModifier : IModifier
 		JObject data;
 		// A named unit "type" takes precedence over an inline "config". If neither is present, the
 		// unit is not changed.
-		var unitName = _config["type"] as JToken;
+		var unitName = _config["type"];
 		if (unitName != null) {
 			data = BoardLogic.Instance.GetUnitTuning( (string)unitName );
 		}

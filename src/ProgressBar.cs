@@ -31,10 +31,10 @@ public class ProgressBar : MonoBehaviour {
 
         // Child lookups are done once, on the first real refresh.
         if(_mask == null) {
-            _mask = (RectTransform)UnityInterface.FindChild<RectTransform>(gameObject, "Bar/Mask");
-            _bar = (RectTransform)UnityInterface.FindChild<RectTransform>(_mask.gameObject, "Progress");
-            _text = (TextMeshProUGUI)UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Text");
-            _level = (TextMeshProUGUI)UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Level");
+            _mask = UnityInterface.FindChild<RectTransform>(gameObject, "Bar/Mask");
+            _bar = UnityInterface.FindChild<RectTransform>(_mask.gameObject, "Progress");
+            _text = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Text");
+            _level = UnityInterface.FindChild<TextMeshProUGUI>(gameObject, "Level");
         }
 
         PlayerLevel.LevelInfo info = PlayerLevel.CalculateLevelInfo(xp);

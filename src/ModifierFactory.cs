@@ -14,11 +14,10 @@ public static class ModifierFactory {
 	public static IModifier Make(Unit giver, Unit target, string modifierName, JObject config, int expiresIn) {
 		var modifier = New( modifierName );
 
-		// New returns null for unknown names and for "extra_gold" and "luck". The cast is a null
-		// check, so callers must handle a null result.
-		var queueTick = modifier as IModifier;
-		if (queueTick != null) {
-			queueTick.Init( giver, target, config, expiresIn );
+		// New returns null for unknown names and for "extra_gold" and "luck", so callers must handle
+		// a null result.
+		if (modifier != null) {
+			modifier.Init( giver, target, config, expiresIn );
 		}
 
 		return modifier;

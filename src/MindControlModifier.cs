@@ -10,8 +10,7 @@ public class MindControlModifier : IModifier {
 		// Ownership is switched to the giver's player.
 		_oldPlayer = _unit.GetPlayer();
 
-		int player = _giver.GetPlayer();
-		_unit.ChangePlayer(player);
+		_unit.ChangePlayer(_giver.GetPlayer());
 	}
 
 	public override void OnEnd() {

@@ -184,8 +184,7 @@ public class PlayerAvatar : MonoBehaviour {
                         JArray hide = visuals["hide"] as JArray;
                         if(hide != null) {
                             for(int i = 0; i < hide.Count; ++i) {
-                                object obj = UnityInterface.FindChild(player, "avatar_base_default/" + (string)hide[i]);
-                                UnityInterface.HideSubObject(player, pair.Key, obj);
+                                UnityInterface.HideSubObject(player, pair.Key, UnityInterface.FindChild(player, "avatar_base_default/" + (string)hide[i]));
                             }
                         }
                     }

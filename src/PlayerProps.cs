@@ -98,8 +98,7 @@ public class PlayerProps : MonoBehaviour
 					// prop might not have a skin, the original prop model does, 
 					// and if the prop has a skeleton, it will match the original anyway
 					for (int j = 0; j < skin.bones.Length; ++j) {
-						string name = skin.bones[j].name;
-						Transform boneMatch = FindTransform(name);
+						Transform boneMatch = FindTransform(skin.bones[j].name);
 						if (boneMatch != null) {
 							skin.bones[j].position = boneMatch.position;
 							skin.bones[j].rotation = boneMatch.rotation;

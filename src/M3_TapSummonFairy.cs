@@ -25,8 +25,8 @@ public class M3_TapSummonFairy : ITutorialStage
 
         // When UnitsSpawner is missing the null-conditional yields null, which is then
         // whitelisted.
-        GameObject g = ScreenManager.Instance.HUDScreen.GetUnitSpawner().GetComponent<UnitsSpawner>()?.GetUnitButton("Fairy");
-        Tutorial.Instance.Whitelist.Add(g);
+        GameObject fairyButton = ScreenManager.Instance.HUDScreen.GetUnitSpawner().GetComponent<UnitsSpawner>()?.GetUnitButton("Fairy");
+        Tutorial.Instance.Whitelist.Add(fairyButton);
     }
 
     public override void Update()

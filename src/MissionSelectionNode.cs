@@ -25,9 +25,9 @@ public class MissionSelectionNode : MonoBehaviour {
 
         Image pedestal = UnityInterface.FindChild<Image>(gameObject, "button/pedestal");
 
-        Button b = GetComponent<Button>();
+        Button button = GetComponent<Button>();
         // Nodes are reused, so old click handlers are cleared before a new one is added.
-        b.onClick.RemoveAllListeners();
+        button.onClick.RemoveAllListeners();
 
         string name = ScreenManager.Instance.CampaignScreen.IsDebugNames() ? missionName : Campaign.GetMissionPrintName(missionName);
         Sprite empty;
@@ -53,12 +53,12 @@ public class MissionSelectionNode : MonoBehaviour {
         if(!unlocked && !hard) {
             nodeName.gameObject.SetActive(false);
             pedestal.sprite = empty;
-            b.interactable = false;
+            button.interactable = false;
 		} else {
             nodeName.gameObject.SetActive(true);
             nodeName.SetText(name);
-            b.interactable = true;
-            b.onClick.AddListener(onClick);
+            button.interactable = true;
+            button.onClick.AddListener(onClick);
 		}
 
         if(!unlocked) {
@@ -66,16 +66,16 @@ public class MissionSelectionNode : MonoBehaviour {
             return;
         }
 
-        int n = Campaign.GetNextMission(type);
+        int nextIndex = Campaign.GetNextMission(type);
         var campaign = Campaign.GetMissions(type);
         // A next-mission index past the end means the whole list is finished, so every unlocked
         // node shows complete.
-        if(n >= campaign.Count) {
+        if(nextIndex >= campaign.Count) {
             pedestal.sprite = complete;
             return;
         }
 
-        string nextUp = Campaign.GetMissionName(type, n);
+        string nextUp = Campaign.GetMissionName(type, nextIndex);
 
         if(nextUp == missionName) {
             pedestal.sprite = active;

@@ -12,13 +12,13 @@ public class Passive_CollectInfo : Tutorial.ITutorialStage
 
         if ( talentCollect != null && coinCollect != null )
         {
-            var c = talentCollect;
+            var collectButton = talentCollect;
             // Uses the coin button when it is active and the talent button otherwise, so the arrow
             // follows the income chosen earlier.
             if ( coinCollect.activeInHierarchy == true )
-                c = coinCollect;
+                collectButton = coinCollect;
 
-            ScreenManager.Instance.TutorialOverlays.ShowArrowAtGO( c );
+            ScreenManager.Instance.TutorialOverlays.ShowArrowAtGO( collectButton );
             ScreenManager.Instance.TutorialOverlays.ShowTutorialMessageAtArrow( y:-25, text:"Press here to collect whatever your fishing line has caught.\n<color=#808080>[Tap to Continue]" );
             ScreenManager.Instance.TutorialOverlays.WaitForButtonPress();
         }

@@ -13,13 +13,13 @@ public class Passive_SwitchInfo : Tutorial.ITutorialStage
 
         if ( talentButton != null && coinButton != null )
         {
-            var b = talentButton;
+            var switchButton = talentButton;
             // The chosen panel's start button becomes hidden, so the visible one is the switch
             // option; talent is the default.
             if ( coinButton.activeInHierarchy == true )
-                b = coinButton;
+                switchButton = coinButton;
 
-            ScreenManager.Instance.TutorialOverlays.ShowArrowAtGO( b );
+            ScreenManager.Instance.TutorialOverlays.ShowArrowAtGO( switchButton );
             ScreenManager.Instance.TutorialOverlays.ShowTutorialMessageAtArrow( y:-25, text:"Press here to switch what you're fishing for at anytime by.\n<color=#808080>[Tap to Continue]" );
             ScreenManager.Instance.TutorialOverlays.WaitForButtonPress();
         }

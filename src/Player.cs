@@ -40,9 +40,9 @@ public class Player
 	public static bool HasItemToEquip(string slot)
 	{
 		var items = BoardLogic.EquipmentTuning["Equipment"] as JObject;
-		var cur = BoardLogic.TeamDoc["equipment"] as JObject;
+		var owned = BoardLogic.TeamDoc["equipment"] as JObject;
 		// Goes over owned items in TeamDoc["equipment"] by key; values are not read.
-		foreach (var kp in cur)
+		foreach (var kp in owned)
 		{
 			string item = kp.Key;
 			var itemProps = items[item] as JObject;

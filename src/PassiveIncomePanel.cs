@@ -98,12 +98,12 @@ public class PassiveIncomePanel : MonoBehaviour {
         }
     }
     private void SetFishingTime() {
-        // The value is seconds per point despite the name; 7200 gives 120 min, so "2 hr", and the
+        // The value is seconds per point; 7200 gives 120 min, so "2 hr", and the
         // division drops remainders, so 90 s reads "1 min".
-        int ms = (int)Passive.GetTuning(_incomeType)["secs_per_point"];
+        int secs = (int)Passive.GetTuning(_incomeType)["secs_per_point"];
 
-        if(ms >= 60) {
-            int min = ms / 60;
+        if(secs >= 60) {
+            int min = secs / 60;
             if(min >= 60) {
                 int hr = min / 60;
                 _fishingTimeText.SetText("Fishing time: " + hr + " hr/" + GetCurrencyName());
@@ -111,7 +111,7 @@ public class PassiveIncomePanel : MonoBehaviour {
                 _fishingTimeText.SetText("Fishing time: " + min + " min/" + GetCurrencyName());
             }
         } else {
-            _fishingTimeText.SetText("Fishing time: " + ms + " secs/" + GetCurrencyName());
+            _fishingTimeText.SetText("Fishing time: " + secs + " secs/" + GetCurrencyName());
         }
     }
 }

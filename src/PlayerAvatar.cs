@@ -85,10 +85,10 @@ public class PlayerAvatar : MonoBehaviour {
         if(newHand1 != oldHand1 || newHand2 != oldHand2) {
             // Equal hand values mark one item held in both hands; entering or leaving that state
             // clears both weapon mounts.
-            bool leftChanged = newHand1 == newHand2;
-            bool rightChanged = oldHand1 == oldHand2;
+            bool newTwoHanded = newHand1 == newHand2;
+            bool oldTwoHanded = oldHand1 == oldHand2;
 
-            if(leftChanged || rightChanged) {
+            if(newTwoHanded || oldTwoHanded) {
                 mountsCleared = true;
                 UnityInterface.AddWeapon(player, null,
                     true, 0, 0, 0, 0, 0, 0, 1);

@@ -127,16 +127,16 @@ public class Passive
 		var passive = BoardLogic.TeamDoc["passive"] as JObject;
 		long lastTime = (long)passive["last_time"];
 		// Measured from last_time, so this is the full fill time of an empty collection.
-		int secsUntilNextPoint = GetTimeUntilFullCharge(lastTime);
+		int secsUntilFull = GetTimeUntilFullCharge(lastTime);
 		int secsElapsed = (int)(currTime - lastTime);
 
 		if (secsElapsed < 0)
-			return secsElapsed - secsUntilNextPoint;
+			return secsElapsed - secsUntilFull;
 
-		if (secsUntilNextPoint == 0)
+		if (secsUntilFull == 0)
 			return secsElapsed;
 
-		return secsElapsed - secsUntilNextPoint;
+		return secsElapsed - secsUntilFull;
 	}
 
 	public static JObject Collect(long currTime)

@@ -25,17 +25,17 @@ public class M4_MoveToEmbersource : Tutorial.ITutorialStage
                 // The Fairy's own tile is whitelisted so the drag can begin on her.
                 Tutorial.Instance.TileWhitelist.Add(new Tile(fairy.GetX(), fairy.GetY()));
 
-                int fromx = fairy.GetX();
+                int targetX = fairy.GetX();
                 // The target column is one step from the Fairy, to the left only when she is in
                 // column 1. Example: from (1,0) the target is (0,1); from (2,0) it is (3,1).
-                if (fromx == 1) fromx--; else fromx++;
-                int fromy = fairy.GetY()+1;
-                ScreenManager.Instance.TutorialOverlays.ShowDragArrow(fairy.GetX(), fairy.GetY(), fromx, fromy, 0);
+                if (targetX == 1) targetX--; else targetX++;
+                int targetY = fairy.GetY()+1;
+                ScreenManager.Instance.TutorialOverlays.ShowDragArrow(fairy.GetX(), fairy.GetY(), targetX, targetY, 0);
                 ScreenManager.Instance.TutorialOverlays.ShowTutorialMessage(0f, 0f, "Drag or Tap the blue square to move to the Embersource tile", TutorialOverlays.OverlayAnchor.Middle);
 
                 // If no Fairy is selected nothing is whitelisted, yet board clicks are still
                 // restricted below.
-                Tutorial.Instance.TileWhitelist.Add(new Tile(fromx, fromy));
+                Tutorial.Instance.TileWhitelist.Add(new Tile(targetX, targetY));
             }
         }
 

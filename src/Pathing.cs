@@ -117,14 +117,14 @@ public static class Pathing
 					Vector3 V1 = board.Tile2World(tile.x, tile.y);
 					AdjustVectorToEdge(board, ref V1, lastTile, tile, lastDir);
 					path.Add(new Node(start, V1));
-					Vector3 V2, start2;
-					start2 = V2 = board.Tile2World(tiles[i].x, tiles[i].y);
+					Vector3 V2, center;
+					center = V2 = board.Tile2World(tiles[i].x, tiles[i].y);
 					AdjustVectorToEdge(board, ref V2, tile, tiles[i], dir);
 					// Offsetting the centre by both edges puts it on the inner corner, so V1 and
 					// V2 sit at equal distance from it and the arc has a constant radius.
-					AdjustVectorToEdge(board, ref start2, lastTile, tile, lastDir);
-					AdjustVectorToEdge(board, ref start2, tile, tiles[i], dir);
-					path.Add(new Node(V1, V2, start2));
+					AdjustVectorToEdge(board, ref center, lastTile, tile, lastDir);
+					AdjustVectorToEdge(board, ref center, tile, tiles[i], dir);
+					path.Add(new Node(V1, V2, center));
 					lastDir = dir;
 					start = V2;
 					lastTile = tile;
@@ -211,20 +211,20 @@ public static class Pathing
 			// Arc length divided by radius gives radians, and RotateTowards takes radians.
 			// Vector3.Angle returns degrees, so it is converted before the comparison and the
 			// carried-over distance.
-			float desiredDegrees = distance / dist;
-			float degrees = Vector3.Angle(diff, diff2) * Mathf.Deg2Rad;
-			if (desiredDegrees <= degrees) {
-				Vector3 vector = Vector3.RotateTowards(diff, diff2, desiredDegrees, 0.0f);
+			float desiredRadians = distance / dist;
+			float radians = Vector3.Angle(diff, diff2) * Mathf.Deg2Rad;
+			if (desiredRadians <= radians) {
+				Vector3 vector = Vector3.RotateTowards(diff, diff2, desiredRadians, 0.0f);
 				newPos = vector + path[node].Center;
 				// The y component of the cross product of From-radius and To-radius gives the turn
 				// sense. The facing is the radius rotated 90° toward that sense.
-				float z = (path[node].From.x - path[node].Center.x) * (diff2.z) - (path[node].From.z - path[node].Center.z) * (diff2.x);
-				facing = z < 0.0f ? new Vector3(vector.z, 0.0f, -vector.x) : new Vector3(-vector.z, 0.0f, vector.x);
+				float cross = (path[node].From.x - path[node].Center.x) * (diff2.z) - (path[node].From.z - path[node].Center.z) * (diff2.x);
+				facing = cross < 0.0f ? new Vector3(vector.z, 0.0f, -vector.x) : new Vector3(-vector.z, 0.0f, vector.x);
 				return false;
 			}
 			if (node < path.Count - 1) {
 				++node;
-				return FollowPathNode(path, ref node, distance - degrees * dist, path[node].From, out newPos, out facing);
+				return FollowPathNode(path, ref node, distance - radians * dist, path[node].From, out newPos, out facing);
 			}
 			//overshoot
 			newPos = path[node].To;

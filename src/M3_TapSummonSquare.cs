@@ -57,7 +57,7 @@ public class M3_TapSummonSquare : ITutorialStage
     {
         // Advances once player 1's spawn points fall below their initial value, that is after any
         // summon.
-        if (BoardLogic.Instance.IsInGameplay() && BoardLogic.Instance.GetSpawnPoints(1) < BoardLogic.Instance.GetInitialSpawnPoints(1))
+        if (BoardLogic.Instance.IsInGameplay() && BoardLogic.Instance.GetSpawnPoints(BoardLogic.TeamColor.PLAYER1) < BoardLogic.Instance.GetInitialSpawnPoints(BoardLogic.TeamColor.PLAYER1))
         {
             _tutorial.Advance();
         }

@@ -47,7 +47,7 @@ public class M3_TapSummonSquare2 : ITutorialStage
     {
         // Advances when player 1 has fewer than 2 spawn points, after a second 2 ember summon from
         // 4.
-        if (BoardLogic.Instance.IsInGameplay() && BoardLogic.Instance.GetSpawnPoints(1) < 2)
+        if (BoardLogic.Instance.IsInGameplay() && BoardLogic.Instance.GetSpawnPoints(BoardLogic.TeamColor.PLAYER1) < 2)
         {
             _tutorial.Advance();
         }

@@ -10,7 +10,7 @@ public class Wait_PlayerCanSpawn : Tutorial.ITutorialStage
     public override void Update()
     {
         // Player 1 needs at least 2 spawn points, checked only on their turn.
-        if( BoardLogic.Instance.IsInGameplay() && BoardLogic.Instance.GetCurrentPlayer() == 1 && BoardLogic.Instance.GetSpawnPoints(1) >= 2 )
+        if( BoardLogic.Instance.IsInGameplay() && BoardLogic.Instance.GetCurrentPlayer() == 1 && BoardLogic.Instance.GetSpawnPoints(BoardLogic.TeamColor.PLAYER1) >= 2 )
             _tutorial.Advance();
     }
 }

@@ -50,9 +50,9 @@ public class DialogueScreen : MonoBehaviour
         }
     }
 
-    private DialogueScreen.Panel _leftPanel;
-    private DialogueScreen.Panel _rightPanel;
-    private DialogueScreen.Panel _currentPanel;
+    private Panel _leftPanel;
+    private Panel _rightPanel;
+    private Panel _currentPanel;
     private float _lowPos;
     private float _highPos;
 
@@ -87,8 +87,8 @@ public class DialogueScreen : MonoBehaviour
         _rightUnitMarker = (GameObject)UnityInterface.FindChild(gameObject, "Right/UnitMarker");
         _leftUnitMarker = (GameObject)UnityInterface.FindChild(gameObject, "Left/UnitMarker");
 
-        _rightPanel = new DialogueScreen.Panel(UnityInterface.FindChild<RectTransform>(gameObject, "Canvas/RightPanel"), false);
-        _leftPanel = new DialogueScreen.Panel(UnityInterface.FindChild<RectTransform>(gameObject, "Canvas/LeftPanel"), true);
+        _rightPanel = new Panel(UnityInterface.FindChild<RectTransform>(gameObject, "Canvas/RightPanel"), false);
+        _leftPanel = new Panel(UnityInterface.FindChild<RectTransform>(gameObject, "Canvas/LeftPanel"), true);
 
         _allPanels.Add(_rightPanel);
         _allPanels.Add(_leftPanel);

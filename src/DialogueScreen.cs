@@ -261,8 +261,7 @@ public class DialogueScreen : MonoBehaviour
             _state = State.Text;
         }
 
-        var json = _sequence[_currentDialogue] as JObject;
-        PopulateDialogue(json);
+        PopulateDialogue(_sequence[_currentDialogue] as JObject);
 
         ScreenManager.Audio.gameplaySFX.hudSFX.dialogAppear.Play();
         // Called straight away so the first frame of movement or text is applied without waiting a
@@ -292,7 +291,7 @@ public class DialogueScreen : MonoBehaviour
         _currentLetter = 0;
         _currentText = text;   
                              
-        string speaker = null;
+        string speaker;
         if (dialogue["speaker"] != null)
         {
             speaker = (string)dialogue["speaker"];

@@ -177,25 +177,25 @@ public class EquipmentScreen : UIScreenWithBack
         JObject shop = BoardLogic.TeamDoc["equipment"] as JObject;
         for (int i = 0; i < _items.Count; i++)
         {
-            GameObject obj;
+            GameObject widget;
             // Items that exist in tuning but not in the team's equipment doc get the not-found
             // widget. That widget registers no selection callback.
             if (shop[_items[i]] == null)
             {
-                obj = _notFoundPool.Borrow(parent);
-                obj.GetComponent<EquipmentWidgetNotFound>().SetEquipment(_items[i]);
+                widget = _notFoundPool.Borrow(parent);
+                widget.GetComponent<EquipmentWidgetNotFound>().SetEquipment(_items[i]);
             } 
             else
             {
-                obj = _pool.Borrow(parent);
-                var info = obj.GetComponent<EquipmentWidget>();
-                info.SetEquipment(_items[i], OnEquipmentSelected);
+                widget = _pool.Borrow(parent);
+                var equipmentWidget = widget.GetComponent<EquipmentWidget>();
+                equipmentWidget.SetEquipment(_items[i], OnEquipmentSelected);
                 // Pips show only if the slot was pipped on entry and no tutorial is running.
                 bool pip = _pipped && (!Pips.InTutorial() && Pips.IsItemPipped(_items[i]));
-                info.SetPip(pip);
+                equipmentWidget.SetPip(pip);
             }
             
-            _widgets[_items[i]] = obj.transform;
+            _widgets[_items[i]] = widget.transform;
         }
 
         if (_useScrolling)
@@ -219,8 +219,7 @@ public class EquipmentScreen : UIScreenWithBack
         // nothing is worn.
         _equippedBanner.SetParent(_widgets[selectedItem], false);
 
-        var tut = Tutorial.Instance.GetActiveTutorial();
-        var inTutorial = tut != null;
+        var inTutorial = Tutorial.Instance.GetActiveTutorial() != null;
         // Scrolling is frozen while a tutorial is active.
         _scroller.enabled = !inTutorial;
     }
@@ -289,8 +288,7 @@ public class EquipmentScreen : UIScreenWithBack
 
         // Throws if the item has no widget. Every id passed in must come from the _items list
         // built during refresh, or be "".
-        var selTransform = _widgets[item];
-        SelectWidget(selTransform);
+        SelectWidget(_widgets[item]);
 
         var playerItem = Player.GetItem(_slot);
         // Works on a deep clone so the avatar previews the change without touching the real player

@@ -29,8 +29,7 @@ public class DamageDriftText : MonoBehaviour
             return;
         }
 
-        var p = _elapsed / _seconds * _maxY;
-        _transform.anchoredPosition = new Vector2(_transform.anchoredPosition.x, _startY + p);
+        _transform.anchoredPosition = new Vector2(_transform.anchoredPosition.x, _startY + _elapsed / _seconds * _maxY);
     }
 
     /// <summary>

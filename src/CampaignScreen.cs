@@ -163,8 +163,8 @@ public class CampaignScreen : UIScreenWithBack
     {
         var missionIndex = Campaign.GetMissionIndex(campaign, missionName);
         // Same reversed child order as OnRefresh.
-        var child = _missionList.transform.childCount - missionIndex - 1;
-        return _missionList.transform.GetChild(child).gameObject;
+        var childIndex = _missionList.transform.childCount - missionIndex - 1;
+        return _missionList.transform.GetChild(childIndex).gameObject;
     }
 
     public GameObject GetPlayerButton()

@@ -30,8 +30,8 @@ public class Equipment_Tap_RustySword : Tutorial.ITutorialStage
     {
         if ( ScreenManager.Instance.GetTopScreen() == ScreenManager.Instance.EquipmentScreen )
         {
-            var b = ScreenManager.Instance.EquipmentScreen.GetButton("EquipButton");
-            if ( b != null && b.activeSelf == true )
+            var equipButton = ScreenManager.Instance.EquipmentScreen.GetButton("EquipButton");
+            if ( equipButton != null && equipButton.activeSelf == true )
             { 
                 _tutorial.Advance();
             }

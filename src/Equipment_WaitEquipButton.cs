@@ -27,9 +27,9 @@ public class Equipment_WaitEquipButton : Tutorial.ITutorialStage
     {
         if ( ScreenManager.Instance.GetTopScreen() == ScreenManager.Instance.EquipmentScreen )
         {
-            var b = ScreenManager.Instance.EquipmentScreen.GetButton("EquipButton");
+            var equipButton = ScreenManager.Instance.EquipmentScreen.GetButton("EquipButton");
             // activeSelf checks only the button's own flag, not whether its parents are active.
-            if ( b != null && b.activeSelf == true )
+            if ( equipButton != null && equipButton.activeSelf == true )
             { 
                 _tutorial.Advance();
             }

@@ -72,7 +72,7 @@ public class Analytics
         bool first = true;
         // Joins the non-empty equipment slots with commas; the first flag stops a leading comma
         // when earlier slots are empty.
-        foreach (var slot in playerEquipment!)
+        foreach (var slot in playerEquipment)
         {
             string item = (string) slot.Value;
             if (item != "")

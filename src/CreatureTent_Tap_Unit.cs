@@ -50,9 +50,9 @@ public class CreatureTent_Tap_Unit : Tutorial.ITutorialStage
 
         if ( ScreenManager.Instance.GetTopScreen() == ScreenManager.Instance.UnitScreen )
         {
-            var scr = ScreenManager.Instance.UnitScreen.GetComponent<UnitScreen>();
+            var unitScreen = ScreenManager.Instance.UnitScreen.GetComponent<UnitScreen>();
             // Advances only if the opened unit screen shows the Fairy, not any other creature.
-            if ( scr != null &&  scr.GetUnitType() == _unitId )
+            if ( unitScreen != null &&  unitScreen.GetUnitType() == _unitId )
             {
                 _tutorial.Advance();
             }

@@ -50,9 +50,9 @@ public class DialogueScreen : MonoBehaviour
         }
     }
 
-    private DialogueScreen.Panel _leftPanel;
-    private DialogueScreen.Panel _rightPanel;
-    private DialogueScreen.Panel _currentPanel;
+    private Panel _leftPanel;
+    private Panel _rightPanel;
+    private Panel _currentPanel;
     private float _lowPos;
     private float _highPos;
 
@@ -87,8 +87,8 @@ public class DialogueScreen : MonoBehaviour
         _rightUnitMarker = (GameObject)UnityInterface.FindChild(gameObject, "Right/UnitMarker");
         _leftUnitMarker = (GameObject)UnityInterface.FindChild(gameObject, "Left/UnitMarker");
 
-        _rightPanel = new DialogueScreen.Panel(UnityInterface.FindChild<RectTransform>(gameObject, "Canvas/RightPanel"), false);
-        _leftPanel = new DialogueScreen.Panel(UnityInterface.FindChild<RectTransform>(gameObject, "Canvas/LeftPanel"), true);
+        _rightPanel = new Panel(UnityInterface.FindChild<RectTransform>(gameObject, "Canvas/RightPanel"), false);
+        _leftPanel = new Panel(UnityInterface.FindChild<RectTransform>(gameObject, "Canvas/LeftPanel"), true);
 
         _allPanels.Add(_rightPanel);
         _allPanels.Add(_leftPanel);
@@ -261,8 +261,7 @@ public class DialogueScreen : MonoBehaviour
             _state = State.Text;
         }
 
-        var json = _sequence[_currentDialogue] as JObject;
-        PopulateDialogue(json);
+        PopulateDialogue(_sequence[_currentDialogue] as JObject);
 
         ScreenManager.Audio.gameplaySFX.hudSFX.dialogAppear.Play();
         // Called straight away so the first frame of movement or text is applied without waiting a
@@ -292,7 +291,7 @@ public class DialogueScreen : MonoBehaviour
         _currentLetter = 0;
         _currentText = text;   
                              
-        string speaker = null;
+        string speaker;
         if (dialogue["speaker"] != null)
         {
             speaker = (string)dialogue["speaker"];

@@ -19,17 +19,16 @@ public class PopupScreen : MonoBehaviour
         public string description;
         public OnClose okCallback;
         /// <summary>
-        /// In spite of its name, this callback is run by the Yes button; setting it is what turns
-        /// on yes/no mode.
+        /// Run by the Yes button; setting it is what turns on yes/no mode.
         /// </summary>
-        public OnYes cancelCallback;                            // used for Okay/Cancel pattern
+        public OnYes yesCallback;                            // used for Okay/Cancel pattern
 
         public Message(string title_, string desc_, OnClose closeCallback_, OnYes yesCallback = null)
         {
             title = title_;
             description = desc_;
             okCallback = closeCallback_;
-            cancelCallback = yesCallback;
+            this.yesCallback = yesCallback;
         }
     }
 
@@ -58,7 +57,7 @@ public class PopupScreen : MonoBehaviour
         _title.SetText(msg.title);
         _description.SetText(msg.description);
         _closeCallback = msg.okCallback;
-        _yesCallback = msg.cancelCallback;
+        _yesCallback = msg.yesCallback;
 
         // The yes and no buttons appear only when a yes callback was supplied; otherwise only
         // close or OK applies.

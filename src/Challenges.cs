@@ -11,7 +11,7 @@ public class Challenges
 {
 	public static bool IsUnlocked()
 	{
-		return PlayerTree.IsUnlocked("challenge") >= 1;
+		return PlayerTree.GetUnlockedTier("challenge") >= 1;
 	}
 
 	public static bool IsCompleted()

@@ -15,7 +15,7 @@ public class Player
 	{
 		var slotData = BoardLogic.EquipmentTuning["Slots"][slot]["unlock"] as JObject;
 		// The tree tier of the unlocking node must reach the required tier.
-		int nodeTier = PlayerTree.IsUnlocked((string)slotData["node"]);
+		int nodeTier = PlayerTree.GetUnlockedTier((string)slotData["node"]);
 		int tier = (int)slotData["tier"];
 
 		return nodeTier >= tier;
@@ -31,7 +31,7 @@ public class Player
 	{
 		// Can be used as gear piece / skill?
 		var itemData = BoardLogic.EquipmentTuning["Equipment"][item]["unlock"] as JObject;
-		int nodeTier = PlayerTree.IsUnlocked((string)itemData["node"]);
+		int nodeTier = PlayerTree.GetUnlockedTier((string)itemData["node"]);
 		int tier = (int)itemData["tier"];
 
 		return nodeTier >= tier;

@@ -5,7 +5,7 @@ public class PlayerTree
 	/// <summary>
 	/// Returns the unlocked tier of a node, 0 when locked or absent.
 	/// </summary>
-	public static int IsUnlocked(string node)
+	public static int GetUnlockedTier(string node)
 	{
 		return Utils.JSONGet(BoardLogic.TeamDoc["tree"] as JObject, node, 0);
 	}
@@ -26,7 +26,7 @@ public class PlayerTree
 	public static int GetLevelRequired(string node, int tier = -1)
 	{
 		if (tier < 0)
-			tier = IsUnlocked(node);
+			tier = GetUnlockedTier(node);
 
 		var data = (BoardLogic.SkillTreeTuning["SkillTree"] as JObject)[node]["tiers"] as JArray;
 		if ((data != null) && (tier < data.Count))
@@ -45,7 +45,7 @@ public class PlayerTree
 		for (int i = 0; i < pre.Count; ++i)
 		{
 			// Any unlocked tier of a prerequisite is enough.
-			if (IsUnlocked((string)pre[i]) == 0)
+			if (GetUnlockedTier((string)pre[i]) == 0)
 				return false;
 		}
 
@@ -70,7 +70,7 @@ public class PlayerTree
 
 	public static void UnlockNode(string node, long currTime)
 	{
-		int tier = IsUnlocked(node);
+		int tier = GetUnlockedTier(node);
 		int maxTier = GetMaxTier(node);
 		int levelReq = GetLevelRequired(node);
 		int playerLevel = PlayerLevel.Get();

@@ -45,7 +45,7 @@ public class SkillTreeNode : MonoBehaviour {
         string name = Utils.JSONGet(info, "name", "");
 
         // Returns the unlocked tier count, with 0 meaning not unlocked yet.
-        int tier = PlayerTree.IsUnlocked(node);
+        int tier = PlayerTree.GetUnlockedTier(node);
         int maxTier = PlayerTree.GetMaxTier(node);
         bool areUnlocked = PlayerTree.ArePrerequisitesFilled(node);
         int level = PlayerTree.GetLevelRequired(node, -1);

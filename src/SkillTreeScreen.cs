@@ -102,11 +102,11 @@ public class SkillTreeScreen : UIScreenWithBack
             if (node == "center")
             {
                 // The center links go solid only when boots, head and gloves are all unlocked.
-                visible = PlayerTree.IsUnlocked("boots") > 0 && PlayerTree.IsUnlocked("head") > 0 && PlayerTree.IsUnlocked("gloves") > 0;
+                visible = PlayerTree.GetUnlockedTier("boots") > 0 && PlayerTree.GetUnlockedTier("head") > 0 && PlayerTree.GetUnlockedTier("gloves") > 0;
             }
             else
             {
-                visible = PlayerTree.IsUnlocked(node) > 0;
+                visible = PlayerTree.GetUnlockedTier(node) > 0;
             }
 
             List<Image> images = kv.Value;

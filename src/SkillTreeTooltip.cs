@@ -133,7 +133,7 @@ public class SkillTreeTooltip : MonoBehaviour
 		Sprite icon2Sprite = SpriteComplete;
 		// State 0 means nothing is unlocked yet and state 1 means tier 1 is owned. Any other value
 		// leaves both tiers disabled with complete icons and no button.
-		int unlockState = PlayerTree.IsUnlocked(_nodeId);
+		int unlockState = PlayerTree.GetUnlockedTier(_nodeId);
 		if (unlockState == 0)
 		{
 			if (PlayerTree.ArePrerequisitesFilled(_nodeId))

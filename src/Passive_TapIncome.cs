@@ -14,7 +14,7 @@ public class Passive_TapIncome : Tutorial.ITutorialStage
         {
             ScreenManager.Instance.TutorialOverlays.ShowArrowAtGO( talentButton );
             // count 1 adds a second arrow, so both start buttons are pointed at together.
-            ScreenManager.Instance.TutorialOverlays.ShowArrowAtGO( coinButton, count:1 );
+            ScreenManager.Instance.TutorialOverlays.ShowArrowAtGO( coinButton, arrowIndex:1 );
             // x is half the message width plus 10, so a left-anchored message has its edge 10
             // units in; a width of 300 gives x = 160.
             ScreenManager.Instance.TutorialOverlays.ShowTutorialMessage( x:10 + (int)(ScreenManager.Instance.TutorialOverlays.GetMessageWidth()/2f), text:"Choose which resource you want to start collecting", anchor:TutorialOverlays.OverlayAnchor.Left );

@@ -71,9 +71,9 @@ public class TutorialOverlays : MonoBehaviour
         _actions.Add(new ActionData(Action.DragArrow, from.x, from.y - 10f, to.x, to.y - 10f, arrowIndex));
     }
 
-    public void ShowArrowAtGO(GameObject go, float x = 0f, float y = 0f, OverlayAnchor anchor = OverlayAnchor.Middle, int count = 0)
+    public void ShowArrowAtGO(GameObject go, float x = 0f, float y = 0f, OverlayAnchor anchor = OverlayAnchor.Middle, int arrowIndex = 0)
     {
-        _actions.Add(new ActionData(Action.Arrow, null, x, y, go, anchor, count));
+        _actions.Add(new ActionData(Action.Arrow, null, x, y, go, anchor, arrowIndex));
     }
 
     public void InvertArrow(int arrowIndex)

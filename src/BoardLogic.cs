@@ -623,7 +623,7 @@ public class BoardLogic
         return _width * _height;
     }
 
-    public void SetTile(int x, int y, int tile, char tileIndex)
+    public void SetTile(int x, int y, int tile, char tileModel)
     {
         int offset = GetOffset(x, y);
         JObject tileRow = _tilesTuning["Tiles"][tile] as JObject;
@@ -635,7 +635,7 @@ public class BoardLogic
         JArray prefabOptions = (JArray)tileRow["prefab"];
         // '?' picks a random prefab variant. Otherwise the letter indexes the variants from 'a',
         // so 'c' selects the third.
-        int prefabIndex = tileIndex == '?' ? Utils.Rand(0, prefabOptions.Count) : tileIndex - 'a';
+        int prefabIndex = tileModel == '?' ? Utils.Rand(0, prefabOptions.Count) : tileModel - 'a';
         string prefab = (string)prefabOptions[prefabIndex];
 
         // An empty prefab name still goes through OnTileSpawned, so any object already on that

@@ -394,11 +394,11 @@ public static class Actions
         Utils.Assert(CanChangeTile(config, unit, x, y));
         string tileStr = (string)config["tile"];
         int tileType = Utils.BCD2Num(tileStr, 0);
-        // The third character of "tile" is the effect, so the string needs at least three
-        // characters.
-        char tileEffect = tileStr[2];
+        // The third character of "tile" is the tile's model (its prefab variant), so the string
+        // needs at least three characters.
+        char tileModel = tileStr[2];
 
-        BoardLogic.Instance.SetTile(x, y, tileType, tileEffect);
+        BoardLogic.Instance.SetTile(x, y, tileType, tileModel);
     }
 
     //-----------------------------------------------------------------------------
